@@ -14,7 +14,7 @@ namespace ZalreTix
         #region Methods
         /// <summary>
         /// A sink built by this provider carries at most one non-null delegate. Its other methods
-        /// do nothing when the component calls them.
+        /// hand back default out values when the component calls them.
         /// </summary>
         public void OnAutoActivateResult(string ActivationKey, int nError)
         {
@@ -23,50 +23,53 @@ namespace ZalreTix
                 m_OnAutoActivateResultDelegate(ActivationKey, nError);
             }
         }
-        public void OnPrepareAutoActivate(string szCustomerName, bool NoCopyProtection, ref string szFirstActivationKey, ref short nPerLicense, ref bool PackageExists, ref bool ProductExists, ref string UnlockCode, ref short LicenseTimes, ref string szLicFileDownloadURL, ref string szExeFileDownloadURL)
+        public void OnPrepareAutoActivate(string szCustomerName, bool NoCopyProtection, out string szFirstActivationKey, out short nPerLicense, out bool PackageExists, out bool ProductExists, out string UnlockCode, out short LicenseTimes, out string szLicFileDownloadURL, out string szExeFileDownloadURL)
         {
+            szFirstActivationKey = null; nPerLicense = 0; PackageExists = false; ProductExists = false; UnlockCode = null; LicenseTimes = 0; szLicFileDownloadURL = null; szExeFileDownloadURL = null;
             if (m_OnPrepareAutoActivateDelegate != null)
             {
-                // Each ref argument is passed on as out, so the handler must assign all eight and
-                // never sees the values the component sent in. With no handler attached, the ref
-                // values go back to the component unchanged.
+                // The handler must assign all eight out values. With no handler attached, the
+                // defaults set above go back to the component.
                 m_OnPrepareAutoActivateDelegate(szCustomerName, NoCopyProtection, out szFirstActivationKey, out nPerLicense, out PackageExists, out ProductExists, out UnlockCode, out LicenseTimes, out szLicFileDownloadURL, out szExeFileDownloadURL);
             }
         }
-        public void OnAttemptCheckInCopyProtection(ref bool pbCancel)
+        public void OnAttemptCheckInCopyProtection(out bool pbCancel)
         {
+            pbCancel = false;
             if (m_OnAttemptCheckInCopyProtectionDelegate != null)
             {
-                // Passed on as out, so the handler must assign pbCancel and cannot read the value
-                // it arrived with. Without a handler, pbCancel is returned as received.
+                // The handler must assign pbCancel. Without a handler, it is returned as false.
                 m_OnAttemptCheckInCopyProtectionDelegate(out pbCancel);
             }
         }
-        public void OnAttemptDeactivate(ref bool pbCancel)
+        public void OnAttemptDeactivate(out bool pbCancel)
         {
+            pbCancel = false;
             if (m_OnAttemptDeactivateDelegate != null)
             {
                 m_OnAttemptDeactivateDelegate(out pbCancel);
             }
         }
-        public void OnAttemptRecover(string LicenseKey, ref string pVal)
+        public void OnAttemptRecover(string LicenseKey, out string pVal)
         {
+            pVal = null;
             if (m_OnAttemptRecoverDelegate != null)
             {
-                // The handler must assign pVal. The incoming value is overwritten, and it is left
-                // as is only when no handler is set.
+                // The handler must assign pVal. Without a handler, it is returned as null.
                 m_OnAttemptRecoverDelegate(LicenseKey, out pVal);
             }
         }
-        public void OnAttemptReleaseCP(string LicenseKey, ref string pVal)
+        public void OnAttemptReleaseCP(string LicenseKey, out string pVal)
         {
+            pVal = null;
             if (m_OnAttemptReleaseCPDelegate != null)
             {
                 m_OnAttemptReleaseCPDelegate(LicenseKey, out pVal);
             }
         }
-        public void OnMissingLicenseFile(string LicenseKey, ref string pVal)
+        public void OnMissingLicenseFile(string LicenseKey, out string pVal)
         {
+            pVal = null;
             if (m_OnMissingLicenseFileDelegate != null)
             {
                 m_OnMissingLicenseFileDelegate(LicenseKey, out pVal);
@@ -127,12 +130,43 @@ namespace ZalreTix
             // UCOMIConnectionPointContainer. No connection is made until the first add.
             m_ConnectionPointContainer = (System.Runtime.InteropServices.UCOMIConnectionPointContainer)param0;
         }
+        ~IZalreTixectorEvents_EventProvider()
+        {
+            Cleanup();
+        }
         public void Dispose()
         {
-            // SuppressFinalize after the explicit Finalize call stops the runtime from running it
-            // a second time.
-            Finalize();
+            // SuppressFinalize after the explicit cleanup stops the runtime from running the
+            // destructor as well.
+            Cleanup();
             System.GC.SuppressFinalize(this);
+        }
+        /// <summary>
+        /// Disconnects every sink still advised and releases the connection point.
+        /// </summary>
+        private void Cleanup()
+        {
+            System.Threading.Monitor.Enter(this);
+            try
+            {
+                if (m_ConnectionPoint != null)
+                {
+                    int nCount = m_aEventSinkHelpers.Count;
+                    for (int i = 0; i<nCount; i++)
+                    {
+                        IZalreTixectorEvents_SinkHelper tmpSink =
+                                             (IZalreTixectorEvents_SinkHelper) m_aEventSinkHelpers[i];
+                        m_ConnectionPoint.Unadvise(tmpSink.m_dwCookie);
+                    }
+                    System.Runtime.InteropServices.Marshal.ReleaseComObject(m_ConnectionPoint);
+                    m_ConnectionPoint = null;
+                    m_aEventSinkHelpers = null;
+                }
+            }
+            finally
+            {
+                System.Threading.Monitor.Exit(this);
+            }
         }
         #endregion
 
@@ -518,6 +552,42 @@ namespace ZalreTix
             {
                 System.Threading.Monitor.Exit(this);
             }
+        }
+
+        event IZalreTixectorEvents_OnAutoActivateResultEventHandler IZalreTixectorEvents_Event.OnAutoActivateResult
+        {
+            add { add_OnAutoActivateResult(value); }
+            remove { remove_OnAutoActivateResult(value); }
+        }
+        event IZalreTixectorEvents_OnPrepareAutoActivateEventHandler IZalreTixectorEvents_Event.OnPrepareAutoActivate
+        {
+            add { add_OnPrepareAutoActivate(value); }
+            remove { remove_OnPrepareAutoActivate(value); }
+        }
+        event IZalreTixectorEvents_OnAttemptCheckInCopyProtectionEventHandler IZalreTixectorEvents_Event.OnAttemptCheckInCopyProtection
+        {
+            add { add_OnAttemptCheckInCopyProtection(value); }
+            remove { remove_OnAttemptCheckInCopyProtection(value); }
+        }
+        event IZalreTixectorEvents_OnAttemptDeactivateEventHandler IZalreTixectorEvents_Event.OnAttemptDeactivate
+        {
+            add { add_OnAttemptDeactivate(value); }
+            remove { remove_OnAttemptDeactivate(value); }
+        }
+        event IZalreTixectorEvents_OnAttemptRecoverEventHandler IZalreTixectorEvents_Event.OnAttemptRecover
+        {
+            add { add_OnAttemptRecover(value); }
+            remove { remove_OnAttemptRecover(value); }
+        }
+        event IZalreTixectorEvents_OnAttemptReleaseCPEventHandler IZalreTixectorEvents_Event.OnAttemptReleaseCP
+        {
+            add { add_OnAttemptReleaseCP(value); }
+            remove { remove_OnAttemptReleaseCP(value); }
+        }
+        event IZalreTixectorEvents_OnMissingLicenseFileEventHandler IZalreTixectorEvents_Event.OnMissingLicenseFile
+        {
+            add { add_OnMissingLicenseFile(value); }
+            remove { remove_OnMissingLicenseFile(value); }
         }
         #endregion
 

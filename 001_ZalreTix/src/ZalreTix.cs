@@ -209,14 +209,47 @@ namespace ZalreTix {
         [DispId(0x3a)]
         [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType=MethodCodeType.Runtime)]
         public virtual extern void InputActivationCodeSN([In, MarshalAs(UnmanagedType.BStr)] string ActivationCode, [In, MarshalAs(UnmanagedType.BStr)] string SerialNumber, out int return_code);
+        public virtual extern event IZalreTixectorEvents_OnMissingLicenseFileEventHandler OnMissingLicenseFile;
+        public virtual extern event IZalreTixectorEvents_OnAttemptReleaseCPEventHandler OnAttemptReleaseCP;
+        public virtual extern event IZalreTixectorEvents_OnAttemptRecoverEventHandler OnAttemptRecover;
+        public virtual extern event IZalreTixectorEvents_OnAttemptDeactivateEventHandler OnAttemptDeactivate;
+        public virtual extern event IZalreTixectorEvents_OnAttemptCheckInCopyProtectionEventHandler OnAttemptCheckInCopyProtection;
+        public virtual extern event IZalreTixectorEvents_OnPrepareAutoActivateEventHandler OnPrepareAutoActivate;
+        public virtual extern event IZalreTixectorEvents_OnAutoActivateResultEventHandler OnAutoActivateResult;
     }
 
     /// <summary>
-    /// TypeLibType(0x10) marks the type as hidden in the type library. The handler receives the
-    /// expected licence file path and must assign ActualLFNamePath, because C# requires every out
-    /// parameter to be set before the handler returns.
+    /// The coclass interface: it carries the default interface's GUID, and CoClass lets
+    /// "new ZalreTixector()" create a ZalreTixectorClass.
     /// </summary>
+    [ComImport]
+    [Guid("2DEEB1D7-0B44-4142-9E7B-07477781696C")]
+    [CoClass(typeof(ZalreTixectorClass))]
+    public interface ZalreTixector : IZalreTixector, IZalreTixectorEvents_Event {
+    }
+
+    /// <summary>
+    /// The managed face of the source interface IZalreTixectorEvents: one event for each of its
+    /// methods. Adding or removing a handler goes through IZalreTixectorEvents_EventProvider, which
+    /// connects a sink to the component.
+    /// </summary>
+    [ComEventInterface(typeof(IZalreTixectorEvents), typeof(IZalreTixectorEvents_EventProvider))]
     [TypeLibType(0x10)]
+    [ComVisible(false)]
+    public interface IZalreTixectorEvents_Event {
+        event IZalreTixectorEvents_OnMissingLicenseFileEventHandler OnMissingLicenseFile;
+        event IZalreTixectorEvents_OnAttemptReleaseCPEventHandler OnAttemptReleaseCP;
+        event IZalreTixectorEvents_OnAttemptRecoverEventHandler OnAttemptRecover;
+        event IZalreTixectorEvents_OnAttemptDeactivateEventHandler OnAttemptDeactivate;
+        event IZalreTixectorEvents_OnAttemptCheckInCopyProtectionEventHandler OnAttemptCheckInCopyProtection;
+        event IZalreTixectorEvents_OnPrepareAutoActivateEventHandler OnPrepareAutoActivate;
+        event IZalreTixectorEvents_OnAutoActivateResultEventHandler OnAutoActivateResult;
+    }
+
+    /// <summary>
+    /// The handler receives the expected licence file path and must assign ActualLFNamePath,
+    /// because C# requires every out parameter to be set before the handler returns.
+    /// </summary>
     [ComVisible(false)]
     public delegate void IZalreTixectorEvents_OnMissingLicenseFileEventHandler([In, MarshalAs(UnmanagedType.BStr)] string ExpectedLFNamePath, [MarshalAs(UnmanagedType.BStr), Out] out string ActualLFNamePath);
 	
@@ -226,7 +259,6 @@ namespace ZalreTix {
     /// only up to 32767, unlike the int ProxyPort used elsewhere.
     /// </summary>
     [ComVisible(false)]
-    [TypeLibType(0x10)]
     public delegate void IZalreTixectorEvents_OnPrepareAutoActivateEventHandler([In, MarshalAs(UnmanagedType.BStr)] string AuthRequestCode, [In] bool CheckPointConnectionDetected, [MarshalAs(UnmanagedType.BStr), Out] out string SerialNumber, out short RequestActivateMethod, out bool UseProxy, out bool UseProxyAuth, [MarshalAs(UnmanagedType.BStr), Out] out string ProxyServerName, out short ProxyServerPort, [MarshalAs(UnmanagedType.BStr), Out] out string ProxyServerUserName, [Out, MarshalAs(UnmanagedType.BStr)] out string ProxyServerPassword);
 }
 
