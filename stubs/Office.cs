@@ -105,6 +105,7 @@ namespace Microsoft.Office.Core
             if (Given(MenuBar) && (bool) MenuBar)
             {
                 ActiveMenuBar = bar;
+                bar.Visible = true;
             }
             return bar;
         }
@@ -141,6 +142,9 @@ namespace Microsoft.Office.Core
         public MsoBarPosition Position { get; internal set; }
 
         public MsoBarProtection Protection { get; set; }
+
+        /// <summary>Whether the host shows the bar; a bar added by Add starts hidden, a menu bar shown.</summary>
+        public bool Visible { get; set; }
 
         public CommandBarControls Controls { get; private set; }
 

@@ -14,7 +14,7 @@ using TelveBex.Engine;
 using TelveBex.Reporting.HTML;
 using TelveBex.Reporting;
 using TelveBex.Utility.Language;
-using TelveBex.Reporting.Help;
+using Process = System.Diagnostics.Process;
 using TelveBex.Partner.Export;
 using TelveBex.Partner.Import;
 using TelveBex.Partner.Shapes;

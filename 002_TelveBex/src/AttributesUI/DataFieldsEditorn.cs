@@ -32,6 +32,7 @@ namespace TelveBex.AttributesUI
 		private System.Windows.Forms.Panel		panel2;
 		private System.Windows.Forms.Button		btnDelDF;
 		private System.Windows.Forms.Button		btnAddDF;
+		private System.Windows.Forms.Button		btnAccept;
 		private VendorContext					vendorContext		= new VendorContext();
 		private TelveBex.Engine.Attributes.FieldType				_fieldType;
 
@@ -45,6 +46,10 @@ namespace TelveBex.AttributesUI
 		/// that call first.
 		/// </summary>
 		private AttributesHelper attrHelper = null;
+		/// <summary>
+		/// False once SetControlsForModeProperty has run: the grid then has no Initial Value column.
+		/// </summary>
+		private bool _showInitialValue = true;
 
 		/// <summary>
 		/// Constructor de DataFieldsEditorn
@@ -55,6 +60,15 @@ namespace TelveBex.AttributesUI
 			// This call is required by the Windows.Forms Designer.
 			InitializeComponent();
 			_fieldType			= fType;
+		}
+
+		/// <summary>
+		/// Editor for a shape edited elsewhere: the AttributesHelper comes from the hosting form
+		/// through AttrHelper, and showAccept shows the button that saves the edits.
+		/// </summary>
+		public	DataFieldsEditorn( TelveBex.Engine.Attributes.FieldType fType, bool showAccept ) : this( fType )
+		{
+			ShowHideAccept( showAccept );
 		}
 
 		/// <summary> 
@@ -82,6 +96,7 @@ namespace TelveBex.AttributesUI
 			panel2 = new System.Windows.Forms.Panel();
 			btnAddDF = new System.Windows.Forms.Button();
 			btnDelDF = new System.Windows.Forms.Button();
+			btnAccept = new System.Windows.Forms.Button();
 			((System.ComponentModel.ISupportInitialize)(this.dgDataFields)).BeginInit();
 			this.panel2.SuspendLayout();
 			this.SuspendLayout();
@@ -101,6 +116,7 @@ namespace TelveBex.AttributesUI
 			// 
 			// panel2
 			// 
+			this.panel2.Controls.Add(this.btnAccept);
 			this.panel2.Controls.Add(this.btnAddDF);
 			this.panel2.Controls.Add(this.btnDelDF);
 			this.panel2.Dock = System.Windows.Forms.DockStyle.Top;
@@ -129,6 +145,16 @@ namespace TelveBex.AttributesUI
 			this.btnDelDF.TabIndex = 0;
 			this.btnDelDF.Text = "-";
 			this.btnDelDF.Click += new System.EventHandler(this.btnDelDF_Click);
+			// 
+			// btnAccept
+			// 
+			this.btnAccept.Location = new System.Drawing.Point(0, 1);
+			this.btnAccept.Name = "btnAccept";
+			this.btnAccept.Size = new System.Drawing.Size(75, 22);
+			this.btnAccept.TabIndex = 2;
+			this.btnAccept.Text = "Accept";
+			this.btnAccept.Visible = false;
+			this.btnAccept.Click += new System.EventHandler(this.btnAccept_Click);
 			// 
 			// DataFieldsEditorn
 			// 
@@ -296,7 +322,7 @@ namespace TelveBex.AttributesUI
 
 
 				// === INITIAL VALUE ===
-				if(vendorContext.UseDataFieldInitialValue)
+				if(vendorContext.UseDataFieldInitialValue && _showInitialValue)
 				{
 					DataGridTextBoxColumn colInitialValue = new DataGridTextBoxColumn();
 					colInitialValue.HeaderText        = "Initial Value";
@@ -507,7 +533,78 @@ namespace TelveBex.AttributesUI
 			}
 		}
 
+		/// <summary>
+		/// Helper of the shape and process being edited, set by the hosting form before
+		/// InitializeControls().
+		/// </summary>
+		public AttributesHelper AttrHelper
+		{
+			set { attrHelper = value; }
+		}
+
+		public void ShowHideAccept(bool show)
+		{
+			btnAccept.Visible = show;
+		}
+
+		/// <summary>
+		/// For vendors whose formal parameters take a mode instead of an initial value: the grid is
+		/// built without the Initial Value column.
+		/// </summary>
+		public void SetControlsForModeProperty()
+		{
+			_showInitialValue = false;
+		}
+
+		/// <summary>
+		/// Initializes the controls with the AttributesHelper set through AttrHelper.
+		/// </summary>
+		public void InitializeControls()
+		{
+			try
+			{
+				if(!DesignMode)
+				{
+					SetupStyleDataFieldsDefinitionGrid(dgDataFields);
+					DataTable dsDataFieldsDefinition  = CreateDSDataFieldsDefinition();
+					dsDataFieldsDefinition.DefaultView.Sort				= "Name ASC";
+					dsDataFieldsDefinition.DefaultView.AllowDelete		= false;
+					dsDataFieldsDefinition.DefaultView.AllowNew			= false;
+					dgDataFields.DataSource								= dsDataFieldsDefinition.DefaultView;
+					Utilities.ResizeColumnsInGrid(dgDataFields, dsDataFieldsDefinition.TableName, null);
+				}
+			}
+			catch (VelteviaException bizEx)
+			{
+				bizEx.TraceError();
+				throw bizEx;
+			}
+			catch (Exception ex)
+			{
+				VelteviaException bizEx = new VelteviaException(ex);
+				bizEx.ProcessError();
+				throw bizEx;
+			}
+		}
+
 		#endregion
+
+		private void btnAccept_Click(object sender, System.EventArgs e)
+		{
+			try
+			{
+				DoOk();
+			}
+			catch(VelteviaException bizEx)
+			{
+				bizEx.TraceError();
+			}
+			catch (Exception ex)
+			{				
+				VelteviaException bizEx = new VelteviaException(ex);
+				bizEx.ProcessError();				
+			}
+		}
 
 		private void tableDF_ColumnChanged(object sender, System.Data.DataColumnChangeEventArgs e)
 		{

@@ -102,11 +102,11 @@ namespace TelveBex.AttributesUI
 		private System.Windows.Forms.Label lblDescription;
 		private TelveBex.AttributesUI.DataFieldsEditorn dataFieldsEditorn1;
 		private System.Windows.Forms.ToolTip toolTip;
-		private TelveBex.AttributesUI.DataFieldsEditor dataFieldsEditor1;
+		private TelveBex.AttributesUI.DataFieldsEditorn dataFieldsEditor1;
 
 		private System.ComponentModel.IContainer components;
 		private TelveBex.AttributesUI.DataFieldsEditorn dfenFormalParams;
-		private TelveBex.AttributesUI.DataFieldsEditor dfeFormalParams;
+		private TelveBex.AttributesUI.DataFieldsEditorn dfeFormalParams;
 		private System.Windows.Forms.TabPage tabFormalParams;
 		private System.Data.DataTable dtBizDef;
 
@@ -486,7 +486,7 @@ namespace TelveBex.AttributesUI
 				this.tabBizDefProc.Controls.Add(this.dataFieldsEditorn1);
 				this.dataFieldsEditorn1.Dock = System.Windows.Forms.DockStyle.Fill;
 			} else {
-				dataFieldsEditor1 = new DataFieldsEditor(TelveBex.Engine.Attributes.FieldType.DataField, true);
+				dataFieldsEditor1 = new DataFieldsEditorn(TelveBex.Engine.Attributes.FieldType.DataField, true);
 				this.dataFieldsEditor1.Name = "dataFieldsEditor1";
 				this.dataFieldsEditor1.TabIndex = 18;
 				this.dataFieldsEditor1.Dock = System.Windows.Forms.DockStyle.Fill;
@@ -507,7 +507,7 @@ namespace TelveBex.AttributesUI
 				this.tabFormalParams.Controls.Add(this.dfenFormalParams);
 				this.dfenFormalParams.Dock = System.Windows.Forms.DockStyle.Fill;
 			} else {
-				dfeFormalParams = new DataFieldsEditor(TelveBex.Engine.Attributes.FieldType.FormalParameter, true);
+				dfeFormalParams = new DataFieldsEditorn(TelveBex.Engine.Attributes.FieldType.FormalParameter, true);
 				this.dfeFormalParams.Name = "dfeFormalParams";
 				this.dfeFormalParams.TabIndex = 20;
 				this.dfeFormalParams.Dock = System.Windows.Forms.DockStyle.Fill;

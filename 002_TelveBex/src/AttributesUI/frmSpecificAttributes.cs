@@ -14,14 +14,10 @@ namespace TelveBex.AttributesUI
 
 	using TelveBex.Utility;
 	using TelveBex.Partner.Shapes;
-	using TelveBex.Partner.Definitions;
-	using TelveBex.Partner.Application;
 	using TelveBex.Utility.Language;
 	using TelveBex.Engine.Context;
 	using TelveBex.Engine.Attributes;
-	using TelveBex.Engine.Annotation;
 	using TelveBex.Engine.Structure;
-	using TelveBex.AttributesUI.Cells;
     #endregion Using directives.
 
     public class frmSpecificAttributes : System.Windows.Forms.Form
@@ -800,7 +796,7 @@ namespace TelveBex.AttributesUI
 		{
 			try
 			{
-				frmDataFieldsDefinitionn dlg = new frmDataFieldsDefinitionn(_EditedShape, attrHelper.ProcessID);
+				frmDataFieldsDefinition dlg = new frmDataFieldsDefinition(attrHelper.ProcessID, _EditedShape);
 				if (dlg.ShowDialog() == DialogResult.OK)
 				{
 					SynchronyzeDataFieldsSouces();

@@ -20,6 +20,11 @@ namespace TelveBex.CustomControls
         protected string _MappingIndentColumn;
 
         /// <summary>
+        /// Raised for each cell before it is painted; handlers may replace the text brush.
+        /// </summary>
+        public event BeforePaintHandler BeforePaint;
+
+        /// <summary>
         /// Tells it to display with the indenting mechanism turned on
         /// </summary>
         public bool ShowHierarchical
@@ -101,6 +106,17 @@ namespace TelveBex.CustomControls
         protected override void Paint(System.Drawing.Graphics g, System.Drawing.Rectangle bounds, System.Windows.Forms.CurrencyManager source, int rowNum, System.Drawing.Brush backBrush, System.Drawing.Brush foreBrush, bool alignToRight)
         {
             string str = GetTextInternal(GetColumnValueAtRow(source, rowNum));
+
+            if (BeforePaint != null)
+            {
+                BeforePaintArgs e = new BeforePaintArgs();
+                e.ForeBrush = foreBrush;
+                e.RowNum = rowNum;
+                e.DataSource = source;
+                e.Font = this.TextBox.Font;
+                BeforePaint(this, e);
+                foreBrush = e.ForeBrush;
+            }
 
             //figures out how much to indent by
             int indentLevel = 0;

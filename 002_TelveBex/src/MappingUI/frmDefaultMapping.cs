@@ -70,7 +70,7 @@ namespace TelveBex.MappingUI
 			get { return chkUseAsDefault.Checked; }
 			set { chkUseAsDefault.Checked = value; }
 		}
-		int _LoadType = (int)ApplicationConstants.PerTyp.PerShape ;
+		int _LoadType = (int)EditTypes.editShapes ;
 		public int LoadType
 		{
 			get { return _LoadType; }
@@ -296,10 +296,10 @@ namespace TelveBex.MappingUI
 				// table and returns false.
 				switch( _LoadType )
 				{
-					case ( int ) ApplicationConstants.PerTyp.PerText :
+					case ( int ) EditTypes.editTexts :
 						setupTextGrid();
 						break;
-					case ( int ) ApplicationConstants.PerTyp.PerShape :
+					case ( int ) EditTypes.editShapes :
 						setupShapeGrid();
 						break;
 					default:
@@ -607,7 +607,7 @@ namespace TelveBex.MappingUI
 					this.chkUseAsDefault.Text = string.Format( GUILanguage.Instance.GetMessageString( "chkUseAsDefault" ), GUILanguage.Instance.GetMessageString( "Export" ).ToLower() );
 					// Only the shape layout has a ShouldExport column. The text layout would have
 					// no style to rename.
-					if( _LoadType == ( int ) ApplicationConstants.PerTyp.PerShape && dts != null )
+					if( _LoadType == ( int ) EditTypes.editShapes && dts != null )
 					{
 						// This overrides the header loaded from the language table, so it matches
 						// the current direction.
@@ -617,7 +617,7 @@ namespace TelveBex.MappingUI
 				else if( EdiType == EditType.Import )
 				{
 					this.chkUseAsDefault.Text = string.Format( GUILanguage.Instance.GetMessageString( "chkUseAsDefault" ), GUILanguage.Instance.GetMessageString( "Import" ).ToLower() );
-					if( _LoadType == ( int ) ApplicationConstants.PerTyp.PerShape && dts != null )
+					if( _LoadType == ( int ) EditTypes.editShapes && dts != null )
 					{
 						dts.GridColumnStyles["ShouldExport"].HeaderText = GUILanguage.Instance.GetMessageString( "Import" );
 					}
@@ -754,14 +754,14 @@ namespace TelveBex.MappingUI
 				{
 					switch( _LoadType )
 					{
-						case ( int ) ApplicationConstants.PerTyp.PerText :
+						case ( int ) EditTypes.editTexts :
 							this.Text =
 								string.Format(
 									GUILanguage.Instance.GetMessageString( "titleDefaultMapping" ),
 									( EdiType == EditType.Import ? GUILanguage.Instance.GetMessageString( "Import" ) : GUILanguage.Instance.GetMessageString( "Export" ) ) )
 								+ ": " + XmlHelper.getAttributeValue( ( XmlNode ) visioShapes[0], "RegEx", "" );
 							break;
-						case ( int ) ApplicationConstants.PerTyp.PerShape :
+						case ( int ) EditTypes.editShapes :
 							if( EdiType == EditType.Export )
 							{
 								// On export the title names the first shape's VisioName. On import

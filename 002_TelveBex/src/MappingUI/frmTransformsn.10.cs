@@ -517,7 +517,7 @@ namespace TelveBex.MappingUI
                             {
                                 // Opened read-only and docked, so the user's files are not
                                 // changed.
-                                ts_mn = ThevsoApplication.Documents.OpenEx(openstencils.FileNames[i], (short)(VisOpenSaveArgs.visOpenRO + VisOpenSaveArgs.visOpenDocked));
+                                ts_mn = ThevsoApplication.Documents.OpenEx(openstencils.FileNames[i], (short)(VisOpenSaveArgs.visOpenRO | VisOpenSaveArgs.visOpenDocked));
                                 dodocumentclose = true;
                             }
 

@@ -13,9 +13,7 @@ using System.Data.OleDb;
 using TelveBex.Utility;
 using TelveBex.Utility.Language;
 using TelveBex.Engine.Structure;
-using TelveBex.Engine.Common;
 using TelveBex.Engine.Context;
-using TelveBex.Engine.Visio;
 
 namespace TelveBex.MappingUI
 {

@@ -3,7 +3,6 @@ using System.Data;
 using System.Windows.Forms;
 using System.Xml.Schema;
 using System.Xml.XPath;
-using TelveBex.MappingUI.UIStructure;
 using TelveBex.Utility;
 using TelveBex.Utility.Language;
 using System.Globalization;

@@ -8,17 +8,7 @@ using TelveBex.Engine;
 using TelveBex.Engine.Structure;
 using TelveBex.Engine.Attributes;
 using System.Xml;
-using TelveBex.Utility.Visio;
 using IO=System.IO;
-using TelveBex.Vendor.Visio.Data;
-using TelveBex.Utility.Security;
-using TelveBex.Vendor.Visio.Structure;
-using TelveBex.MappingUI.Properties;
-using TelveBex.Managers;
-using TelveBex.Utility.AppConfig;
-using TelveBex.Engine.Localization;
-using TelveBex.Engine.LibraryImporter;
-using TelveBex.Engine.Accounts;
 
 namespace TelveBex.MappingUI
 {

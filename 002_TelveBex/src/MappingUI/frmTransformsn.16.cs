@@ -11,10 +11,8 @@ using TelveBex.Utility;
 using TelveBex.Utility.Language;
 
 using TelveBex.Engine.Context;
-using TelveBex.Engine.Actions;
 using TelveBex.Engine.Structure;
 using TelveBex.CustomControls;
-using TelveBex.SDK;
 
 namespace TelveBex.MappingUI
 {

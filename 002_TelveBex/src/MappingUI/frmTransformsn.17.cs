@@ -11,17 +11,9 @@ using System.Linq;
 using Microsoft.Office.Interop.Visio;
 using Microsoft.Office.Core;
 using Microsoft.Office.Interop.Word;
-using TelveBex.Engine.Mapping;
 using TelveBex.Engine.Structure;
 using TelveBex.Utility;
-using ProXL;
 using TelveBex.Engine.Context;
-using TelveBex.Utility.Xml;
-using TelveBex.Params;
-using TelveBex.Engine.Target;
-using TargetType = TelveBex.Engine.Target.TargetType;
-using VelteviaExporter.LinqToTable;
-using ReportWizard.Utils;
 
 namespace TelveBex.MappingUI {
     public partial class frmTransformsn : System.Windows.Forms.Form {

@@ -8,12 +8,8 @@ using System.Xml;
 using Microsoft.Office.Interop.Visio;
 using TelveBex.Utility;
 using TelveBex.Utility.Language;
-using TelveBex.Export; //22Jul08
-using TelveBex.Import; //22Jul08
-using TelveBex.MappingUI.Strings;
 using TelveBex.Engine.Structure;
 using TelveBex.Engine.Context;
-using TelveBex.Engine.Utility;
 using TelveBex.Reporting;
 using TelveBex.Reporting.HTML;
 using VisioInterop = Microsoft.Office.Interop.Visio;
@@ -296,9 +292,9 @@ namespace TelveBex.MappingUI
 			}
 			else
 			{
-				dateTPDef.Format = DateTimePickerFormat.ShortDate;
-				dateTPMax.Format = DateTimePickerFormat.ShortDate;
-				dateTPMin.Format = DateTimePickerFormat.ShortDate;
+				dateTPDef.Format = DateTimePickerFormat.Short;
+				dateTPMax.Format = DateTimePickerFormat.Short;
+				dateTPMin.Format = DateTimePickerFormat.Short;
 			
 			}
 			//TStachl 11Jun08

@@ -12,14 +12,6 @@ namespace TelveBex.MappingUI
 {
     public partial class frmTransformsn : Form
     {
-        DataGrid dgShapes;
-        DataGrid dgTexts;
-        Structure.DataShapes _dataShapes;
-        DataGrid dgAttributes;
-        Engine.Context.VendorContext VendorContext;
-        Engine.Context.GUIContext GuiContext;
-        DataSet dataSet;
-
         private void setupShapeGrid()
         {
             string ShapeText = null;
@@ -49,6 +41,7 @@ namespace TelveBex.MappingUI
                 // of ReadOnly.
                 VisioNameColumn.TextBox.Enabled = false;
                 VisioNameColumn.WidthChanged += new EventHandler(column_WidthChanged);
+                VisioNameColumn.BeforePaint += new CustomControls.BeforePaintHandler(colVisioName_BeforePaint);
                 ShapeTableStyle.GridColumnStyles.Add(VisioNameColumn);
 
                 // Engine shape name column

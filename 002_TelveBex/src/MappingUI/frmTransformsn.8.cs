@@ -225,6 +225,7 @@ namespace TelveBex.MappingUI
 				UIShapeName.TextBox.Enabled	= false;
 				UIShapeName.ShowHierarchical = false;
 				UIShapeName.WidthChanged+=new EventHandler(this.column_WidthChanged);
+				UIShapeName.BeforePaint+=new BeforePaintHandler(this.colDocName_BeforePaint);
 				DGStyle.GridColumnStyles.Add(UIShapeName);				
 
 				dgDisabledBoolColumn Export = new dgDisabledBoolColumn();

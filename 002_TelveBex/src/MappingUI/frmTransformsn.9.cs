@@ -6,7 +6,6 @@ using System.Collections;
 using System.Windows.Forms;
 
 using TelveBex.Engine;
-using TelveBex.Engine.Persistence;
 using TelveBex.Engine.Context;
 using TelveBex.Engine.Structure;
 using TelveBex.CustomControls;

@@ -4,12 +4,8 @@ using Microsoft.Office.Interop.Visio;
 using TelveBex.CustomControls;
 using TelveBex.Engine;
 using TelveBex.Engine.Context;
-using TelveBex.Engine.IO;
-using TelveBex.Engine.Library;
 using TelveBex.Engine.Structure;
 using TelveBex.MappingUI;
-using TelveBex.Configuration;
-using TelveBex.Exceptions;
 
 namespace TelveBex.MappingUI
 {
@@ -319,14 +315,6 @@ namespace TelveBex.MappingUI
 		DocumentDefinition _DocumentDefinition = null;
 		private string _selectedelstencil;
 		#endregion
-		
-		/// <summary>
-		/// The three contexts start out null. FileName is the only member here that does not go
-		/// through them, so they must be set before the properties that read them are used.
-		/// </summary>
-		ExportContext VelteviaContext;
-		VendorContext VendorContext;
-		GUIContext GuiContext;
 		
 		public String FileName
 		{

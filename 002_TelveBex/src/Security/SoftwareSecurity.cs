@@ -177,6 +177,37 @@ namespace TelveBex.Security
 		{
 		}
 
+        /// <summary>
+        /// Creates the copy-protection library, joins its events and starts it on the licence
+        /// file. Returns false when the library cannot be created or started, or when its
+        /// start-up code is a failure.
+        /// </summary>
+        /// <param name="addInInst">The add-in instance the host passed on connection.</param>
+        public bool OnAuthorization(object addInInst)
+        {
+            bool bReturnCode = false;
+            try
+            {
+                int return_code;
+
+                SSCP = new ZalreTix.ZalreTixectorClass();
+                SSCP.OnMissingLicenseFile += new ZalreTix.IZalreTixectorEvents_OnMissingLicenseFileEventHandler(SSCP_OnMissingLicenseFile);
+                SSCP.OnAttemptReleaseCP += new ZalreTix.IZalreTixectorEvents_OnAttemptReleaseCPEventHandler(SSCP_OnAttemptReleaseCP);
+                SSCP.OnAttemptRecover += new ZalreTix.IZalreTixectorEvents_OnAttemptRecoverEventHandler(SSCP_OnAttemptRecover);
+                SSCP.OnAttemptDeactivate += new ZalreTix.IZalreTixectorEvents_OnAttemptDeactivateEventHandler(SSCP_OnAttemptDeactivate);
+
+                SSCP.StartUp(ExportContext.GetInstallDirectory + "TelveBex.ini", "", "", 0, 0, out return_code);
+                bReturnCode = HandleStartUpReturnCode(return_code);
+            }
+            catch (Exception e)
+            {
+                VelteviaException be = new VelteviaException(e, GUILanguage.Instance.GetErrorString(22));
+                be.ProcessError();
+                bReturnCode = false;
+            }
+            return bReturnCode;
+        }
+
         public bool IsActivated( int AuthID )
         {
             bool bActivated = false;

@@ -7,11 +7,8 @@ using System.Text.RegularExpressions;
 using System.Data.SqlClient;
 using System.Data;
 using TelveBex.Reporting;
-using TelveBex.Map;
 using TelveBex.Utility;
-using TelveBex.Utility.Config;
 using Language = TelveBex.Utility.Language;
-using TelveBex.ColdFusionRestrictor;
 using TelveBex.Engine.Context;
 using System.IO;
 

@@ -330,6 +330,37 @@ namespace TelveBex.Utility
 
 		}
 
+		/// <summary>
+		/// Gives all text of the source style the target style again, through Word's replace of
+		/// formatting; a style given as its own target is applied anew over the pasted formatting.
+		/// </summary>
+		private void ReplaceStyle(_Document doc, string sourceStyle, string targetStyle)
+		{
+			try
+			{
+                object Wrap;
+                object Replace;
+                object emptyText = string.Empty;
+                object source = sourceStyle;
+                object target = targetStyle;
+
+                Wrap = WdFindWrap.wdFindContinue;
+                Replace = WdReplace.wdReplaceAll;
+
+				doc.Activate();
+                appWord.Selection.Find.ClearFormatting();
+                appWord.Selection.Find.set_Style(ref source);
+                appWord.Selection.Find.Replacement.ClearFormatting();
+                appWord.Selection.Find.Replacement.set_Style(ref target);
+                appWord.Selection.Find.Replacement.Text = string.Empty;
+                appWord.Selection.Find.Execute(ref emptyText, ref oFalse, ref oFalse, ref oFalse, ref oFalse, ref oFalse, ref oTrue, ref Wrap, ref oTrue, ref emptyText, ref Replace, ref oFalse, ref oFalse, ref oFalse, ref oFalse);
+			}
+			catch(Exception e)
+			{
+				throw new Exception("Style replacement could not be completed", e);
+			}
+		}
+
 		private void ReplaceWithImageHelper(_Document doc, string token, string imageFile)
 		{
 

@@ -1,6 +1,5 @@
 using System;
 
-using TelveBex.Properties;
 using TelveBex.Engine.Context;
 using TelveBex.Engine.Structure;
 

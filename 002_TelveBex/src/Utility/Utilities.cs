@@ -177,7 +177,7 @@ namespace TelveBex.Utility
 			else
 			{
 				for(int i=0; i<text.Length; i++)
-					if(!XmlCharType.IsNameChar(text[i]))
+					if(!XmlConvert.IsNCNameChar(text[i]) && text[i] != ':')
 					{
 						return false;
 					}

@@ -33,6 +33,14 @@ namespace TelveBex.Utility
 		/// number differs from this.
 		/// </summary>
 		private const int NO_NUMBER=-1;
+
+		/// <summary>
+		/// Error numbers of the Errors source, given to the constructors and to GetErrorString.
+		/// </summary>
+		public sealed class ErrorType
+		{
+			public const int ERR_CANNOT_OPEN=52;
+		}
 	
 		private Exception	_exInternalException;
 		/// <summary>

@@ -164,7 +164,7 @@ public class XmlHelper
         return returnValue;
     }
 
-    static public string getAttributeValue(XmlNode xmlNode, string attrName, string defaultValue)
+    static public string getAttributeValue(XmlNode xmlNode, string attrName, string defaultValue = "")
     {
         return getAttributeValue(xmlNode, attrName, "", defaultValue);
     }

@@ -5,21 +5,14 @@ using System.Xml;
 using System.IO;
 using Visio = Microsoft.Office.Interop.Visio;
 using TelveBex.Engine;
-using TelveBex.Engine.XPDL;
 using TelveBex.Engine.Attributes;
 using TelveBex.Partner.Export;
 using TelveBex.Partner.Shapes;
 using TelveBex.Partner;
-using TelveBex.Plugin.Shapes;
-using TelveBex.Reporting.Excel;
 using TelveBex.Reporting.HTML;
 using TelveBex.Utility;
 using TelveBex.Validation.BPMN;
 using TelveBex.Engine.Context;
-using TelveBex.Engine.Shapes;
-using TelveBex.Engine.Export.Connection;
-using TelveBex.Engine.Export.Modifier;
-using TelveBex.Partner.Shapes.WBO;
 using TelveBex.Utility.Language;
 
 namespace TelveBex.Validation

@@ -639,6 +639,11 @@ namespace TelveBex.VisioUI
         }
 
         /// <summary>
+        /// Values for Mode: System is the admin mode (1) used when no configuration is loaded.
+        /// </summary>
+        public enum DisplayMode { System = 1 }
+
+        /// <summary>
         /// Values other than 0 and 1 leave the controls as the designer set them.
         /// </summary>
         private void SwitchMode(int Mode)

@@ -19,5 +19,8 @@ namespace TelveBex.Engine.Attributes
 		Attribute,
 		File,
 		Process,
+		// Other names of the shape level, used by the callers that edit one activity shape.
+		Activity = Attribute,
+		Shape = Attribute,
 	}
 }

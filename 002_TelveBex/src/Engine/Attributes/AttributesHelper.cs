@@ -193,13 +193,12 @@ namespace TelveBex.Engine.Attributes
             }
         }
         /// <summary>
-        /// Note the inverted return value. This returns true when no mapping was found or an error
-        /// occurred, and false when GetShapeTransformNode did resolve a node. Callers read a false
-        /// result as "mapped".
+        /// Returns true when GetShapeTransformNode did resolve a node, and false when no mapping
+        /// was found or an error occurred.
         /// </summary>
         public bool GetMapping(Visio.Shape oShape, out string targetID, out string mappedID)
         {
-            bool success = true;
+            bool success = false;
             mappedID = null;
             targetID = null;
             try
@@ -244,7 +243,7 @@ namespace TelveBex.Engine.Attributes
                 // callers pass their own variables in this same order.
                 if (shapeBase.GetShapeTransformNode(node, out mappedID, out targetID))
                 {
-                    success = false;
+                    success = true;
                 }
             }
             catch (Exception exception)
@@ -263,7 +262,7 @@ namespace TelveBex.Engine.Attributes
                 TargetID = GetVelteviaPropertyValue(_EditedShape, PropType.Attribute, PropTargetID);
                 string transformedTargetID = null;
                 string mappedID = null;
-                // A true result from GetMapping means no map was found, and this is reported back
+                // A false result from GetMapping means no map was found, and this is reported back
                 // to the caller as a failed remap.
                 if (!GetMapping(_EditedShape, out transformedTargetID, out mappedID))
                 return true;

@@ -7,11 +7,6 @@ using System.Data;
 using TelveBex.Utility;
 using TelveBex.Utility.Language;
 using TelveBex.Engine.Context;
-using TelveBex.Engine.Shapes;
-using TelveBex.Engine.Templates;
-using TelveBex.Engine.Metric.Units;
-using TelveBex.Engine.InternalProcessor.Log;
-using TelveBex.Engine.InternalProcessor.Security;
 using TelveBex.AttributesUI;
 
 namespace TelveBex.Engine.Attributes

@@ -25,6 +25,28 @@ namespace TelveBex.Engine.Context
 		public const string DEFAULT_DATE_TIME_FORMAT = "M/d/yyyy";
 
 		/// <summary>
+		/// Master names of the pool and lane shapes, one for each orientation.
+		/// </summary>
+		public const String SHAPE_POOL_HORIZONTAL = "Pool (Horizontal)";
+		public const String SHAPE_POOL_VERTICAL = "Pool (Vertical)";
+		public const String SHAPE_LANE_HORIZONTAL = "Lane (Horizontal)";
+		public const String SHAPE_LANE_VERTICAL = "Lane (Vertical)";
+
+		/// <summary>
+		/// Edit zones of the mapping window (1 texts, 2 shapes, 3 attributes), and the state of a
+		/// zone with no edit pending.
+		/// </summary>
+		public const int EDIT_TYPE_TEXT = 1;
+		public const int EDIT_TYPE_SHAPE = 2;
+		public const int SECTION_TYPE_ATTRIBUTES = 3;
+		public const int SAVE_STATE = 0;
+
+		/// <summary>
+		/// Which mapping the mapping window edits.
+		/// </summary>
+		public enum MapMode { Import, Export };
+
+		/// <summary>
 		/// Static backing fields shared by every subclass. Each vendor's Initialize overwrites only
 		/// the fields it assigns. Any field it leaves alone keeps its last value, which is null if
 		/// no vendor has set it.

@@ -8,10 +8,6 @@ using System.Text;
 
 using Microsoft.Office.Interop.Visio;
 
-using TelveBex.Connect;
-using TelveBex.Engine.GUI;
-using TelveBex.Engine.Mapping;
-using TelveBex.Mapping;
 using TelveBex.Reporting;
 using TelveBex.Utility;
 using TelveBex.Utility.Language;

@@ -46,6 +46,7 @@ namespace TelveBex.Engine.Context
         protected static string _EXPANDED_SUBPROCESS_ID;
         protected static string _COLAPSED_SUBPROCESS_ID;
         protected static string _TRANSACTION_ID;
+        protected static string _TRANSITION_PLAIN_ID;
 
         /// <summary>
         /// Sets nothing itself. The identifiers are filled only by Initialize.
@@ -215,6 +216,272 @@ namespace TelveBex.Engine.Context
         }
 
         /// <summary>
+        /// The names the import of process modeler files uses for the same identifiers. Each one
+        /// returns the field of the shape it names, so it follows Initialize like the others.
+        /// </summary>
+        public static string START_PLAIN_ID
+        {
+            get { return _START_EVENT_ID; }
+        }
+        public static string START_LINK_ID
+        {
+            get { return _EVENT_START_LINK_ID; }
+        }
+        public static string START_MESSAGE_ID
+        {
+            get { return _EVENT_START_MESSAGE_ID; }
+        }
+        public static string START_MULTIPLE_ID
+        {
+            get { return _EVENT_START_MULTIPLE_ID; }
+        }
+        public static string START_RULE_ID
+        {
+            get { return _EVENT_START_RULE_ID; }
+        }
+        public static string START_TIMER_ID
+        {
+            get { return _EVENT_START_TIMER_ID; }
+        }
+        public static string INTERMEDIATE_NONE_ID
+        {
+            get { return _EVENT_INTERMEDIATE_ID; }
+        }
+        public static string INTERMEDIATE_COMPENSATION_ID
+        {
+            get { return _EVENT_INTERMEDIATE_COMPENSATION_ID; }
+        }
+        public static string INTERMEDIATE_ERROR_ID
+        {
+            get { return _EVENT_INTERMEDIATE_ERROR_ID; }
+        }
+        public static string INTERMEDIATE_LINK_ID
+        {
+            get { return _EVENT_INTERMEDIATE_LINK_ID; }
+        }
+        public static string INTERMEDIATE_MESSAGE_ID
+        {
+            get { return _EVENT_INTERMEDIATE_MESSAGE_ID; }
+        }
+        public static string INTERMEDIATE_MULTIPLE_ID
+        {
+            get { return _EVENT_INTERMEDIATE_MULTIPLE_ID; }
+        }
+        public static string INTERMEDIATE_RULE_ID
+        {
+            get { return _EVENT_INTERMEDIATE_RULE_ID; }
+        }
+        public static string INTERMEDIATE_TIMER_ID
+        {
+            get { return _EVENT_INTERMEDIATE_TIMER_ID; }
+        }
+        public static string END_PLAIN_ID
+        {
+            get { return _END_EVENT_ID; }
+        }
+        public static string END_COMPEN_ID
+        {
+            get { return _EVENT_END_COMPENSATION_ID; }
+        }
+        public static string END_ERROR_ID
+        {
+            get { return _EVENT_END_ERROR_ID; }
+        }
+        public static string END_LINK_ID
+        {
+            get { return _EVENT_END_LINK_ID; }
+        }
+        public static string END_MESSAGES_ID
+        {
+            get { return _EVENT_END_MESSAGE_ID; }
+        }
+        public static string END_MULTIPLE_ID
+        {
+            get { return _EVENT_END_MULTIPLE_ID; }
+        }
+        public static string END_TERM_ID
+        {
+            get { return _EVENT_END_TERMINATE_ID; }
+        }
+        public static string SHAPE_CANCEL
+        {
+            get { return _EVENT_END_CANCEL_ID; }
+        }
+        public static string GATEWAY_AND_ID
+        {
+            get { return _GATEWAY_AND_SPLIT_ID; }
+        }
+        public static string GATEWAY_ANDMERGE_ID
+        {
+            get { return _GATEWAY_AND_JOIN_ID; }
+        }
+        public static string GATEWAY_COMPLEXDECISION_ID
+        {
+            get { return _GATEWAY_COMPLEX_SPLIT_ID; }
+        }
+        public static string GATEWAY_COMPLEXMERGE_ID
+        {
+            get { return _GATEWAY_COMPLEX_JOIN_ID; }
+        }
+        public static string GATEWAY_OR_ID
+        {
+            get { return _GATEWAY_OR_SPLIT_ID; }
+        }
+        public static string GATEWAY_ORMERGE_ID
+        {
+            get { return _GATEWAY_OR_JOIN_ID; }
+        }
+        public static string GATEWAY_XOR_ID
+        {
+            get { return _GATEWAY_XOR_SPLIT_ID; }
+        }
+        public static string GATEWAY_XORMERGE_ID
+        {
+            get { return _GATEWAY_XOR_JOIN_ID; }
+        }
+        public static string GATEWAY_XORDATA_ID
+        {
+            get { return _GATEWAY_XOR_DATA_BASED_ID; }
+        }
+        public static string GATEWAY_XORBASED_ID
+        {
+            get { return _GATEWAY_XOR_EVENT_BASED_ID; }
+        }
+        public static string TRANSITION_PLAIN_ID
+        {
+            get { return _TRANSITION_PLAIN_ID; }
+        }
+        public static string TRANSITION_CONDITION_ID
+        {
+            get { return _TRANSITION_CONDITIONAL_FLOW_ID; }
+        }
+        public static string TRANSITION_DEFAULT_ID
+        {
+            get { return _TRANSITION_DEFAULT_FLOW_ID; }
+        }
+        public static string SUBPROCESS_ID
+        {
+            get { return _COLAPSED_SUBPROCESS_ID; }
+        }
+        public static string DATA_OBJECT_ID
+        {
+            get { return _ARTIFACT_DATAOBJECT_ID; }
+        }
+        public static string GROUP_ID
+        {
+            get { return _ARTIFACT_GROUP_ID; }
+        }
+        public static string TEXT_ANNOT_ID
+        {
+            get { return _ARTIFACT_ANNOTATION_ID; }
+        }
+
+        /// <summary>
+        /// Mapped names and BPMN types of the shapes the import compares and sets.
+        /// </summary>
+        public const string ASSOCIATION_NAME = "Association";
+        public const string SHAPE_COMPNASSC_FNAME = "Compensation Association";
+        public const string INTERMEDIATE_COMPENSATION_NAME = "Intermediate (Compensation)";
+        public const string BPMN_ASSOCIATION = "Association";
+        public const string COMPENSATION_ASSOCIATION = "Compensation Association";
+        public const string BPMN_TXT_ANNOTATION = "Text Annotation";
+
+        /// <summary>
+        /// XPDL element and attribute names read from process modeler files. Most are also the names of
+        /// the extended data the values are kept under and written back to.
+        /// </summary>
+        public const string KEY_ID = "Id";
+        public const string KEY_NAME = "Name";
+        public const string XPDL_ELM_ACTIVITYSETS = "ActivitySets";
+        public const string XPDL_ELM_ACTIVITYSET = "ActivitySet";
+        public const string XPDL_ATT_PROCREF = "ProcessRef";
+        public const string XPDL_TOOL_FILENET = "FileNet";
+        public const string PRO_ADHOC = "AdHoc";
+        public const string PRO_ADHOCCOMPLETIONCONDITION = "AdHocCompletionCondition";
+        public const string PRO_ADHOCORDERING = "AdHocOrdering";
+        public const string PRO_ENABLEINSTANCECOMPENSATION = "EnableInstanceCompensation";
+        public const string PRO_SUPRESSJOINFAILURE = "SuppressJoinFailure";
+        public const string PRO_ISTRANSACTION = "IsATransaction";
+        public const string REQUIRED_FOR_START = "RequiredForStart";
+        public const string PRODUCE_AT_COMPLETION = "ProducedAtCompletion";
+        public const string DF_ISARRAY = "IsArray";
+        public const string DF_DESCRIPTION = "Description";
+        public const string DF_DIRECTION = "Direction";
+        public const string MODEL_ACTUAL = "Actual";
+        public const string MODEL_PARAM = "Parameter";
+        public const string MODEL_MESSAGE = "Message";
+        public const string MODEL_INMESSAGE = "InMessage";
+        public const string MODEL_OUTMESSAGE = "OutMessage";
+        public const string MODEL_IMPLEMENTATION = "Implementation";
+        public const string WEB_SERVICE_OPERATION = "WebServiceOperationName";
+        public const string ATT_PARTNERLINKID = "PartnerLinkId";
+        public const string ATT_ROLETYPE = "RoleType";
+        public const string ATT_ACTSETID = "ActivitySetId";
+        public const string ELE_EVENT = "Event";
+        public const string ELE_STARTEVENT = "StartEvent";
+        public const string ELE_INTERMEDIATEEVENT = "IntermediateEvent";
+        public const string ELE_ENDEVENT = "EndEvent";
+        public const string ELE_BLOCKACTIVITY = "BlockActivity";
+        public const string ELE_TRANSACTION = "Transaction";
+        public const string ELE_LOOP = "Loop";
+        public const string ELE_SCRIPT = "Script";
+        public const string ELE_MSG_IN = "MessageIn";
+        public const string ELE_MSG_OUT = "MessageOut";
+        public const string ELE_TASK_APPLICATION = "TaskApplication";
+        public const string ELE_TASK_REF = "TaskReference";
+        public const string ELE_TASK_SCRIPT = "TaskScript";
+        public const string ELE_TASK_SERVICE = "TaskService";
+        public const string ELE_TASK_RECEIVE = "TaskReceive";
+        public const string ELE_TASK_SEND = "TaskSend";
+        public const string ELE_TASK_USER = "TaskUser";
+        public const string ELE_TSKI_INSTANTIATE = "Instantiate";
+        public const string TASK_TYPE = "TaskType";
+        public const string TASKTYPE_REFERENCE = "Reference";
+        public const string TASKTYPE_SCRIPT = "Script";
+        public const string TASKTYPE_SERVICE = "Service";
+        public const string TASKTYPE_USER = "User";
+        public const string ELE_TASKTYPE_RECEIVE = "Receive";
+        public const string ELE_TASKTYPE_SEND = "Send";
+        public const string TASKREF = "TaskRef";
+        public const string TASK_PERFORMERS = "Performers";
+        public const string PERFORMER = "Performer";
+        public const string SUBFLOW_ID = "SubFlowId";
+        public const string TRIG = "Trigger";
+        public const string TRIGS = "Triggers";
+        public const string TRIG_RESULT_MSG = "TriggerResultMessage";
+        public const string TRIG_RESULT_LINK = "TriggerResultLink";
+        public const string TRIG_LINKID = "LinkId";
+        public const string TRIG_RULE = "TriggerRule";
+        public const string TRIG_RULENAME = "RuleName";
+        public const string TRIG_TIMER = "TriggerTimer";
+        public const string TRIG_TIMEDATE = "TimeDate";
+        public const string TRIG_TIMECYCLE = "TimeCycle";
+        public const string END_RESULT = "Result";
+        public const string RESULT_COMPEN = "ResultCompensation";
+        public const string RESULT_ERROR = "ResultError";
+        public const string RESULT_ERROR_CODE = "ErrorCode";
+        public const string INS_ACTION = "Action";
+        public const string GATEWAY_XORTYPE = "XORType";
+        public const string GATEWAY_XORTYPE_DATA = "Data";
+        public const string GATEWAY_MARKER = "MarkerVisible";
+        public const string TRAN_ID = "TransactionId";
+        public const string TRAN_PROTOCOL = "TransactionProtocol";
+        public const string TRAN_METHOD = "TransactionMethod";
+        public const string LOOP_TYPE = "LoopType";
+        public const string LOOP_STANDARD = "LoopStandard";
+        public const string LOOP_MULTIINSTANCE = "LoopMultiInstance";
+        public const string LOOP_CONDITION = "LoopCondition";
+        public const string LOOP_COUNTER = "LoopCounter";
+        public const string LOOP_MAXIMUM = "LoopMaximum";
+        public const string LOOP_TESTTIME = "TestTime";
+        public const string LOOP_MI_CONDITION = "MI_Condition";
+        public const string LOOP_MI_ORDERING = "MI_Ordering";
+        public const string LOOP_MI_FLOWCONDITION = "MI_FlowCondition";
+        public const string COMPLEXLOOP_MI_FLOWCONDITION = "ComplexMI_FlowCondition";
+        public const string TYPE_CONDITION = "ConditionType";
+        public const string TYPE_CONDITION_EXPR = "ConditionExpression";
+
+        /// <summary>
         /// Assigns both the fields declared here and inherited protected fields such as
         /// _ASSOCIATION_ID, _TASK_ID and _POOL_ID. Since the fields are static, running this again
         /// rewrites the same values.
@@ -275,6 +542,7 @@ namespace TelveBex.Engine.Context
             _TRANSITION_EXCEPTION_FLOW_ID = "4cea0f3d-4ec3-48cc-82a7-62c5a9d87205";
             _TRANSITION_DEFAULT_FLOW_ID = "db0f5229-6b33-473f-ae90-3ad01164c744";
             _TRANSITION_CONDITIONAL_FLOW_ID = "38a25f6a-e2b9-4971-8af6-f0fa80024703";
+            _TRANSITION_PLAIN_ID = "a445443e-5f20-4038-8eae-20c2504f560a";
             _ARTIFACT_GROUP_ID = "a417b02f-afe1-4d12-8b0e-bc733b108a03";
             _ARTIFACT_DATAOBJECT_ID = "916eb344-de70-4c4f-a089-b3989fc223fb";
             // This repeats the _ANNOTATION_ID value above. If one changes, the other must change

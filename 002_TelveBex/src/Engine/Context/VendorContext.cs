@@ -5,7 +5,6 @@ using System.IO;
 using TelveBex.Utility;
 using TelveBex.Reporting;
 using TelveBex.Utility.Language;
-using TelveBex.Engine.Transform;
 
 namespace TelveBex.Engine.Context
 {
@@ -1584,7 +1583,7 @@ namespace TelveBex.Engine.Context
             {
                 if (ExistsKeyWithErrors())
                 {
-                    Utilities.PromptContact();
+                    Utilities.PromptContact(string.Empty);
                     return false;
                 }
                 else
@@ -2207,13 +2206,5 @@ namespace TelveBex.Engine.Context
 
         #endregion
 
-    }
-
-    /// <summary>
-    /// Subclass for holding small amounts of configuration info for a vendor
-    /// </summary>
-    public class SmallVendorConfig { 
-        public String ShapeFile;
-        public String IconDirectory;
     }
 }

@@ -5,7 +5,6 @@ using System.Windows.Forms;
 using TelveBex.Utility;
 using TelveBex.Utility.Language;
 using TelveBex.Engine.Context;
-using TelveBex.Engine.Mapping;
 
 namespace TelveBex.Engine.Structure
 {

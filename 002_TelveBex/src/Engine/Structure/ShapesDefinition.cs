@@ -9,7 +9,6 @@ using M = Microsoft.Office.Interop.Visio;
 using TelveBex.Utility;
 using TelveBex.Utility.Language;
 using TelveBex.Engine.Context;
-using TelveBex.Engine.Mapping;
 
 using SHIID = System.Int32;
 using SHNID = System.String;
@@ -118,6 +117,12 @@ namespace TelveBex.Engine.Structure
 
 	public class ShapeTranslation
 	{
+		/// <summary>
+		/// The translation states DataShapes.CommitShape applies: a translation added, removed or
+		/// changed. A translation read from the shapes file has state 0, none of these.
+		/// </summary>
+		public enum NtrState { Custom = 1, Null = 2, Inactive = 3 };
+
 		public string langID;
 		public string transName;
 		public int state = 0;

@@ -7,8 +7,6 @@ using TelveBex.Utility.Language;
 using TelveBex.Engine.Context;
 using TelveBex.Reporting;
 using TelveBex.Reporting.HTML;
-using TelveBex.Engine.Mapper;
-using TelveBex.Engine.Mapper.Attribute;
 using System.Collections.Generic;
 
 namespace TelveBex.Engine.Structure
@@ -1079,6 +1077,89 @@ namespace TelveBex.Engine.Structure
                 velteviaEx.ProcessError();
                 throw velteviaEx;
             }
+        }
+
+        /// <summary>
+        /// Place of a start node added in front of a node: a square as high as the node, centred
+        /// at the node's height and one side to the left of the node's left edge.
+        /// </summary>
+        /// <param name="nodeElement">The node the start node leads to.</param>
+        /// <param name="rect">X and Y are the centre, all in drawing units.</param>
+        public void getStartNodeRect(XmlElement nodeElement, out RectangleF rect)
+        {
+            float side = (float)this.getNodeHeight(nodeElement);
+            float xCenter = (float)(this.getNodeXCenterPos(nodeElement) - this.getNodeWidth(nodeElement) / 2) - side;
+            rect = new RectangleF(xCenter, (float)this.getNodeYCenterPos(nodeElement), side, side);
+        }
+
+        /// <summary>
+        /// The same place as getStartNodeRect, in pixels.
+        /// </summary>
+        public void getStartNodePixelRect(XmlElement nodeElement, out Rectangle rect)
+        {
+            int side = this.getNodePixelHeight(nodeElement);
+            int xCenter = this.getNodeXPixelCenterPos(nodeElement) - this.getNodePixelWidth(nodeElement) / 2 - side;
+            rect = new Rectangle(xCenter, this.getNodeYPixelCenterPos(nodeElement), side, side);
+        }
+
+        /// <summary>
+        /// Place of an end node added after a node: a square as high as the node, centred at the
+        /// node's height and one side to the right of the node's right edge.
+        /// </summary>
+        /// <param name="nodeElement">The node that leads to the end node.</param>
+        /// <param name="rect">X and Y are the centre, all in drawing units.</param>
+        public void getEndNodeRect(XmlElement nodeElement, out RectangleF rect)
+        {
+            float side = (float)this.getNodeHeight(nodeElement);
+            float xCenter = (float)(this.getNodeXCenterPos(nodeElement) + this.getNodeWidth(nodeElement) / 2) + side;
+            rect = new RectangleF(xCenter, (float)this.getNodeYCenterPos(nodeElement), side, side);
+        }
+
+        /// <summary>
+        /// The same place as getEndNodeRect, in pixels.
+        /// </summary>
+        public void getEndNodePixelRect(XmlElement nodeElement, out Rectangle rect)
+        {
+            int side = this.getNodePixelHeight(nodeElement);
+            int xCenter = this.getNodeXPixelCenterPos(nodeElement) + this.getNodePixelWidth(nodeElement) / 2 + side;
+            rect = new Rectangle(xCenter, this.getNodeYPixelCenterPos(nodeElement), side, side);
+        }
+
+        /// <summary>
+        /// Pixel rectangle of a decision node put between a node and the nodes at the other end of
+        /// the given connections: centred half way from the node to the mean centre of those
+        /// nodes, as high as the node and connections.Count times its width.
+        /// </summary>
+        /// <param name="nodeElement">The node whose connections are gathered.</param>
+        /// <param name="connections">The edges that will go through the decision node.</param>
+        /// <param name="rect">Left and Top are the corner, in pixels.</param>
+        public void getDecisionRect(XmlElement nodeElement, ArrayList connections, out Rectangle rect)
+        {
+            int xCenter = this.getNodeXPixelCenterPos(nodeElement);
+            int yCenter = this.getNodeYPixelCenterPos(nodeElement);
+            int xSum = 0;
+            int ySum = 0;
+            int count = 0;
+
+            foreach (XmlElement connection in connections)
+            {
+                XmlElement otherNode = this.isOutputEdge(nodeElement, connection) ? this.getEdgeToNode(connection) : this.getEdgeFromNode(connection);
+                if (otherNode != null)
+                {
+                    xSum += this.getNodeXPixelCenterPos(otherNode);
+                    ySum += this.getNodeYPixelCenterPos(otherNode);
+                    count++;
+                }
+            }
+            if (count > 0)
+            {
+                xCenter = (xCenter + xSum / count) / 2;
+                yCenter = (yCenter + ySum / count) / 2;
+            }
+
+            int width = connections.Count * this.getNodePixelWidth(nodeElement);
+            int height = this.getNodePixelHeight(nodeElement);
+            rect = new Rectangle(xCenter - width / 2, yCenter - height / 2, width, height);
         }
     }
 }

@@ -1,7 +1,6 @@
 using System;
 using Microsoft.Office.Interop.Visio;
 using TelveBex.Utility;
-using TelveBex.Persistence;
 using TelveBex.Engine.Context;
 namespace TelveBex.Engine.Structure
 {

@@ -11,8 +11,6 @@ using Microsoft.Office.Interop.Visio;
 using TelveBex.Utility;
 using TelveBex;
 using Timer=System.Windows.Forms.Timer;
-using Ini;
-using TelveBex.Conversation;
 using TelveBex.Engine;
 using TelveBex.Engine.Structure;
 #endregion

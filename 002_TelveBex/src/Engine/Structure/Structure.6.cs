@@ -7,7 +7,6 @@ using TelveBex.Utility.Language;
 using TelveBex.Partner;
 using TelveBex.Partner.Shapes;
 using TelveBex.Engine.Context;
-using TelveBex.Engine.Configuration;
 using TelveBex;
 using System.Windows.Forms;
 
@@ -340,8 +339,8 @@ namespace TelveBex.Engine.Structure
 
                 // The sheet size is scaled by the vendor expansion factor, so it is not the raw
                 // paper size.
-                conversionData.SheetHeight = vendorContext.ExpansionFactor * TheActivePage.PageSheet.Document.get_PaperHeight(sUnits);
-                conversionData.SheetWidth = vendorContext.ExpansionFactor * TheActivePage.PageSheet.Document.get_PaperWidth(sUnits);
+                conversionData.SheetHeight = Convert.ToDouble(vendorContext.ExpansionFactor) * TheActivePage.PageSheet.Document.get_PaperHeight(sUnits);
+                conversionData.SheetWidth = Convert.ToDouble(vendorContext.ExpansionFactor) * TheActivePage.PageSheet.Document.get_PaperWidth(sUnits);
             }
             catch (System.Exception ex)
             {

@@ -226,9 +226,9 @@ namespace TelveBex.Engine.Structure
                                 _AttributesHelper.TargetID = mappedId;
                                 setNodeMappedId(edgeElement, mappedId);
 
-                                XmlNode mappedShape = global::CreateMenu.Global.DataShapesDoc.GetShapeNode(mappedId);
+                                XmlNode mappedShape = global::TelveBex.CreateMenu.Global.DataShapesDoc.GetShapeNode(mappedId);
                                 setNodeMappedName(edgeElement, XmlHelper.getAttributeValue(mappedShape, "name", ""));               
-                                XmlNode mappingData = global::CreateMenu.Global.DataMapping.GetMappingNode(mappingId);
+                                XmlNode mappingData = global::TelveBex.CreateMenu.Global.DataMapping.GetMappingNode(mappingId);
                                 // Export needs the mapping to be flagged for export or apply, and
                                 // also a non-empty mapped name. A mapped ID whose shape node has
                                 // no name is therefore never exported.

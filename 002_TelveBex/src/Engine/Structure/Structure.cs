@@ -22,8 +22,6 @@ namespace TelveBex.Engine.Structure
 
         public int MAXNAMELENGTH = 20;
 
-        public Structure.CoordConversionData conversionData;
-
         private bool _CollectShapeAttributes = true;
 
         private bool _ForMapping = false;

@@ -14,10 +14,8 @@ using TelveBex.Engine.Structure;
 using TelveBex.Partner.Shapes;
 using TelveBex.Reporting.HTML;
 using TelveBex.Utility;
-using TelveBex.Utility.BPMN;
 using TelveBex.Utility.Language;
 using TelveBex.VisioUI;
-using TelveBex.WordUI;
 
 using Visio = Microsoft.Office.Interop.Visio;
 

@@ -1,5 +1,3 @@
-using TelveBex.FileIO;
-using TelveBex.Utility.GUI;
 using TelveBex.Partner.Export;
 using Microsoft.Office.Interop.Visio;
 using System.Windows.Forms;

@@ -651,7 +651,7 @@ namespace TelveBex.Partner.Export
 			bool isHorizontalLink = ShapeBase.HorizontalLink(edgeElement, structure);
 			string fromSide = "";
 			string toSide = "";
-			ShapeBase.getConnectionSides(edgeElement, structure, out fromSide, out toSide);
+			GetConnectionSides(edgeElement, structure, out fromSide, out toSide);
 
 			xmlWriter.WriteStartElement("Source");
 			xmlWriter.WriteAttributeString("cp", fromSide);

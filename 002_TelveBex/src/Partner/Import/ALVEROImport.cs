@@ -3,24 +3,8 @@ namespace TelveBex.Partner.Import
     using System.IO;
     using System.Windows.Forms;
     using System.Xml.XPath;
-    using TelveBex.Engine.Handler;
-    using TelveBex.Engine.Objects;
-    using TelveBex.Engine.Structure.EnvironmentStructures;
-    using TelveBex.Engine.Structure.ErrorFix;
-    using TelveBex.Engine.Structure.ExtendedAttributes;
-    using TelveBex.Engine.Structure.Functions;
-    using TelveBex.Engine.Structure.Organization;
-    using TelveBex.Engine.Structure.Processes;
-    using TelveBex.Engine.Structure.Services;
-    using TelveBex.Engine.Structure.Quavetia;
     using TelveBex.Partner;
     using TelveBex.Partner.Export;
-    using TelveBex.Partner.InBuild;
-    using TelveBex.Partner.Library;
-    using TelveBex.Partner.ModelSynchronization;
-    using TelveBex.Partner.ModelSynchronization.Cleanup;
-    using TelveBex.Partner.SubProcesses;
-    using TelveBex.Partner.Quavetia;
     using Visio = Microsoft.Office.Interop.Visio;
 
     /// <summary>

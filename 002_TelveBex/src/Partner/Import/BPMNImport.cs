@@ -5,15 +5,11 @@ using System.Xml;
 using System.Diagnostics;
 using System.Windows.Forms;
 
-using CreateMenu;
-using TelveBex.Engine.Importer;
 using TelveBex.Engine.Structure;
 using TelveBex.Utility;
 using TelveBex.Partner.Shapes;
 
 using static TelveBex.Engine.Structure.Structure;
-using static TelveBex.Engine.Debugging.Debugger;
-using static TelveBex.Engine.Debugging.ErrorCodes;
 
 
 namespace TelveBex.Partner.Import

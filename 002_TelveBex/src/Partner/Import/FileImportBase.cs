@@ -1203,7 +1203,7 @@ namespace TelveBex.Partner.Import
                                     // updating node name
                                     try
                                     {
-                                        Shapes subShapes = auxShape.Shapes;
+                                        Visio.Shapes subShapes = auxShape.Shapes;
                                         IDSheetShapes.SetShapeText(auxShape, sText);
                                     }
                                     catch{}

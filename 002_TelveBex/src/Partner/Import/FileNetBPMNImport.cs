@@ -7,8 +7,6 @@ using TelveBex.Utility.Language;
 using TelveBex.Utility;
 using TelveBex.Engine.Context;
 using TelveBex.Engine.Structure;
-using TelveBex.View.Data;
-using TelveBex.Control.Data;
 
 using TelveBex.Partner.Shapes;
 

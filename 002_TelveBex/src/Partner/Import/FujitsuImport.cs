@@ -3,9 +3,7 @@
 using System;
 using System.Xml;
 using TelveBex.Engine.Structure;
-using TelveBex.Partner.Apps;
 using TelveBex.Partner.Shapes;
-using TelveBex.Resources;
 using TelveBex.Utility;
 using VisLib = Microsoft.Office.Interop.Visio;
 

@@ -3,7 +3,6 @@ using System.Drawing;
 using System.Windows.Forms;
 using TelveBex.Utility;
 using TelveBex.Utility.Language;
-using TelveBex.Utility.XML;
 using System.Data;
 
 namespace TelveBex.Partner.SpecificUI

@@ -39,6 +39,26 @@ namespace TelveBex.Reporting.HTML
 		private const int COLWidthSeverity = 95;
 
 		DataTable _ReportData = null;
+
+		/// <summary>
+		/// Values of ExpVisioObjects, as WriteOptions reads them
+		/// </summary>
+		public sealed class ExportVisioObjects
+		{
+			public const int AllShapes = 0;
+			public const int ConnectedShapes = 1;
+		}
+
+		/// <summary>
+		/// Values of ExpPageRange, as WriteOptions reads them
+		/// </summary>
+		public sealed class ExportPageRange
+		{
+			public const int AllPages = 0;
+			public const int RegionSelected = 1;
+			public const int CurrentPage = 2;
+			public const int PageRange = 3;
+		}
 		
 		public HtmlExportReport()
 		{

@@ -1,8 +1,6 @@
 using System.Collections;
 using TelveBex.Utility;
 using TelveBex.Utility.Language;
-using TelveBex.Reporting.Factory;
-using TelveBex.Reporting.HTML.Structure;
 using System;
 
 

@@ -4,7 +4,6 @@ using System.Data;
 
 using TelveBex.Utility;
 using TelveBex.Utility.Language;
-using TelveBex.MappingRules;
 
 namespace TelveBex.Reporting.HTML
 {

@@ -4,8 +4,6 @@ using System.Net;
 using TelveBex;
 using TelveBex.Reporting;
 using TelveBex.Utility;
-using TelveBex.Mapping;
-using TelveBex.Value.Data;
 using TelveBex.Utility.Language;
 using Visio = Microsoft.Office.Interop.Visio;
 
@@ -25,6 +23,15 @@ namespace TelveBex.Reporting.HTML
 		/// name of column for severity
 		/// </summary>
 		private const string COL_SEVERITY = "Severity";
+
+		/// <summary>
+		/// Type of a mapping (text/shape), kept in the MapType column
+		/// </summary>
+		private enum enumMapType
+		{
+			MAP_TEXT,
+			MAP_SHAPE
+		}
 
 		/// <summary>
 		/// Width of the 'shape name' column

@@ -480,6 +480,42 @@ namespace TelveBex.Reporting.HTML
             _xmlWriter.WriteEndElement();	//table
         }
 
+        /// <summary>
+        /// Opens an element with the given attributes, given as name and value pairs
+        /// </summary>
+        protected void WriteStart(string element, params string[] attributes)
+        {
+            _xmlWriter.WriteStartElement(element);
+            for (int i = 0; i + 1 < attributes.Length; i += 2)
+            {
+                WriteAttribute(attributes[i], attributes[i + 1]);
+            }
+        }
+
+        /// <summary>
+        /// Opens an element of the given style class
+        /// </summary>
+        protected void WriteAttributes(string element, string cssClass)
+        {
+            WriteStart(element, "class", cssClass);
+        }
+
+        /// <summary>
+        /// Writes an attribute of the element just opened
+        /// </summary>
+        protected void WriteAttribute(string name, string value)
+        {
+            _xmlWriter.WriteAttributeString(name, value);
+        }
+
+        /// <summary>
+        /// Closes the element opened last
+        /// </summary>
+        protected void WriteEnd()
+        {
+            _xmlWriter.WriteEndElement();
+        }
+
         private void WriteReportHeading()
         {
             _xmlWriter.WriteStartElement("tr");

@@ -38,6 +38,18 @@ namespace TelveBex.Utility.Language
         private const string VelteviaPlaceHolder = "[*Veltevia*]";
         private const string VelteviaLongPlaceHolder = "[*VelteviaLong*]";
 
+        /// <summary>
+        /// Numbers of the entries in the Errors source that the menu handlers report
+        /// </summary>
+        public enum GUIErrors
+        {
+            VGEMapFail = 47,
+            VGESelectFail = 48,
+            EExportFail = 49,
+            RErrorInExtraction = 50,
+            ErrorInImport = 51
+        }
+
         #endregion
 
         #region "Private Utility Context Class"

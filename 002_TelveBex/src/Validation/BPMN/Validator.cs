@@ -5,7 +5,6 @@ using System.Text.RegularExpressions;
 using System.Xml;
 using System.Windows.Forms;
 
-using TelveBex.Forms;
 using TelveBex.Utility;
 using TelveBex.Utility.Language;
 
