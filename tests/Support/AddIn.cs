@@ -1,0 +1,152 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Windows.Forms;
+using Extensibility;
+using Microsoft.Office.Core;
+using Visio = Microsoft.Office.Interop.Visio;
+
+[assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
+
+namespace TelveBex.Tests
+{
+	/// <summary>
+	/// The add-in loaded the way Visio loads it, into the Visio stand-in, with the drawings given
+	/// opened first. Every dialog the add-in shows while it runs is answered by Dialogs.
+	/// </summary>
+	public sealed class AddIn : IDisposable
+	{
+		public readonly Visio.Application App = new Visio.Application();
+		public readonly Connect Connect = new Connect();
+		public readonly Dialogs Dialogs = new Dialogs();
+
+		public AddIn(params string[] drawings)
+		{
+			foreach (string drawing in drawings)
+			{
+				App.Documents.Open(Data(drawing));
+			}
+			Array custom = new object[0];
+			Dialogs.While(() => Connect.OnConnection(App, ext_ConnectMode.ext_cm_Startup, null, ref custom));
+		}
+
+		/// <summary>The full path of a file in the tests' Data folder.</summary>
+		public static string Data(string name)
+		{
+			return Path.Combine(Path.GetDirectoryName(typeof(AddIn).Assembly.Location), "Data", name);
+		}
+
+		public CommandBars Bars
+		{
+			get { return (CommandBars)App.CommandBars; }
+		}
+
+		/// <summary>The control with this tag on any command bar, or null.</summary>
+		public CommandBarControl Find(string tag)
+		{
+			foreach (CommandBar bar in Bars)
+			{
+				CommandBarControl control = bar.FindControl(Type.Missing, Type.Missing, tag, Type.Missing, true);
+				if (control != null) return control;
+			}
+			return null;
+		}
+
+		/// <summary>Clicks the control with this tag, as a user does.</summary>
+		public void Click(string tag)
+		{
+			CommandBarControl control = Find(tag);
+			if (control == null) throw new InvalidOperationException("No control tagged " + tag);
+			Dialogs.While(() => control.Execute());
+		}
+
+		public void Dispose()
+		{
+			Array custom = new object[0];
+			Dialogs.While(() => Connect.OnDisconnection(ext_DisconnectMode.ext_dm_HostShutdown, ref custom));
+			foreach (Form form in new List<Form>(OpenForms())) form.Close();
+		}
+
+		internal static IEnumerable<Form> OpenForms()
+		{
+			List<Form> forms = new List<Form>();
+			foreach (Form form in Application.OpenForms) forms.Add(form);
+			return forms;
+		}
+	}
+
+	/// <summary>
+	/// Answers the modal dialogs that open while an action runs: each one is handed to the first
+	/// answer queued for its type (or caption), else closed with Cancel. What they showed is kept.
+	/// </summary>
+	public sealed class Dialogs
+	{
+		private readonly List<KeyValuePair<Func<Form, bool>, Action<Form>>> answers = new List<KeyValuePair<Func<Form, bool>, Action<Form>>>();
+		public readonly List<string> Shown = new List<string>();
+
+		/// <summary>Queues an answer for the next dialog that matches.</summary>
+		public void Answer(Func<Form, bool> match, Action<Form> answer)
+		{
+			answers.Add(new KeyValuePair<Func<Form, bool>, Action<Form>>(match, answer));
+		}
+
+		public void Answer<T>(Action<T> answer) where T : Form
+		{
+			Answer(f => f is T, f => answer((T)f));
+		}
+
+		/// <summary>Answers the next message box with this result.</summary>
+		public void AnswerMessage(DialogResult result)
+		{
+			Answer(f => f.GetType().Name == "MessageBoxForm", f => f.DialogResult = result);
+		}
+
+		public void While(Action action)
+		{
+			Timer timer = new Timer();
+			timer.Interval = 50;
+			timer.Tick += delegate { AnswerOpenDialogs(); };
+			timer.Start();
+			try
+			{
+				action();
+			}
+			finally
+			{
+				timer.Stop();
+				timer.Dispose();
+			}
+		}
+
+		private readonly HashSet<Form> handled = new HashSet<Form>();
+
+		private void AnswerOpenDialogs()
+		{
+			foreach (Form form in AddIn.OpenForms())
+			{
+				if (!form.Visible || !form.Modal || handled.Contains(form)) continue;
+				handled.Add(form);
+				Shown.Add(form.GetType().Name + ": " + form.Text + " " + MessageText(form));
+				int i = answers.FindIndex(a => a.Key(form));
+				if (i >= 0)
+				{
+					Action<Form> answer = answers[i].Value;
+					answers.RemoveAt(i);
+					answer(form);
+				}
+				else
+				{
+					form.DialogResult = DialogResult.Cancel;
+				}
+				if (form.Visible && form.DialogResult == DialogResult.None) form.Close();
+				return;
+			}
+		}
+
+		private static string MessageText(Form form)
+		{
+			System.Reflection.FieldInfo field = form.GetType().GetField("msgbox_text", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
+			return field == null ? "" : (string)field.GetValue(form);
+		}
+	}
+}
