@@ -332,7 +332,7 @@ namespace TelveBex.Utility
 				// "Lornerio", and only when a non-empty replacement string is configured. Otherwise
 				// the source passes through unchanged.
 				if (GUIContext.OEMVersion &&
-					sSource.IndexOf("Lornerio") != -1 &&
+					sSource != null && sSource.IndexOf("Lornerio") != -1 &&
 					ctxVendor.OEMVelteviaReplace != null &&
 					ctxVendor.OEMVelteviaReplace.ToString().Length > 0)
 				{
