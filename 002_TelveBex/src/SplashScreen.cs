@@ -17,7 +17,7 @@ namespace TelveBex
 		/// </summary>
 		public static void ShowSplashScreen(string imagePath)
 		{
-			Image splashImage = Image.FromFile(imagePath);
+			Image splashImage = Image.FromFile(System.IO.Path.GetFullPath(imagePath));
 			SplashScreen splash = new SplashScreen();
 			splash.FormBorderStyle = FormBorderStyle.None;
 			splash.StartPosition = FormStartPosition.CenterScreen;

@@ -495,10 +495,12 @@ namespace TelveBex.Utility
 		{
 			try
 			{
-				// Drive paths like "C:" and UNC paths like "\\server" count as absolute. Anything
-				// shorter than 2 characters does not.
+				// Drive paths like "C:" and UNC paths like "\\server" count as absolute, and so do
+				// paths from the root where the OS separator is "/". Anything shorter than 2
+				// characters does not.
 				if (pathFile.Length < 2) return false;
-				return pathFile.Substring(1,1).Equals(":") || pathFile.Substring(0,2).Equals(@"\\");
+				return pathFile.Substring(1,1).Equals(":") || pathFile.Substring(0,2).Equals(@"\\")
+					|| (Path.DirectorySeparatorChar == '/' && pathFile.StartsWith("/"));
 
 			}
 			catch(Exception e)
@@ -989,7 +991,7 @@ namespace TelveBex.Utility
 				// If the vendor image is found then reduce the size
 				if(CheckForFile(path,false))
 				{
-					img = System.Drawing.Image.FromFile(path);
+					img = System.Drawing.Image.FromFile(Path.GetFullPath(path));
 					// Resize if the image is larger than the new size
 					Size s1 = img.Size;
 					double heightratio = (double)s1.Height/(double)preferredSize.Height;
