@@ -876,8 +876,12 @@ namespace TelveBex
         {
             try
             {
-                // Display help in default web browser
-                Process.Start(ExportContext.GetHelpFile);
+                // Display help in default web browser; on Unix the system's opener is named, as
+                // it does not open a document given alone.
+                if (Environment.OSVersion.Platform == PlatformID.Unix)
+                    Process.Start("xdg-open", "\"" + System.IO.Path.GetFullPath(ExportContext.GetHelpFile) + "\"");
+                else
+                    Process.Start(ExportContext.GetHelpFile);
             }
             catch (Exception ex)
             {
@@ -1128,7 +1132,7 @@ namespace TelveBex
         {
             try
             {
-                Process.Start("IExplore", "http://www.lornerio.example");
+                Process.Start(Environment.OSVersion.Platform == PlatformID.Unix ? "xdg-open" : "IExplore", "http://www.lornerio.example");
             }
             catch (Exception ex)
             {
@@ -1145,7 +1149,7 @@ namespace TelveBex
                 // Guard against the same click running twice before Visio goes idle.
                 if ( !_bExecutedVendorOnline )
                 {
-                    Process.Start("IExplore", VendorContext.VendorURL);
+                    Process.Start(Environment.OSVersion.Platform == PlatformID.Unix ? "xdg-open" : "IExplore", VendorContext.VendorURL);
                     if ( TheApplication.Documents.Count > 0 )
                     {
                         ReRegister_VendorOnline_Click();
@@ -1174,8 +1178,12 @@ namespace TelveBex
 
                 if ( applicationCommandBars != null )
                 {
-                    // Removes the toolbar button from Visio
-                    applicationCommandBars.ActionControl.Reset();
+                    // Removes the toolbar button from Visio. There is an action control only
+                    // when the quit came from a command bar button.
+                    if ( applicationCommandBars.ActionControl != null )
+                    {
+                        applicationCommandBars.ActionControl.Reset();
+                    }
                     
                     // Get handle to the Visio application's menu bar
                     applicationCommandBars.ActiveMenuBar.Reset();
@@ -1234,8 +1242,11 @@ namespace TelveBex
                 string emailCommandLine = "mailto:" + strSupportEmail + "?subject=" + emailMessageHeader;
 
                 // Send email request
-                // Replace " "->"%20", "\n"->"%0D"
-                Process.Start(emailCommandLine.Replace(" ", "%20").Replace("\n", "%0D"));
+                // Replace " "->"%20", "\n"->"%0D"; on Unix through the system's opener
+                if (Environment.OSVersion.Platform == PlatformID.Unix)
+                    Process.Start("xdg-open", emailCommandLine.Replace(" ", "%20").Replace("\n", "%0D"));
+                else
+                    Process.Start(emailCommandLine.Replace(" ", "%20").Replace("\n", "%0D"));
 
 
             }
@@ -2395,9 +2406,11 @@ namespace TelveBex
                 GUILanguage.Instance.VendorName = VendorContext.DisplayVendor;
 
                 UpdateExportSelection(TAG_LORNERIO_EXPORT);
+                UpdateExportSelection(TAG_LORNERIO_EXPORT_ALVERO);
                 if (GuiContext.Import)
                 {
                     UpdateImportSelection(TAG_LORNERIO_IMPORT);                    
+                    UpdateImportSelection(TAG_LORNERIO_IMPORT_ALVERO);
                 }
                 UpdateVendorSpecific();
                 UpdateContactSelection("Lornerio.Contact");

@@ -279,9 +279,10 @@ namespace TelveBex.VisioUI
                     strHomeURL = VendorContext.VendorURL;
                 }
 
-                // Starts that browser by name rather than the system default; a launch failure
-                // falls into the general handler.
-                Process.Start("IExplore", strHomeURL);
+                // Starts that browser by name rather than the system default (on Unix, which has
+                // no Internet Explorer, the system's opener); a launch failure falls into the
+                // general handler.
+                Process.Start(Environment.OSVersion.Platform == PlatformID.Unix ? "xdg-open" : "IExplore", strHomeURL);
             }
 
             // veltevia exception

@@ -227,7 +227,11 @@ namespace TelveBex.Partner.SpecificUI
 		{
 			try
 			{
-				Process.Start(ExportContext.GetHelpFile);
+				// On Unix the system's opener is named, as it does not open a document given alone.
+				if (Environment.OSVersion.Platform == PlatformID.Unix)
+					Process.Start("xdg-open", "\"" + System.IO.Path.GetFullPath(ExportContext.GetHelpFile) + "\"");
+				else
+					Process.Start(ExportContext.GetHelpFile);
 			}
 			catch(Exception ex)
 			{
