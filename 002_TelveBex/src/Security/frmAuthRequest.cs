@@ -876,9 +876,9 @@ namespace TelveBex.Security
 			// so 0 is forced.
 			if (this.cmboAuthReqCode.DataSource != null ) 
 				if (Connect.SoftSecurity.bRecovered)
-					this.cmboAuthReqCode.SelectedValue = choice;  // reset to previous value if any
+					this.cmboAuthReqCode.SelectedValue = choice.ToString();  // reset to previous value if any
 				else
-					this.cmboAuthReqCode.SelectedValue = 0;  // reset to 0 if recovery screen
+					this.cmboAuthReqCode.SelectedValue = "0";  // reset to 0 if recovery screen
 
 			if (!Connect.SoftSecurity.bRecovered) this.lblStep2.Text = (string)Language.GUILanguage.Instance.GetMessageString("URStep2");
 
