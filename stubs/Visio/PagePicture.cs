@@ -13,7 +13,8 @@ namespace Microsoft.Office.Interop.Visio
 		const float PixelsPerInch = 96;
 
 		/// <summary>Writes the page's picture in the format that the file's extension names (PNG when
-		/// it names one that cannot be written here, such as EMF).</summary>
+		/// it names one that cannot be written here, such as EMF). The file name may be a Windows
+		/// path, as Visio takes it; it is made full first, as the picture is written natively.</summary>
 		internal static void Export(Page page, string fileName)
 		{
 			double width = page.pageSheet.Value("PageWidth"), height = page.pageSheet.Value("PageHeight");
@@ -30,7 +31,7 @@ namespace Microsoft.Office.Interop.Visio
 					case ".tiff": format = ImageFormat.Tiff; break;
 					default: format = ImageFormat.Png; break;
 				}
-				picture.Save(fileName, format);
+				picture.Save(Path.GetFullPath(fileName), format);
 			}
 		}
 
