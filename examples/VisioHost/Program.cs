@@ -203,7 +203,7 @@ namespace VisioHost
 
             HostForm form = new HostForm(app);
             form.Shown += delegate { form.BeginInvoke(new MethodInvoker(delegate { form.ClickTags(clicks); })); };
-            form.FormClosed += delegate { addIn.OnDisconnection(ext_DisconnectMode.ext_dm_HostShutdown, ref custom); };
+            form.FormClosed += delegate { app.Quit(); addIn.OnDisconnection(ext_DisconnectMode.ext_dm_HostShutdown, ref custom); };
             Application.Run(form);
         }
     }
