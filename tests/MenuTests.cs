@@ -1,0 +1,390 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Threading;
+using System.Windows.Forms;
+using Microsoft.Office.Core;
+using TelveBex.Engine.Context;
+using TelveBex.VisioUI;
+using Xunit;
+
+namespace TelveBex.Tests
+{
+	/// <summary>
+	/// The start and the menu's own jobs: engine selection, options, help and the other
+	/// addresses, activation, about, ALVERO configuration and the utilities.
+	/// </summary>
+	public class MenuTests
+	{
+		static MenuTests()
+		{
+			// The system's opener (xdg-open) is the one in Data/Menu, which records what it is given.
+			Environment.SetEnvironmentVariable("PATH", AddIn.Data("Menu") + Path.PathSeparator + Environment.GetEnvironmentVariable("PATH"));
+		}
+
+		private static string Install(string name)
+		{
+			return Path.Combine(Path.GetDirectoryName(typeof(Connect).Assembly.Location), name);
+		}
+
+		private static T Control<T>(Form form, string name) where T : Control
+		{
+			return (T)form.Controls.Find(name, true)[0];
+		}
+
+		/// <summary>What the opener was handed while the action ran, one entry a call.</summary>
+		private static string[] Opened(Action action)
+		{
+			string log = AddIn.Data(Path.Combine("Menu", "opened.txt"));
+			File.Delete(log);
+			action();
+			for (int i = 0; i < 100 && !File.Exists(log); i++) Thread.Sleep(50);
+			Thread.Sleep(100);
+			return File.Exists(log) ? File.ReadAllLines(log) : new string[0];
+		}
+
+		private static string[] Messages(AddIn addIn)
+		{
+			return addIn.Dialogs.Shown.Where(s => s.StartsWith("MessageBoxForm")).ToArray();
+		}
+
+		[Fact]
+		public void DisconnectionSavesTheSettingsAndTheNextStartReadsThemBack()
+		{
+			bool unknownToTask;
+			using (AddIn addIn = new AddIn("Process.vdx"))
+			{
+				addIn.Click("Lornerio.SetXPDL2");
+				unknownToTask = !new VendorContext().CK_ExportUnknownToTask.BooleanValue;
+				addIn.Dialogs.Answer<frmExtract>(f =>
+				{
+					Control<CheckBox>(f, "chkConvertUnknown").Checked = unknownToTask;
+					Control<Button>(f, "btnOK").PerformClick();
+				});
+				addIn.Click("Lornerio.ExportOptions");
+			}
+			string config = File.ReadAllText(Install("Config.xml"));
+
+			using (AddIn addIn = new AddIn("Process.vdx"))
+			{
+				Assert.Equal("XPDL", new ExportContext().CurrentVendor);
+				Assert.Equal(6290, ((CommandBarButton)addIn.Find("Lornerio.SetXPDL2")).FaceId);
+				Assert.Equal(unknownToTask, new VendorContext().CK_ExportUnknownToTask.BooleanValue);
+				Assert.True(File.Exists(new VendorContext().MappingInFile), new VendorContext().MappingInFile);
+				Assert.Equal(4, Messages(addIn).Length);	// the start's licence and version warnings only
+			}
+			Assert.Equal(config, File.ReadAllText(Install("Config.xml")));
+		}
+
+		[Fact]
+		public void EachEngineItemMovesTheMarkAndSelectsItsEngine()
+		{
+			using (AddIn addIn = new AddIn("Process.vdx"))
+			{
+				CommandBarPopup engines = (CommandBarPopup)addIn.Find("Lornerio.MultiEngine");
+				Dictionary<string, string> vendors = new Dictionary<string, string>
+				{
+					{ "Lornerio.SetXPDL2", "XPDL" }, { "Lornerio.SetXML", "XML" }, { "Lornerio.SetRTF", "RTF" },
+					{ "Lornerio.SetCSV", "CSV" }, { "Lornerio.SetMSWord", "MSWord" }
+				};
+				Assert.Equal(vendors.Keys.OrderBy(k => k), engines.Controls.Cast<CommandBarControl>().Select(c => c.Tag).OrderBy(k => k));
+				foreach (CommandBarButton item in engines.Controls)
+				{
+					addIn.Click(item.Tag);
+					Assert.Equal(vendors[item.Tag], new ExportContext().CurrentVendor);
+					Assert.Equal(vendors[item.Tag], new VendorContext().Vendor.Replace(" ", ""));
+					Assert.Equal(new[] { item.Tag }, engines.Controls.Cast<CommandBarButton>().Where(c => c.FaceId == 6290).Select(c => c.Tag));
+					Assert.Equal("Export " + new VendorContext().Vendor + "...", addIn.Find("Lornerio.Export").Caption);
+				}
+				Assert.Empty(Messages(addIn).Skip(4));
+			}
+		}
+
+		[Fact]
+		public void FileNetAndALVEROShowTheirOwnMenuItems()
+		{
+			GUIContext gui = new GUIContext();
+			gui.DisplayFilenet = gui.DisplayALVERO = true;
+			try
+			{
+				using (AddIn addIn = new AddIn("Process.vdx"))
+				{
+					Func<string, bool> visible = tag => addIn.Find(tag).Visible;
+
+					addIn.Click("Lornerio.SetFileNetXPDL");
+					Assert.Equal(new[] { true, true, true }, new[] { "Lornerio.ValidateFN", "Lornerio.Advanced", "Lornerio.HelpFN" }.Select(visible));
+					Assert.Equal(new[] { false, false, false, false, false, false }, new[] { "Lornerio.Validate", "Lornerio.Mapping", "Lornerio.Options", "Lornerio.Help", "Lornerio.Contact", "Lornerio.ConfigALVERO" }.Select(visible));
+
+					addIn.Click("Lornerio.SetALVERO");
+					Assert.Equal(new[] { false, true, false, true, true, true, false }, new[] { "Lornerio.Export", "Lornerio.ExportALVERO", "Lornerio.Import", "Lornerio.ImportALVERO", "Lornerio.ConfigALVERO", "Lornerio.Validate", "Lornerio.Advanced" }.Select(visible));
+					Assert.Equal("Export ALVERO...", addIn.Find("Lornerio.ExportALVERO").Caption);
+
+					addIn.Click("Lornerio.SetXML");
+					Assert.Equal(new[] { true, false, true, false, false, true, true }, new[] { "Lornerio.Export", "Lornerio.ExportALVERO", "Lornerio.Import", "Lornerio.ImportALVERO", "Lornerio.ConfigALVERO", "Lornerio.Mapping", "Lornerio.Help" }.Select(visible));
+				}
+			}
+			finally
+			{
+				gui.DisplayFilenet = gui.DisplayALVERO = false;
+			}
+		}
+
+		[Fact]
+		public void DisableMenuItemsSwitchesTheEngineJobs()
+		{
+			using (AddIn addIn = new AddIn("Process.vdx"))
+			{
+				string[] tags = { "Lornerio.Export", "Lornerio.Import", "Lornerio.Mapping", "Lornerio.ConfigALVERO", "Lornerio.Options" };
+				Func<IEnumerable<bool>> enabled = () => tags.Select(tag => addIn.Find(tag).Enabled).ToArray();
+
+				CreateMenu.DisableMenuItems(1);
+				Assert.Equal(new[] { false, false, false, false, true }, enabled());
+				CreateMenu.DisableMenuItems(2);
+				Assert.Equal(new[] { false, false, false, false, true }, enabled());
+				CreateMenu.DisableMenuItems(0);
+				Assert.Equal(new[] { true, false, true, true, true }, enabled());
+				CreateMenu.DisableMenuItems(3);
+				Assert.Equal(new[] { false, false, false, false, true }, enabled());
+			}
+		}
+
+		[Fact]
+		public void StartWithoutAnEngineConfigurationLeavesTheEngineJobsDisabled()
+		{
+			string config = File.ReadAllText(Install("Config.xml"));
+			File.WriteAllText(Install("Config.xml"), System.Text.RegularExpressions.Regex.Replace(config, "Name=\"CurrentVendor\" Value=\"[^\"]*\"", "Name=\"CurrentVendor\" Value=\"Unknown\""));
+			try
+			{
+				using (AddIn addIn = new AddIn("Process.vdx"))
+				{
+					Assert.Contains(addIn.Dialogs.Shown, s => s.Contains("Configuration-Unknown.xml"));
+					Assert.Equal(new[] { false, false, false, true }, new[] { "Lornerio.Export", "Lornerio.Import", "Lornerio.Mapping", "Lornerio.Options" }.Select(tag => addIn.Find(tag).Enabled));
+					Assert.Null(addIn.Find("ShapeContext"));
+				}
+			}
+			finally
+			{
+				File.WriteAllText(Install("Config.xml"), config);
+				frmOptions.Mode = 0;
+			}
+		}
+
+		[Fact]
+		public void OptionsShowTheLanguageAndClearTheReports()
+		{
+			using (AddIn addIn = new AddIn("Process.vdx"))
+			{
+				Directory.CreateDirectory(ExportContext.GetReportsDirectory);
+				string report = Path.Combine(Path.GetFullPath(ExportContext.GetReportsDirectory), "menu-report.html");
+				File.WriteAllText(report, "<html/>");
+				object language = null;
+				addIn.Dialogs.Answer<frmOptions>(f =>
+				{
+					language = Control<ComboBox>(f, "cbLanguageList").SelectedValue;
+					addIn.Dialogs.AnswerMessage(DialogResult.Yes);
+					addIn.Dialogs.While(() => Control<Button>(f, "btnClearReports").PerformClick());
+					Control<Button>(f, "btnOK").PerformClick();
+				});
+				addIn.Click("Lornerio.Options");
+				Assert.Equal("1033", language);
+				Assert.False(File.Exists(report));
+			}
+		}
+
+		[Fact]
+		public void ExportOptionsAreKeptForTheEngine()
+		{
+			using (AddIn addIn = new AddIn("Process.vdx"))
+			{
+				addIn.Click("Lornerio.SetXPDL2");
+				addIn.Dialogs.Answer<frmExtract>(f =>
+				{
+					Control<RadioButton>(f, "rdbtnMetric").Checked = true;
+					Control<RadioButton>(f, "rdbtnVertical").Checked = true;
+					Control<Button>(f, "btnOK").PerformClick();
+				});
+				addIn.Click("Lornerio.ExportOptions");
+				Assert.Equal("Metric", new ExportContext().Units);
+				Assert.Equal("Vertical", new ExportContext().MultiDirection);
+
+				addIn.Dialogs.Answer<frmExtract>(f =>
+				{
+					Control<RadioButton>(f, "rdbtnUS").Checked = true;
+					Control<Button>(f, "btnCancel").PerformClick();
+				});
+				addIn.Click("Lornerio.ExportOptions");
+				Assert.Equal("Metric", new ExportContext().Units);
+			}
+		}
+
+		[Fact]
+		public void ImportOptionsAreKeptForTheEngine()
+		{
+			using (AddIn addIn = new AddIn("Process.vdx"))
+			{
+				addIn.Click("Lornerio.SetXPDL2");
+				bool pagePerProcess = !new VendorContext().CK_ImportCreatePageForEachProcess.BooleanValue;
+				addIn.Dialogs.Answer<frmImportOptions>(f =>
+				{
+					Control<CheckBox>(f, "chkPagePerProcess").Checked = pagePerProcess;
+					Control<Button>(f, "btnOK").PerformClick();
+				});
+				addIn.Click("Lornerio.ImportOptions");
+				Assert.Equal(pagePerProcess, new VendorContext().CK_ImportCreatePageForEachProcess.BooleanValue);
+			}
+		}
+
+		[Fact]
+		public void HelpOnlineAndContactHandTheirAddressesToTheSystem()
+		{
+			using (AddIn addIn = new AddIn("Process.vdx"))
+			{
+				addIn.Click("Lornerio.SetXPDL2");
+				Assert.Equal(new[] { Path.GetFullPath(ExportContext.GetHelpFile) }, Opened(() => addIn.Click("Lornerio.Help")));
+				Assert.True(File.Exists(Path.GetFullPath(ExportContext.GetHelpFile)));
+				Assert.Equal(new[] { "http://www.lornerio.example" }, Opened(() => addIn.Click("Lornerio.Online")));
+				Assert.Equal(new[] { new VendorContext().VendorURL }, Opened(() => addIn.Click("Lornerio.VendOnline")));
+				string[] mail = Opened(() => addIn.Click("Lornerio.Contact"));
+				Assert.Single(mail);
+				Assert.StartsWith("mailto:" + new VendorContext().VendorSupport + "?subject=", mail[0]);
+				Assert.Contains("XPDL", mail[0]);
+				Assert.Empty(Messages(addIn).Skip(4));
+			}
+		}
+
+		[Fact]
+		public void ActivationIsRefusedWithoutTheLicenceComponent()
+		{
+			using (AddIn addIn = new AddIn("Process.vdx"))
+			{
+				addIn.Dialogs.Shown.Clear();
+				addIn.Click("Lornerio.Activate");
+				Assert.StartsWith("frmAuthRequest", addIn.Dialogs.Shown[0]);
+				Assert.Contains(addIn.Dialogs.Shown, s => s.Contains("activation code could not be processed"));
+				bool activated = true;
+				addIn.Dialogs.While(() => activated = Connect.SoftSecurity.bIsActivated);
+				Assert.False(activated);
+			}
+		}
+
+		[Fact]
+		public void AboutShowsTheVersion()
+		{
+			using (AddIn addIn = new AddIn("Process.vdx"))
+			{
+				addIn.Dialogs.Shown.Clear();
+				string version = null;
+				addIn.Dialogs.Answer<frmAbout>(f => version = Control<Label>(f, "LblVersion").Text);
+				addIn.Click("Lornerio.About");
+				Assert.Equal("Version " + new ExportContext().GetVersionString, version);
+				Assert.Empty(Messages(addIn));
+			}
+		}
+
+		[Fact]
+		public void ALVEROConfigurationRemovesAShapeIcon()
+		{
+			GUIContext gui = new GUIContext();
+			gui.DisplayALVERO = true;
+			try
+			{
+				using (AddIn addIn = new AddIn("Process.vdx"))
+				{
+					addIn.Click("Lornerio.SetALVERO");
+					addIn.Dialogs.Shown.Clear();
+					int rows = -1;
+					addIn.Dialogs.Answer<TelveBex.Partner.SpecificUI.frmALVEROConfig>(f =>
+					{
+						DataGrid grid = Control<DataGrid>(f, "dgShapes");
+						rows = ((System.Data.DataSet)grid.DataSource).Tables["shapes"].Rows.Count;
+						Control<Button>(f, "btnOK").PerformClick();
+					});
+					addIn.Click("Lornerio.ConfigALVERO");
+					Assert.True(rows > 0);
+					Assert.Empty(Messages(addIn));
+				}
+			}
+			finally
+			{
+				gui.DisplayALVERO = false;
+			}
+		}
+
+		[Fact]
+		public void UtilitiesAddPagesGoToAPageAndExportThemAsImages()
+		{
+			using (AddIn addIn = new AddIn("Process.vdx"))
+			{
+				Microsoft.Office.Interop.Visio.Document drawing = addIn.App.ActiveDocument;
+				addIn.Dialogs.Answer<frmAddPages>(f =>
+				{
+					Control<NumericUpDown>(f, "numPagesToAdd").Value = 2;
+					Control<Button>(f, "btnOk").PerformClick();
+				});
+				addIn.Click("Lornerio.AddNewPages");
+				Assert.Equal(3, drawing.Pages.Count);
+				Assert.Equal(1, addIn.App.ActivePage.Index);
+
+				addIn.Dialogs.Answer<frmGotoPage>(f =>
+				{
+					Control<ListBox>(f, "lstPages").SelectedIndex = 2;
+					Control<Button>(f, "btnOk").PerformClick();
+				});
+				addIn.Click("Lornerio.GoToPage");
+				Assert.Equal(3, addIn.App.ActivePage.Index);
+
+				string folder = Path.Combine(Path.GetTempPath(), "menu-images");
+				if (Directory.Exists(folder)) Directory.Delete(folder, true);
+				Directory.CreateDirectory(folder);
+				addIn.Dialogs.Answer<frmExportToImage>(f =>
+				{
+					Control<Label>(f, "lblOutputPath").Tag = folder;
+					Control<CheckBox>(f, "chkAllPages").Checked = true;
+					Control<Button>(f, "btnOk").PerformClick();
+				});
+				addIn.Click("Lornerio.ExportToImage");
+				Assert.Equal(drawing.Pages.Cast<Microsoft.Office.Interop.Visio.Page>().Select(p => p.Name + ".jpg").OrderBy(n => n),
+					Directory.GetFiles(folder).Select(Path.GetFileName).OrderBy(n => n));
+				using (System.Drawing.Image image = System.Drawing.Image.FromFile(Path.Combine(folder, drawing.Pages[1].Name + ".jpg")))
+				{
+					Assert.True(image.Width > 0);
+				}
+				Assert.Empty(Messages(addIn).Skip(4));
+			}
+		}
+
+		[Fact]
+		public void UtilitiesCloseTheStencilsThenTheDrawings()
+		{
+			using (AddIn addIn = new AddIn("Process.vdx"))
+			{
+				addIn.App.Documents.OpenEx(Install(Path.Combine("Internal", "Shadow", "Stencils", "9", "BPMN_U.vss")), 4);
+				Func<int> stencilWindows = () => addIn.App.ActiveWindow.Windows.Count;
+				Assert.Equal(1, stencilWindows());
+
+				addIn.Click("Lornerio.CloseAllStencils");
+				Assert.Equal(0, stencilWindows());
+
+				addIn.Click("Lornerio.CloseAllDiagrams");
+				Assert.Equal(0, addIn.App.Documents.Count);
+
+				addIn.Dialogs.Shown.Clear();
+				addIn.Click("Lornerio.AddNewPages");
+				Assert.Equal(1, Messages(addIn).Length);
+			}
+		}
+
+		[Fact]
+		public void QuittingRemovesTheMenu()
+		{
+			using (AddIn addIn = new AddIn("Process.vdx"))
+			{
+				addIn.Dialogs.Shown.Clear();
+				addIn.Dialogs.While(() => addIn.App.Quit());
+				Assert.Empty(addIn.Dialogs.Shown);
+				Assert.Null(addIn.Find("Lornerio.Export"));
+			}
+		}
+	}
+}
