@@ -171,7 +171,7 @@ namespace TelveBex.Tests
 		}
 
 		[Fact]
-		public void OptionsShowTheLanguageAndClearTheReports()
+		public void OptionsShowTheLanguageClearTheReportsAndShowTheConfiguration()
 		{
 			using (AddIn addIn = new AddIn("Process.vdx"))
 			{
@@ -179,16 +179,20 @@ namespace TelveBex.Tests
 				string report = Path.Combine(Path.GetFullPath(ExportContext.GetReportsDirectory), "menu-report.html");
 				File.WriteAllText(report, "<html/>");
 				object language = null;
+				string[] opened = null;
 				addIn.Dialogs.Answer<frmOptions>(f =>
 				{
 					language = Control<ComboBox>(f, "cbLanguageList").SelectedValue;
 					addIn.Dialogs.AnswerMessage(DialogResult.Yes);
 					addIn.Dialogs.While(() => Control<Button>(f, "btnClearReports").PerformClick());
+					addIn.Dialogs.AnswerMessage(DialogResult.Yes);
+					opened = Opened(() => addIn.Dialogs.While(() => Control<Button>(f, "btnViewConfig").PerformClick()));
 					Control<Button>(f, "btnOK").PerformClick();
 				});
 				addIn.Click("Lornerio.Options");
 				Assert.Equal("1033", language);
 				Assert.False(File.Exists(report));
+				Assert.Equal(new[] { Install("Config.xml") }, opened);
 			}
 		}
 

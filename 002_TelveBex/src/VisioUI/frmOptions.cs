@@ -504,10 +504,11 @@ namespace TelveBex.VisioUI
                 if (DialogResult.Yes == MessageBox.Show(messageString, GUILanguage.Instance.GetMessageString("titleVelteviaExporter"), MessageBoxButtons.YesNo, MessageBoxIcon.Question))
                 {
                     // Quoted so an install path with spaces reaches WordPad as one argument.
-                    string configFileName = "\"" + ExportContext.GetInstallDirectory + ExportContext.ConfigFile + "\"";
+                    string configFileName = "\"" + Path.GetFullPath(ExportContext.GetInstallDirectory + ExportContext.ConfigFile) + "\"";
                     // Process.Start does not wait for the editor, so the flag below is set whether
-                    // or not the file is actually changed.
-                    Process.Start(new ProcessStartInfo("WordPad.exe", configFileName));
+                    // or not the file is actually changed. Unix has no WordPad; the system's opener
+                    // takes its place.
+                    Process.Start(new ProcessStartInfo(Environment.OSVersion.Platform == PlatformID.Unix ? "xdg-open" : "WordPad.exe", configFileName));
                     CreateMenu.Global.MainConfigFileChanged = true;
                     MessageBox.Show(GUILanguage.Instance.GetMessageString("msgIfYouMake"), GUILanguage.Instance.GetMessageString("titleVelteviaExporter"), MessageBoxButtons.OK, MessageBoxIcon.Information);
                 }
