@@ -106,14 +106,14 @@ namespace TelveBex.Reporting.HTML
 		}
 		protected override void WriteTableOfContents()
 		{
-			int itmp = 0;			
+			int itmp = 1;			
 			
 			_xmlWriter.WriteRaw("<h5><a href=#Sec" + itmp + ">" + GUILanguage.Instance.GetMessageString("msgLineValidation")+"</a></h5>");
 			itmp++;
 
 			if(GuiContext.BPMN_Validation)
 				_xmlWriter.WriteRaw("<h5><a href=#Sec" + itmp + ">" + GUILanguage.Instance.GetMessageString("msgBPMNValidation")+"</a></h5>");
-			// Incremented even when BPMN is skipped, so the mapping link always uses index 2.
+			// Incremented even when BPMN is skipped, so the mapping link always uses index 3.
 			itmp++;
 
 			_xmlWriter.WriteRaw("<h5><a href=#Sec" + itmp + ">" + GUILanguage.Instance.GetMessageString("msgMappingValidation")+"</a></h5>");

@@ -143,7 +143,7 @@ namespace TelveBex.Reporting.HTML
 			{
 				if(_ReportData != null && _ReportData.Rows.Count>0)
 				{
-					int curPageNum =0;
+					int curPageNum =1;
 					
 					// One row per distinct section name, in ascending order, so each section is
 					// written exactly once.

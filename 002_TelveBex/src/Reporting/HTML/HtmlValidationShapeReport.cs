@@ -177,7 +177,7 @@ namespace TelveBex.Reporting.HTML
 				// and the drawing explorer tip are written in either case.
 				if(this._ReportData != null && this._ReportData.Rows.Count > 0)
 				{
-					int i = 0;
+					int i = 1;
 					// Sections are taken from a distinct, ascending list of section names, so each
 					// page appears once and in the same order as in the table of contents.
 					DataTable distinctSect = Utilities.DistinctTable(this._ReportData, "SectionName", "ASC");
