@@ -1,0 +1,176 @@
+using System;
+using System.Reflection;
+using System.Windows.Forms;
+using Microsoft.Office.Core;
+using TelveBex.AttributesUI;
+using TelveBex.Engine.Context;
+using Xunit;
+using Visio = Microsoft.Office.Interop.Visio;
+
+namespace TelveBex.Tests
+{
+	public class AttributeTests
+	{
+		private const string Performer = "Prop.ZAttr_79fb6a02_6feb_554f_b07d_3b9bc57c57ea_0";
+		private const string Author = "Prop.ZAttr_68efe028_a7ef_5225_8b8c_63e097ade6f5_0";
+
+		/// <summary>
+		/// The add-in loaded as into a new Visio: the context items, which it adds once per Visio
+		/// process, are added to this Visio's command bar too.
+		/// </summary>
+		private static AddIn Load()
+		{
+			typeof(CreateMenu).GetField("_bAttrMenuAdded", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
+			AddIn addIn = new AddIn("Process.vdx");
+			Idle();
+			return addIn;
+		}
+
+		/// <summary>The add-in with Process.vdx open and the XML engine (BPMN shapes file) selected.</summary>
+		private static AddIn Open()
+		{
+			AddIn addIn = Load();
+			addIn.Click("Lornerio.SetXML");
+			return addIn;
+		}
+
+		/// <summary>Visio has finished the click and is idle again.</summary>
+		private static void Idle()
+		{
+			Application.RaiseIdle(EventArgs.Empty);
+		}
+
+		private static bool Visible(AddIn addIn, string tag)
+		{
+			return ((CommandBarControl)addIn.Find(tag)).Visible;
+		}
+
+		/// <summary>Clicks the context item; the attribute form gets the value typed into its first attribute and OK.</summary>
+		private static void Edit(AddIn addIn, string tag, string value)
+		{
+			addIn.Dialogs.Answer<frmFillShapeAttributes>(f =>
+			{
+				// A form that offers no attribute is left unanswered (Cancel).
+				foreach (Control attribute in f.Controls.Find("attrVal0_0", true))
+				{
+					attribute.Text = value;
+					((Button)f.Controls.Find("bOK", true)[0]).PerformClick();
+				}
+			});
+			addIn.Click(tag);
+			Idle();
+		}
+
+		/// <summary>Clicks the context item and returns what the attribute form shows in its first attribute.</summary>
+		private static string Shown(AddIn addIn, string tag)
+		{
+			string shown = null;
+			addIn.Dialogs.Answer<frmFillShapeAttributes>(f =>
+			{
+				foreach (Control attribute in f.Controls.Find("attrVal0_0", true)) shown = attribute.Text;
+			});
+			addIn.Click(tag);
+			Idle();
+			return shown;
+		}
+
+		private static string Value(Visio.Shape shape, string cell)
+		{
+			return shape.get_CellsU(cell).get_ResultStr(Visio.VisUnitCodes.visUnitsString);
+		}
+
+		[Fact]
+		public void ShapeAttributesAreOfferedForTheSelectedShapeAndKeptInItsCells()
+		{
+			using (AddIn addIn = Open())
+			{
+				Visio.Shape task = addIn.App.ActivePage.Shapes.get_ItemFromID(2);
+				addIn.App.ActiveWindow.Select(task, 2);
+				Assert.True(Visible(addIn, "ShapeContext"));
+				Assert.False(Visible(addIn, "FileContext"));
+				Assert.False(Visible(addIn, "ProcessContext"));
+
+				Edit(addIn, "ShapeContext", "Alice");
+
+				Assert.Equal("Alice", Value(task, Performer));
+				Assert.Equal("Performer", Value(task, Performer + ".Label"));
+				Assert.Equal("Alice", Shown(addIn, "ShapeContext"));
+			}
+		}
+
+		[Fact]
+		public void FileAttributesAreKeptOnTheDocumentSheet()
+		{
+			using (AddIn addIn = Open())
+			{
+				addIn.App.ActiveWindow.DeselectAll();
+				Assert.False(Visible(addIn, "ShapeContext"));
+				Assert.True(Visible(addIn, "FileContext"));
+
+				Edit(addIn, "FileContext", "Bob");
+
+				Assert.Equal("Bob", Value(addIn.App.ActiveDocument.DocumentSheet, Author));
+				Assert.Equal("Bob", Shown(addIn, "FileContext"));
+			}
+		}
+
+		[Fact]
+		public void ProcessAttributesAreKeptOnTheDocumentSheetUnderThePage()
+		{
+			using (AddIn addIn = Open())
+			{
+				addIn.App.ActiveWindow.DeselectAll();
+				Assert.True(Visible(addIn, "ProcessContext"));
+
+				Edit(addIn, "ProcessContext", "Carol");
+
+				// One property row per process, labelled with the page's id, holding its attributes as XML.
+				Visio.Shape sheet = addIn.App.ActiveDocument.DocumentSheet;
+				string stored = null;
+				for (short row = 0; row < sheet.get_RowCount((short)Visio.VisSectionIndices.visSectionProp); row++)
+				{
+					Visio.Cell value = sheet.get_CellsSRC((short)Visio.VisSectionIndices.visSectionProp, row, (short)Visio.VisCellIndices.visCustPropsValue);
+					if (Value(sheet, "Prop." + value.RowNameU + ".Label") == addIn.App.ActivePage.ID.ToString()) stored = Value(sheet, "Prop." + value.RowNameU);
+				}
+				Assert.Contains("name=\"Owner\"", stored);
+				Assert.Contains("Carol", stored);
+				Assert.Equal("Carol", Shown(addIn, "ProcessContext"));
+			}
+		}
+
+		[Fact]
+		public void FileNetEditsShapeAttributesInItsOwnForm()
+		{
+			GUIContext gui = new GUIContext();
+			gui.DisplayFilenet = true;
+			try
+			{
+				using (AddIn addIn = Load())
+				{
+					addIn.Click("Lornerio.SetFileNetXPDL");
+					Visio.Shape task = addIn.App.ActivePage.Shapes.get_ItemFromID(2);
+					addIn.App.ActiveWindow.Select(task, 2);
+					object name = null;
+					addIn.Dialogs.Answer<frmSpecificAttributes>(f =>
+					{
+						foreach (System.Data.DataRowView attribute in (System.Data.DataView)((DataGrid)f.Controls.Find("dgAttributes", true)[0]).DataSource)
+						{
+							name = attribute["Name"];
+							attribute["Value"] = "Dave";
+						}
+						((Button)f.Controls.Find("btnOK", true)[0]).PerformClick();
+					});
+					addIn.Click("ShapeContext");
+					Idle();
+
+					Assert.Equal("Performer", name);
+					Assert.Equal("Dave", Value(task, Performer));
+				}
+			}
+			finally
+			{
+				gui.DisplayFilenet = false;
+			}
+		}
+	}
+}
