@@ -713,7 +713,7 @@ namespace TelveBex.MappingUI
                 DirectoryInfo directoryInfo = new DirectoryInfo( firstPriorityStencilDirectory);
                 // Only files ending in "_m.vss" or "_u.vss" in this one directory are listed. The
                 // file order, and with it each ID, follows the order GetFiles returns.
-                FileInfo[] velteviaStencil = directoryInfo.GetFiles( "*_" + units + ".vss");
+                FileInfo[] velteviaStencil = directoryInfo.GetFiles( "*_" + units.ToUpper() + ".vss");
 				
                 // One properties object is reused for every file, so each Open must be paired with
                 // Close before the next file is opened.

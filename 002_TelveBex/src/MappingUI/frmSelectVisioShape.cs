@@ -244,7 +244,7 @@ namespace TelveBex.MappingUI
 					}
 
 					DirectoryInfo pDirInfo = new DirectoryInfo(StencilDirectory);
-					FileInfo[] pFileInfo = pDirInfo.GetFiles("*_" + UnitsType + ".vss");
+					FileInfo[] pFileInfo = pDirInfo.GetFiles("*_" + UnitsType.ToUpper() + ".vss");
 					
 					foreach (FileInfo pFInfo in pFileInfo) 
 					{

@@ -469,7 +469,7 @@ namespace TelveBex.MappingUI
                         break;
                 }
 
-                fileextension = "*_" + fileextension + ".vss";
+                fileextension = "*_" + fileextension.ToUpper() + ".vss";
 
                 openstencils = new OpenFileDialog();
                 

@@ -776,7 +776,7 @@ namespace TelveBex.VisioUI
 				
 				DirectoryInfo di			= new DirectoryInfo(stencilDirectory);
 				// Only files named "*_m.vss" or "*_u.vss" are listed, matching the unit system.
-				FileInfo[] uiDirFiles		= di.GetFiles("*_" + unit + ".vss");
+				FileInfo[] uiDirFiles		= di.GetFiles("*_" + unit.ToUpper() + ".vss");
 				
 				foreach (FileInfo fileItem in uiDirFiles) 
 				{

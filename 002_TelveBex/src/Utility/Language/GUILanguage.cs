@@ -416,7 +416,7 @@ namespace TelveBex.Utility.Language
 
             if (dir != null)
             {
-                int index = dir.LastIndexOf("\\");
+                int index = dir.LastIndexOf(Path.DirectorySeparatorChar);
                 if (index != -1)
                 {
                     dir = dir.Substring(0, index + 1);
@@ -442,6 +442,12 @@ namespace TelveBex.Utility.Language
             {
                 process = Process.GetCurrentProcess();
                 exePathName = process.MainModule.FileName;
+                // Under Mono the main module is the runtime itself; the host program is the one
+                // it runs, from the application's folder.
+                if (Type.GetType("Mono.Runtime") != null)
+                {
+                    exePathName = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, AppDomain.CurrentDomain.FriendlyName);
+                }
             }
             catch (Exception ex)
             {
@@ -514,7 +520,7 @@ namespace TelveBex.Utility.Language
                 string visioBaseStencilPath = GetVisioExeName();
                 if (visioBaseStencilPath != null)
                 {
-                    int index = visioBaseStencilPath.LastIndexOf("\\");
+                    int index = visioBaseStencilPath.LastIndexOf(Path.DirectorySeparatorChar);
                     if (index != -1)
                     {
                         visioBaseStencilPath = visioBaseStencilPath.Substring(0, index + 1);
