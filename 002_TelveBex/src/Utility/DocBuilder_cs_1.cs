@@ -496,7 +496,7 @@ namespace TelveBex.Utility
             {
 			    // The COM reference is released even when Close fails, so the caller must not use
 			    // doc after this call.
-			    System.Runtime.InteropServices.Marshal.ReleaseComObject(doc);
+			    if (System.Runtime.InteropServices.Marshal.IsComObject(doc)) System.Runtime.InteropServices.Marshal.ReleaseComObject(doc);
                 doc=null;
              }
 
@@ -549,7 +549,7 @@ namespace TelveBex.Utility
                     object objOriginalFormat = System.Reflection.Missing.Value;
                     object objRoutingSlip = System.Reflection.Missing.Value;
                     appWord.Quit(ref doNotSaveChanges, ref objOriginalFormat, ref objRoutingSlip);
-                    System.Runtime.InteropServices.Marshal.ReleaseComObject(appWord);
+                    if (System.Runtime.InteropServices.Marshal.IsComObject(appWord)) System.Runtime.InteropServices.Marshal.ReleaseComObject(appWord);
                     appWord = null;
                     _Initialized = false;
                 }
