@@ -598,7 +598,8 @@ namespace Microsoft.Office.Interop.Word
 		/// <summary>A picture from an image file, kept as PNG with its size.</summary>
 		internal static PictureData ReadPicture(string fileName)
 		{
-			using (Image image = Image.FromFile(fileName))
+			using (Stream file = File.OpenRead(fileName))
+			using (Image image = Image.FromStream(file))
 			using (MemoryStream png = new MemoryStream())
 			{
 				image.Save(png, ImageFormat.Png);

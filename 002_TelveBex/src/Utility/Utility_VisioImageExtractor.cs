@@ -174,7 +174,7 @@ namespace TelveBex.Utility
 
             public static System.Drawing.Image IPictureToImage(stdole.StdPicture picture)
             {
-                return AxHost.GetPictureFromIPicture(picture);
+                return System.Runtime.InteropServices.Marshal.IsComObject(picture) ? AxHost.GetPictureFromIPicture(picture) : picture.Image;
             }
         }//private sealed class VsioImageConverter : AxHost
 

@@ -809,7 +809,7 @@ namespace TelveBex.Partner.Export
 				System.Drawing.Image img=VisioImageExtractor.GetImage(picture,prefW,prefH);
 				if(img != null)
 				{
-					img.Save(tempFile,System.Drawing.Imaging.ImageFormat.Png);
+					img.Save(tempFile.Replace('\\', Path.DirectorySeparatorChar),System.Drawing.Imaging.ImageFormat.Png);
 					_DocBuilder.ReplaceWithImage(token,tempFile,text);
 				}
 			}
