@@ -496,9 +496,9 @@ namespace TelveBex.Utility
 			try
 			{
 				// Drive paths like "C:" and UNC paths like "\\server" count as absolute. Anything
-				// shorter than 2 characters does not.
+				// shorter than 2 characters does not. Where the OS roots paths at "/", so does that.
 				if (pathFile.Length < 2) return false;
-				return pathFile.Substring(1,1).Equals(":") || pathFile.Substring(0,2).Equals(@"\\");
+				return pathFile.Substring(1,1).Equals(":") || pathFile.Substring(0,2).Equals(@"\\") || (Path.DirectorySeparatorChar == '/' && pathFile.StartsWith("/"));
 
 			}
 			catch(Exception e)
