@@ -2179,12 +2179,12 @@ namespace TelveBex
                     {
                         switch (Vendor)
                         {
-                            // Only these four vendors call readFileIn. Fujitsu passes the options
-                            // step but is not read here.
+                            // The vendors that passed the options step read their file.
                             case "XPDL":
                             case "FileNet":
                             case "BPMN":
                             case "ALVERO":
+                            case "Fujitsu":
                                 bResult = vendorImport.readFileIn(TheApplication);
 
                                 // A false result leads to the report prompt. Answering yes sets
