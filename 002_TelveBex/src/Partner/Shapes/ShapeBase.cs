@@ -652,7 +652,12 @@ namespace TelveBex.Partner.Shapes
         /// </summary>
         private XmlNode findInputMapping(XmlElement element, DataMapping mapping)
         {
+            // An importer that names the target shape only gives its id through the shapes file.
             string sTargetID = structure.getNodeMappedId(element);
+            if (sTargetID.Length == 0 && structure.getNodeMappedName(element).Length > 0)
+            {
+                sTargetID = CreateMenu.Global.DataShapesDoc.GetShapeIDCL(structure.getNodeMappedName(element));
+            }
             if (mapping == null || sTargetID.Length == 0)
             {
                 return null;
