@@ -176,7 +176,7 @@ namespace TelveBex.Partner.Export
 		private void WriteNote(XmlElement nodeElement, Structure structure)
 		{
 			xmlWriter.WriteStartElement("Note");
-			xmlWriter.WriteAttributeString("shape", resolveNoteShape(structure.getNodeMappedName(nodeElement)));
+			xmlWriter.WriteAttributeString("shape", resolveNoteShape(structure.getNodeMappedName(nodeElement).ToUpper()));
 			xmlWriter.WriteAttributeString("x", structure.getNodeXPixelCornerPos(nodeElement).ToString());
 			xmlWriter.WriteAttributeString("y", structure.getNodeYPixelCornerPos(nodeElement).ToString());
 			xmlWriter.WriteAttributeString("width", structure.getNodePixelWidth(nodeElement).ToString());
@@ -202,8 +202,7 @@ namespace TelveBex.Partner.Export
 		}
 
 		/// <summary>
-		/// Matching is case-sensitive and uses the upper-case names. Any other value gives an empty
-		/// shape attribute.
+		/// Takes the upper-case mapped name. Any other value gives an empty shape attribute.
 		/// </summary>
 		private static string resolveNoteShape(string note)
 		{
@@ -605,7 +604,7 @@ namespace TelveBex.Partner.Export
 				xmlWriter.WriteAttributeString("y", structure.getNodeYPixelCornerPos(nodeElement).ToString());
 				xmlWriter.WriteAttributeString("width", structure.getNodePixelWidth(nodeElement).ToString());
 				xmlWriter.WriteAttributeString("height", structure.getNodePixelHeight(nodeElement).ToString());
-				xmlWriter.WriteAttributeString("template", resolveSplitTemplate(structure.getNodeMappedName(nodeElement)));
+				xmlWriter.WriteAttributeString("template", resolveSplitTemplate(structure.getNodeMappedName(nodeElement).ToUpper()));
 				xmlWriter.WriteElementString("Label", structure.getNodeName(nodeElement));
 				xmlWriter.WriteElementString("ConnectorType", structure.getNodeMappedName(nodeElement));
 				xmlWriter.WriteEndElement();
@@ -613,8 +612,7 @@ namespace TelveBex.Partner.Export
 		}
 
 		/// <summary>
-		/// The mapped name is passed in without being upper-cased. Only the exact upper-case names
-		/// produce a template, and anything else gives an empty string.
+		/// Takes the upper-case mapped name. Anything else gives an empty string.
 		/// </summary>
 		private string resolveSplitTemplate(string mappedName)
 		{
