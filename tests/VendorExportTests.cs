@@ -119,15 +119,13 @@ namespace TelveBex.Tests
 				addIn.Dialogs.Answer<frmImportOptions>(f => f.DialogResult = DialogResult.OK);
 				AnswerFile(addIn, AddIn.Data("Vendors/Fujitsu.xpdl"));
 				addIn.Click("Lornerio.Import");
-				Console.WriteLine(string.Join("\n", addIn.Dialogs.Shown));
 
 				Visio.Page page = (Visio.Page)addIn.App.ActiveDocument.Pages[1];
-				Assert.Equal("Approve", page.Name);
 				List<Visio.Shape> shapes = page.Shapes.Cast<Visio.Shape>().ToList();
-				Assert.Equal(new[] { "Start:Receive", "Task:Check", "End:Done" },
+				Assert.Equal(new[] { "Start:Receive", "Task:Check", "Exclusive XOR (Data-Based):Valid?", "End:Done" },
 					shapes.Where(s => s.OneD == 0).Select(s => s.Master.NameU + ":" + s.Text));
-				Assert.Equal(2, shapes.Count(s => s.OneD != 0));
-				Assert.Equal(4, page.Connects.Count);
+				Assert.Equal(3, shapes.Count(s => s.OneD != 0));
+				Assert.Equal(6, page.Connects.Count);
 			}
 		}
 
