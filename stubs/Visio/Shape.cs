@@ -42,7 +42,7 @@ namespace Microsoft.Office.Interop.Visio
 		public short OneD { get { return sheet.Row((short)VisSectionIndices.visSectionObject, (short)VisRowIndices.visRowXForm1D, false) != null ? (short)-1 : (short)0; } }
 		public Shapes Shapes { get { return shapes; } }
 		public Page ContainingPage { get { return page; } }
-		public Shape ContainingShape { get { return parent ?? (page != null ? page.PageSheet : null); } }
+		public Shape ContainingShape { get { return parent ?? (page != null ? page.pageSheet : null); } }
 		public Master Master { get { return master; } }
 		public Shape MasterShape { get { return masterShape; } }
 		public Characters Characters { get { return new Characters(this); } }

@@ -495,10 +495,12 @@ namespace TelveBex.Utility
 		{
 			try
 			{
-				// Drive paths like "C:" and UNC paths like "\\server" count as absolute. Anything
-				// shorter than 2 characters does not. Where the OS roots paths at "/", so does that.
+				// Drive paths like "C:" and UNC paths like "\\server" count as absolute, and so do
+				// paths from the root where the OS separator is "/". Anything shorter than 2
+				// characters does not.
 				if (pathFile.Length < 2) return false;
-				return pathFile.Substring(1,1).Equals(":") || pathFile.Substring(0,2).Equals(@"\\") || (Path.DirectorySeparatorChar == '/' && pathFile.StartsWith("/"));
+				return pathFile.Substring(1,1).Equals(":") || pathFile.Substring(0,2).Equals(@"\\")
+					|| (Path.DirectorySeparatorChar == '/' && pathFile.StartsWith("/"));
 
 			}
 			catch(Exception e)
