@@ -450,14 +450,14 @@ namespace TelveBex.MappingUI
                 }
                 else
                 {
-                    pictureVisio.Image = Image.FromFile(ExportContext.GetImagesDirectory + UnknownImage);
+                    pictureVisio.Image = Image.FromFile(Path.GetFullPath(ExportContext.GetImagesDirectory + UnknownImage));
                 }
             }
             catch 
             {
                 try
                 {
-                    pictureVisio.Image = Image.FromFile(ExportContext.GetImagesDirectory + UnknownImage);
+                    pictureVisio.Image = Image.FromFile(Path.GetFullPath(ExportContext.GetImagesDirectory + UnknownImage));
                 }
                 catch 
                 {

@@ -644,7 +644,7 @@ namespace TelveBex.MappingUI
 					// released.
 					if (this.pictureAMTarget.Image != null)
 						this.pictureAMTarget.Image.Dispose();
-					this.pictureAMTarget.Image = System.Drawing.Image.FromFile(this.GetTargetShapeIcon(this._PassThroughVendorConfig.GetFullIconsDirectory, this.dataPassThru, this.comboAMTargetShape.SelectedValue.ToString()));
+					this.pictureAMTarget.Image = System.Drawing.Image.FromFile(System.IO.Path.GetFullPath(this.GetTargetShapeIcon(this._PassThroughVendorConfig.GetFullIconsDirectory, this.dataPassThru, this.comboAMTargetShape.SelectedValue.ToString())));
 				}
 			}
 			catch
@@ -653,7 +653,7 @@ namespace TelveBex.MappingUI
 				// image file, then the embedded resource, then no image.
 				try
 				{
-					this.pictureAMTarget.Image = System.Drawing.Image.FromFile(ExportContext.GetImagesDirectory + UnknownImage);
+					this.pictureAMTarget.Image = System.Drawing.Image.FromFile(System.IO.Path.GetFullPath(ExportContext.GetImagesDirectory + UnknownImage));
 				}
 				catch
 				{

@@ -306,7 +306,7 @@ namespace TelveBex.MappingUI {
                 // Used when the stencil or shape cannot be found, the shape has no picture, or
                 // extraction returns null. The path is the images directory joined directly to
                 // _UnknownImage, so the directory value has to end with a separator.
-                return (System.Drawing.Image.FromFile(TelveBex.Engine.Context.ExportContext.GetImagesDirectory + _UnknownImage));
+                return (System.Drawing.Image.FromFile(Path.GetFullPath(TelveBex.Engine.Context.ExportContext.GetImagesDirectory + _UnknownImage)));
             }
             catch (Exception) {
                 throw;

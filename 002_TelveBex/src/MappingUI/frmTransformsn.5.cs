@@ -657,14 +657,14 @@ namespace TelveBex.MappingUI
           // The old image is disposed before it is replaced. Image.FromFile keeps the file locked
           // until the image is disposed.
           if (pictureTarget.Image != null) pictureTarget.Image.Dispose();
-          pictureTarget.Image = Image.FromFile(GetTargetShapeIcon(VendorContext.GetIconsDirectory, _dataShapes, comboTargetShape.SelectedValue.ToString()));
+          pictureTarget.Image = Image.FromFile(Path.GetFullPath(GetTargetShapeIcon(VendorContext.GetIconsDirectory, _dataShapes, comboTargetShape.SelectedValue.ToString())));
         }
       }
       catch
       {
         try
         {
-          pictureTarget.Image = Image.FromFile(ExportContext.GetImagesDirectory + UnknownImage);
+          pictureTarget.Image = Image.FromFile(Path.GetFullPath(ExportContext.GetImagesDirectory + UnknownImage));
         }
         catch
         {

@@ -30,6 +30,7 @@ namespace TelveBex.MappingUI
 			try
 			{
 				table = dataSet.Tables[tablename];
+				grid.SetDataBinding(null, null);
 				table.Rows.Clear();
                 rownodes = rootnode.SelectNodes("./Shape");
                 shapeNames = comboTargetShape.DataSource as DataView;

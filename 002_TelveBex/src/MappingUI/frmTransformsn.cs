@@ -150,7 +150,7 @@ namespace TelveBex.MappingUI
 		/// This is the lower bound for date attribute values. Like MAXDateTime it is a mutable
 		/// static, so every instance of the form shares whatever value it holds.
 		/// </summary>
-		public  static System.DateTime MINDateTime = new System.DateTime(1752, 1, 1, 0, 0, 0, 0);
+		public  static System.DateTime MINDateTime = new System.DateTime(1753, 1, 1, 0, 0, 0, 0);
 		private System.Windows.Forms.GroupBox grpAttrTranslations;
 		private System.Windows.Forms.CheckBox chkbxReadIn;
 		private System.Windows.Forms.GroupBox grpRoundTrip;
@@ -163,10 +163,11 @@ namespace TelveBex.MappingUI
 		private System.Windows.Forms.MenuItem mnuItemExport;
 		private System.Windows.Forms.MenuItem mnuItemImport;
 		/// <summary>
-		/// This upper bound falls at midnight on 31 December 9999. Any time later that same day is
-		/// greater than MAXDateTime, so a check against it would reject it.
+		/// This upper bound falls at midnight on 31 December 9998, the last day a DateTimePicker
+		/// takes. Any time later that same day is greater than MAXDateTime, so a check against it
+		/// would reject it.
 		/// </summary>
-		public  static System.DateTime MAXDateTime = new System.DateTime(9999, 12, 31, 0, 0, 0, 0);
+		public  static System.DateTime MAXDateTime = new System.DateTime(9998, 12, 31, 0, 0, 0, 0);
 		/// <summary>
 		/// "other" is the catch-all name for a shape that has no explicit mapping. Changing it
 		/// alters which entries are treated as the fallback.

@@ -1739,8 +1739,8 @@ namespace TelveBex.Utility
                 if (qshowableColumns < 1) return; 
 
                 //Adjust for the existance of a vertical scroll bars
-                FieldInfo fi = grid.GetType().GetField("vertScrollBar", BindingFlags.Instance | BindingFlags.NonPublic);
-                ScrollBar vsb = (ScrollBar)fi.GetValue(grid);
+                PropertyInfo fi = grid.GetType().GetProperty("VertScrollBar", BindingFlags.Instance | BindingFlags.NonPublic);
+                ScrollBar vsb = (ScrollBar)fi.GetValue(grid, null);
 
                 if (vsb != null && vsb.Visible)
                 {
