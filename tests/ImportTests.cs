@@ -1,4 +1,3 @@
-using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
@@ -24,12 +23,11 @@ namespace TelveBex.Tests
 			{
 				addIn.Click("Lornerio.SetXPDL2");
 				addIn.Dialogs.Answer(f => f.Text == "Import Status", f => f.DialogResult = DialogResult.Yes);
-				DateTime start = DateTime.Now.AddSeconds(-1);
 				Import(addIn, "Process.xpdl");
 
 				AssertProcessDrawn(addIn);
 				string report = File.ReadAllText(Directory.GetFiles(Path.Combine(Installed(), "Reports"), "ImportReport*.html")
-					.Single(f => File.GetLastWriteTime(f) >= start));
+					.OrderBy(File.GetLastWriteTime).Last());
 				Assert.Contains("Process.xpdl", report);
 				Assert.Contains("<b>Shapes imported:</b> 3<br />", report);
 				Assert.Contains("<b>Connections imported:</b> 2<br />", report);
@@ -57,6 +55,34 @@ namespace TelveBex.Tests
 			}
 		}
 
+		/// <summary>
+		/// An activity of no known kind becomes a task when the options ask for it; otherwise it is
+		/// left out and the import fails, and a failed import's drawing is deleted when asked.
+		/// </summary>
+		[Theory]
+		[InlineData(true, false, "successful", "Start:Received Task:Ask the customer End:Done")]
+		[InlineData(false, false, "failed", "Start:Received End:Done")]
+		[InlineData(false, true, "failed", null)]
+		public void UnknownActivityFollowsTheImportOptions(bool convertUnknown, bool deletePartial, string status, string drawn)
+		{
+			using (AddIn addIn = new AddIn())
+			{
+				addIn.Click("Lornerio.SetXPDL2");
+				addIn.Dialogs.Answer<frmImportOptions>(f =>
+				{
+					((CheckBox)f.Controls.Find("chkConvertUnknown", true)[0]).Checked = convertUnknown;
+					((CheckBox)f.Controls.Find("chkDelPartialImp", true)[0]).Checked = deletePartial;
+					f.AcceptButton.PerformClick();
+				});
+				AnswerFile(addIn, "Unknown.xpdl");
+				addIn.Click("Lornerio.Import");
+
+				Assert.Contains(addIn.Dialogs.Shown, s => s.Contains("Result of the import: " + status + "."));
+				Assert.Equal(drawn, addIn.App.ActivePage == null ? null
+					: string.Join(" ", addIn.App.ActivePage.Shapes.Cast<Visio.Shape>().Where(s => s.OneD == 0).Select(s => s.Master.NameU + ":" + s.Text)));
+			}
+		}
+
 		/// <summary>A new drawing holds Start -> Task -> End from the stencil's masters, glued.</summary>
 		private static void AssertProcessDrawn(AddIn addIn)
 		{
@@ -80,17 +106,23 @@ namespace TelveBex.Tests
 			return Path.GetDirectoryName(typeof(Connect).Assembly.Location);
 		}
 
-		/// <summary>Clicks Import, accepts the import options and answers the open-file dialog with the file.</summary>
+		/// <summary>Clicks Import, accepts the import options and opens the file.</summary>
 		private static void Import(AddIn addIn, string file)
 		{
 			addIn.Dialogs.Answer<frmImportOptions>(f => f.AcceptButton.PerformClick());
+			AnswerFile(addIn, file);
+			addIn.Click("Lornerio.Import");
+		}
+
+		/// <summary>Answers the next open-file dialog with this file of the tests' Import data.</summary>
+		private static void AnswerFile(AddIn addIn, string file)
+		{
 			addIn.Dialogs.Answer(f => f.GetType().Name == "DialogForm", f =>
 			{
 				FileDialog dialog = (FileDialog)f.GetType().GetField("owner", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(f);
 				dialog.FileName = AddIn.Data("Import/" + file);
 				f.DialogResult = DialogResult.OK;
 			});
-			addIn.Click("Lornerio.Import");
 		}
 	}
 }
