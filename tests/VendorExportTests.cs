@@ -5,7 +5,6 @@ using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
 using System.Xml;
-using Microsoft.Office.Core;
 using TelveBex.Engine.Context;
 using TelveBex.VisioUI;
 using Xunit;
