@@ -106,6 +106,7 @@ namespace TelveBex.Tests
 				Assert.Contains(addIn.Dialogs.Shown, s => s.StartsWith("DialogForm"));
 				Assert.Equal(documents, addIn.App.Documents.Count);
 			}
+			File.Delete(file);
 		}
 
 		[Fact]
