@@ -378,12 +378,12 @@ namespace TelveBex.Partner.Export
 				System.Windows.Forms.Application.DoEvents();
 
 				// The progress form runs its own message loop on a separate thread so it stays
-				// responsive while DoWriting blocks this one. The short sleep gives that thread a
-				// chance to start before writing begins.
+				// responsive while DoWriting blocks this one. Writing begins once that thread has
+				// created the form, which TestCancel asks.
 				threadProg=new System.Threading.Thread(new System.Threading.ThreadStart(LauchProgressWindow));//launch progress window thread
 				threadProg.Start();
 
-				System.Threading.Thread.Sleep(1);
+				while(_frmProg == null) System.Threading.Thread.Sleep(1);
 
 				this.DoWriting();
 
@@ -1772,8 +1772,7 @@ namespace TelveBex.Partner.Export
 
 		/// <summary>
 		/// Throws CancelException once the user cancels in the progress window. Each writer
-		/// rethrows it unchanged so it reaches writeFileOut, which returns true. This assumes
-		/// _frmProg has been created by the progress thread before the first call.
+		/// rethrows it unchanged so it reaches writeFileOut, which returns true.
 		/// </summary>
 		private void TestCancel()
 		{
