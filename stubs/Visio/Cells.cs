@@ -177,12 +177,24 @@ namespace Microsoft.Office.Interop.Visio
 			SheetRow row = Row(s, r, create);
 			if (row == null) return null;
 			Cell cell;
-			if (!row.cells.TryGetValue(c, out cell) && create)
+			string defaultFormula = DefaultFormula(s, r, c);
+			if (!row.cells.TryGetValue(c, out cell) && (create || defaultFormula != null))
 			{
 				cell = new Cell(owner, row, c);
+				cell.Formula = defaultFormula;
 				row.cells[c] = cell;
 			}
 			return cell;
+		}
+
+		// the formula a shape's cell has when neither the shape nor its master sets it: like Visio,
+		// the local pin sits at the middle of the shape
+		static string DefaultFormula(short s, short r, short c)
+		{
+			if (s != (short)VisSectionIndices.visSectionObject || r != (short)VisRowIndices.visRowXFormOut) return null;
+			if (c == (short)VisCellIndices.visXFormLocPinX) return "Width*0.5";
+			if (c == (short)VisCellIndices.visXFormLocPinY) return "Height*0.5";
+			return null;
 		}
 
 		internal Cell Cell(string name, bool create)
