@@ -244,7 +244,11 @@ namespace TelveBex.Reporting.HTML
 			// Quoted so a path with spaces reaches the shell as one argument. The file opens in
 			// the default handler for .html.
 			String ShowReportCommand = "\"" + TelveBex.Engine.Context.ExportContext.GetReportsDirectory + _ReportFileName + "\"";
-			Process.Start(ShowReportCommand);
+			// Where the OS roots paths at '/', its shell opens no documents itself; xdg-open does.
+			if (Environment.OSVersion.Platform == PlatformID.Unix)
+				Process.Start("xdg-open", "\"" + Path.GetFullPath(TelveBex.Engine.Context.ExportContext.GetReportsDirectory + _ReportFileName) + "\"");
+			else
+				Process.Start(ShowReportCommand);
 		}
 
 		#endregion
