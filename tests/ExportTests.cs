@@ -1,0 +1,175 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Windows.Forms;
+using System.Xml;
+using TelveBex.Engine.Context;
+using TelveBex.VisioUI;
+using Xunit;
+using Xunit.Abstractions;
+
+namespace TelveBex.Tests
+{
+	public class ExportTests
+	{
+		private readonly ITestOutputHelper output;
+		public ExportTests(ITestOutputHelper output) { this.output = output; }
+
+		private static string InstallDir
+		{
+			get { return Path.GetDirectoryName(typeof(Connect).Assembly.Location); }
+		}
+
+		/// <summary>Sets a key of the add-in's saved settings (Config.xml), as a user's last session left it.</summary>
+		private static void SetConfigKey(string name, string value)
+		{
+			string config = Path.Combine(InstallDir, "Config.xml");
+			XmlDocument doc = new XmlDocument();
+			doc.Load(config);
+			((XmlElement)doc.SelectSingleNode("/configuration/Key[@Name='" + name + "']")).SetAttribute("Value", value);
+			doc.Save(config);
+		}
+
+		private static T Field<T>(object owner, string name)
+		{
+			return (T)owner.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(owner);
+		}
+
+		private static IEnumerable<Control> Controls(Control c)
+		{
+			foreach (Control child in c.Controls)
+			{
+				yield return child;
+				foreach (Control grand in Controls(child)) yield return grand;
+			}
+		}
+
+		/// <summary>Answers the next save-file dialog with this file name, as a user types it and clicks Save.</summary>
+		private static void AnswerSave(Dialogs dialogs, string file)
+		{
+			dialogs.Answer(f => f.GetType().Name == "DialogForm", f =>
+			{
+				Controls(f).OfType<ComboBox>().First(c => c.GetType() == typeof(ComboBox) && c.DropDownStyle == ComboBoxStyle.DropDown).Text = file;
+				((Button)f.AcceptButton).PerformClick();
+			});
+		}
+
+		/// <summary>
+		/// Clicks Export with the engine selected, sets the export options in the settings dialog
+		/// (frmExtract) and clicks its OK, saves to a new temporary file and gives its name.
+		/// </summary>
+		private static string Export(AddIn addIn, Action<frmExtract> options)
+		{
+			string file = Path.Combine(Path.GetTempPath(), "export-" + Guid.NewGuid().ToString("N") + ".xml");
+			addIn.Dialogs.Answer<frmExtract>(f =>
+			{
+				if (options != null) options(f);
+				Field<Button>(f, "btnOK").PerformClick();
+			});
+			AnswerSave(addIn.Dialogs, file);
+			addIn.Click("Lornerio.Export");
+			return file;
+		}
+
+		/// <summary>Checks the option (a check box or radio button) of the settings dialog.</summary>
+		private static void Check(frmExtract form, string name)
+		{
+			ButtonBase option = Field<ButtonBase>(form, name);
+			if (option is CheckBox) ((CheckBox)option).Checked = true;
+			else ((RadioButton)option).Checked = true;
+		}
+
+		private static XmlNamespaceManager Xpdl(XmlDocument doc)
+		{
+			XmlNamespaceManager ns = new XmlNamespaceManager(doc.NameTable);
+			ns.AddNamespace("x", "http://www.wfmc.org/2004/XPDL2.0alpha");
+			return ns;
+		}
+
+		private static XmlDocument Load(string file)
+		{
+			Assert.True(File.Exists(file), "no file written");
+			XmlDocument doc = new XmlDocument();
+			doc.Load(file);
+			return doc;
+		}
+
+		/// <summary>The activities' names in the XPDL file, in order.</summary>
+		private static string[] Activities(XmlDocument doc)
+		{
+			return doc.SelectNodes("//x:Activity", Xpdl(doc)).Cast<XmlElement>().Select(a => a.GetAttribute("Name")).ToArray();
+		}
+
+		[Fact]
+		public void XpdlExportWritesActivitiesAndTransitions()
+		{
+			using (AddIn addIn = new AddIn("Process.vdx"))
+			{
+				addIn.Click("Lornerio.SetXPDL2");
+				XmlDocument doc = Load(Export(addIn, null));
+				XmlNamespaceManager ns = Xpdl(doc);
+
+				XmlElement process = (XmlElement)doc.SelectSingleNode("/x:Package/x:WorkflowProcesses/x:WorkflowProcess", ns);
+				Assert.Equal("Page-1", process.GetAttribute("Name"));
+				Assert.Equal(new[] { "Begin", "Do work", "Finish" }, Activities(doc));
+				XmlElement begin = (XmlElement)process.SelectSingleNode("x:Activities/x:Activity[@Name='Begin']", ns);
+				XmlElement work = (XmlElement)process.SelectSingleNode("x:Activities/x:Activity[@Name='Do work']", ns);
+				XmlElement finish = (XmlElement)process.SelectSingleNode("x:Activities/x:Activity[@Name='Finish']", ns);
+				Assert.NotNull(begin.SelectSingleNode("x:Event/x:StartEvent", ns));
+				Assert.NotNull(work.SelectSingleNode("x:Implementation/x:Task", ns));
+				Assert.NotNull(finish.SelectSingleNode("x:Event/x:EndEvent", ns));
+
+				string[] transitions = process.SelectNodes("x:Transitions/x:Transition", ns).Cast<XmlElement>()
+					.Select(t => t.GetAttribute("From") + ">" + t.GetAttribute("To")).ToArray();
+				Assert.Equal(new[] { begin.GetAttribute("Id") + ">" + work.GetAttribute("Id"), work.GetAttribute("Id") + ">" + finish.GetAttribute("Id") }, transitions);
+			}
+		}
+
+		[Fact]
+		public void XmlExportWritesNodesAndEdges()
+		{
+			using (AddIn addIn = new AddIn("Process.vdx"))
+			{
+				addIn.Click("Lornerio.SetXML");
+				XmlDocument doc = Load(Export(addIn, null));
+
+				XmlElement process = (XmlElement)doc.SelectSingleNode("/processes/process");
+				Assert.Equal("Page-1", process.GetAttribute("name"));
+				XmlElement[] nodes = process.SelectNodes("nodes/node").Cast<XmlElement>().ToArray();
+				Assert.Equal(new[] { "Begin:Start Event", "Do work:Task", "Finish:End Event" }, nodes.Select(n => n.GetAttribute("text") + ":" + n.GetAttribute("mappedname")).ToArray());
+				string[] edges = process.SelectNodes("edges/edge").Cast<XmlElement>()
+					.Select(e => e.GetAttribute("fromnode") + ">" + e.GetAttribute("tonode")).ToArray();
+				Assert.Equal(new[] { nodes[0].GetAttribute("id") + ">" + nodes[1].GetAttribute("id"), nodes[1].GetAttribute("id") + ">" + nodes[2].GetAttribute("id") }, edges);
+			}
+		}
+
+		[Theory]
+		[InlineData("BPMNv1", "Lornerio.SetBPMN1", "Export to this engine is not included in this release.")]
+		[InlineData("BPEL", "Lornerio.SetBPEL", "This has not been implemented yet.")]
+		public void BpmnAndBpelExportOnlyTellTheyAreNotInThisRelease(string engine, string tag, string notice)
+		{
+			GUIContext gui = new GUIContext();
+			PropertyInfo display = typeof(GUIContext).GetProperty("Display" + engine);
+			// An edition that offers the engine in its engine list (the switches are shared by all
+			// instances, so it is switched off again).
+			display.SetValue(gui, true, null);
+			try
+			{
+				using (AddIn addIn = new AddIn("Process.vdx"))
+				{
+					addIn.Click(tag);
+					string file = Export(addIn, null);
+					Assert.Contains(addIn.Dialogs.Shown, s => s.StartsWith("MessageBoxForm") && s.EndsWith(notice));
+					Assert.DoesNotContain(addIn.Dialogs.Shown, s => s.StartsWith("DialogForm"));
+					Assert.False(File.Exists(file));
+				}
+			}
+			finally
+			{
+				display.SetValue(gui, false, null);
+			}
+		}
+	}
+}
