@@ -12,8 +12,9 @@ using Xunit;
 namespace TelveBex.Tests
 {
 	/// <summary>
-	/// The document exports (RTF, CSV, MS Word) of tests/Data/Process.vdx: Start "Begin" (3),
-	/// Task "Do work" (5) and End "Finish" (7), joined by the flows 9 (3 to 5) and 11 (5 to 7).
+	/// The document exports (RTF, CSV, MS Word) of tests/Data/Process.vdx: Start "Begin", Task
+	/// "Do work" and End "Finish", joined by two flows. The exports number the elements, so the
+	/// tests follow the flows by the numbers they find.
 	/// </summary>
 	public class DocumentExportTests : IDisposable
 	{
