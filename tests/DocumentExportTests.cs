@@ -94,6 +94,7 @@ namespace TelveBex.Tests
 				addIn.Click("Lornerio.SetMSWord");
 				new VendorContext().DocumentDefinitionFile = "WordDocument.xml";
 				Export(addIn, file, null);
+				Assert.Contains(addIn.Dialogs.Shown, s => s.Contains("Result of the export: successful."));
 			}
 
 			string text = PlainText(File.ReadAllText(file));

@@ -387,8 +387,9 @@ namespace TelveBex.Partner.Export
 
 				this.DoWriting();
 
-				// True means success here; a cancel returns true as well.
-				return !this._HasErrors;
+				// False means written without errors, as base.writeFileOut returns; a cancel
+				// returns true.
+				return this._HasErrors;
 			}	
 			catch(CancelException)
 			{
