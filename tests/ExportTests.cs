@@ -6,6 +6,7 @@ using System.Reflection;
 using System.Windows.Forms;
 using System.Xml;
 using TelveBex.Engine.Context;
+using TelveBex.Partner.Export;
 using TelveBex.VisioUI;
 using Xunit;
 using Xunit.Abstractions;
@@ -65,6 +66,12 @@ namespace TelveBex.Tests
 			string file = Path.Combine(Path.GetTempPath(), "export-" + Guid.NewGuid().ToString("N") + ".xml");
 			addIn.Dialogs.Answer<frmExtract>(f =>
 			{
+				// The options are kept from session to session: each export starts from the same ones.
+				foreach (string name in new[] { "chkConvertUnknown", "chkAddStartStop", "chkReplaceProcess", "chkPackage", "chkProcess", "chkSepProcessesByPages", "chkSeparateFilesPerProcess", "chkDelPartialExp" })
+				{
+					Field<CheckBox>(f, name).Checked = false;
+				}
+				Field<RadioButton>(f, "rdbtnExtractAll").Checked = true;
 				if (options != null) options(f);
 				Field<Button>(f, "btnOK").PerformClick();
 			});
@@ -94,6 +101,16 @@ namespace TelveBex.Tests
 			XmlDocument doc = new XmlDocument();
 			doc.Load(file);
 			return doc;
+		}
+
+		/// <summary>Exports the drawing to XPDL with these options, in a session of its own.</summary>
+		private static XmlDocument ExportXpdl(string drawing, Action<frmExtract> options)
+		{
+			using (AddIn addIn = new AddIn(drawing))
+			{
+				addIn.Click("Lornerio.SetXPDL2");
+				return Load(Export(addIn, options));
+			}
 		}
 
 		/// <summary>The activities' names in the XPDL file, in order.</summary>
@@ -170,6 +187,113 @@ namespace TelveBex.Tests
 			{
 				display.SetValue(gui, false, null);
 			}
+		}
+
+		[Fact]
+		public void PageOptionsExportAllPagesTheCurrentPageOrAProcessPerPage()
+		{
+			// A drawing of several pages is exported whole by default, into one process.
+			XmlDocument all = ExportXpdl("Export/Pages.vdx", null);
+			Assert.Equal(new[] { "Begin", "Do work", "Finish", "Start 2", "Second work", "End 2" }, Activities(all));
+			Assert.Equal(1, all.SelectNodes("//x:WorkflowProcess", Xpdl(all)).Count);
+
+			Assert.Equal(new[] { "Begin", "Do work", "Finish" }, Activities(ExportXpdl("Export/Pages.vdx", f => Check(f, "rdbtnCurPage"))));
+
+			XmlDocument perPage = ExportXpdl("Export/Pages.vdx", f => Check(f, "chkSepProcessesByPages"));
+			XmlNamespaceManager ns = Xpdl(perPage);
+			Assert.Equal(new[] { "Page-1:Begin,Do work,Finish", "Page-2:Start 2,Second work,End 2" }, perPage.SelectNodes("//x:WorkflowProcess", ns).Cast<XmlElement>()
+				.Select(p => p.GetAttribute("Name") + ":" + string.Join(",", p.SelectNodes("x:Activities/x:Activity/@Name", ns).Cast<XmlNode>().Select(a => a.Value))).ToArray());
+		}
+
+		[Fact]
+		public void ConnectedShapesOnlyLeavesOutAShapeConnectedToNothing()
+		{
+			Assert.Equal(new[] { "Begin", "Do work", "Finish" }, Activities(ExportXpdl("Export/Loose.vdx", f => Check(f, "rdbtnConnOnly"))));
+		}
+
+		[Fact]
+		public void AnUnknownShapeIsLeftOutOrConvertedToATask()
+		{
+			// Gadget's master has no mapping.
+			Assert.Equal(new[] { "Begin", "Do work", "Finish", "Loose" }, Activities(ExportXpdl("Export/Loose.vdx", null)));
+
+			XmlDocument converted = ExportXpdl("Export/Loose.vdx", f => Check(f, "chkConvertUnknown"));
+			Assert.Equal(new[] { "Begin", "Do work", "Finish", "Loose", "Gadget" }, Activities(converted));
+			Assert.NotNull(converted.SelectSingleNode("//x:Activity[@Name='Gadget']/x:Implementation/x:Task", Xpdl(converted)));
+		}
+
+		[Fact]
+		public void PackageAndProcessDialogsNameThePackageAndProcess()
+		{
+			using (AddIn addIn = new AddIn("Process.vdx"))
+			{
+				addIn.Click("Lornerio.SetXPDL2");
+				addIn.Dialogs.Answer<frmPackageInput>(f =>
+				{
+					f.PackageName = "Orders";
+					f.PackageDescription = "All order handling";
+					f.DialogResult = DialogResult.OK;
+				});
+				addIn.Dialogs.Answer<frmProcessInput>(f =>
+				{
+					f.ProcessName = "Take order";
+					f.ProcessDescription = "From call to confirmation";
+					f.DialogResult = DialogResult.OK;
+				});
+				XmlDocument doc = Load(Export(addIn, f => { Check(f, "chkPackage"); Check(f, "chkProcess"); }));
+				XmlNamespaceManager ns = Xpdl(doc);
+				Assert.Equal("Orders", doc.SelectSingleNode("/x:Package/@Name", ns).Value);
+				Assert.Equal("All order handling", doc.SelectSingleNode("/x:Package/x:PackageHeader/x:Description", ns).InnerText);
+				XmlElement process = (XmlElement)doc.SelectSingleNode("//x:WorkflowProcess", ns);
+				Assert.Equal("Take order", process.GetAttribute("Name"));
+				Assert.Equal("From call to confirmation", process.SelectSingleNode("x:ProcessHeader/x:Description", ns).InnerText);
+			}
+		}
+
+		[Fact]
+		public void TheReportAfterAnExportCountsTheShapesNamesTheUnknownOneAndOpens()
+		{
+			SetConfigKey("HistoryLog", "True");
+			string reports = Path.Combine(InstallDir, "Reports");
+			Directory.CreateDirectory(reports);
+			string[] before = Directory.GetFiles(reports, "ExportReport*.html");
+
+			// The report is opened by the desktop's opener: one that writes down what it is given.
+			string bin = Path.Combine(Path.GetTempPath(), "export-opener-" + Guid.NewGuid().ToString("N"));
+			Directory.CreateDirectory(bin);
+			string opened = Path.Combine(bin, "opened.txt");
+			File.WriteAllText(Path.Combine(bin, "xdg-open"), "#!/bin/sh\necho \"$1\" > \"" + opened + "\"\n");
+			System.Diagnostics.Process.Start("chmod", "+x \"" + Path.Combine(bin, "xdg-open") + "\"").WaitForExit();
+			string path = Environment.GetEnvironmentVariable("PATH");
+			Environment.SetEnvironmentVariable("PATH", bin + Path.PathSeparator + path);
+			try
+			{
+				using (AddIn addIn = new AddIn("Export/Loose.vdx"))
+				{
+					addIn.Click("Lornerio.SetXPDL2");
+					addIn.Dialogs.AnswerMessage(DialogResult.Yes);
+					Export(addIn, null);
+					Assert.Contains(addIn.Dialogs.Shown, x => x.EndsWith("Result of the export: failed. Open the report?"));
+				}
+			}
+			finally
+			{
+				Environment.SetEnvironmentVariable("PATH", path);
+			}
+
+			string report = Directory.GetFiles(reports, "ExportReport*.html").Except(before).Single();
+			string html = File.ReadAllText(report);
+			Assert.Contains("<b>Total shapes:</b> 5<br/><b>Shapes exported:</b> 4<br /><b>Shapes added:</b> 2<br /><b>Shapes failed:</b> 1", html);
+			Assert.Contains("<h3>Unknown shapes</h3>", html);
+			Assert.Matches("rowspan=\"1\" >Widget</td><td [^>]*>Gadget</td>", html.Substring(html.IndexOf("<h3>Unknown shapes</h3>")));
+			for (int i = 0; i < 50 && !File.Exists(opened); i++) System.Threading.Thread.Sleep(100);
+			Assert.Equal(report, File.ReadAllText(opened).Trim());
+
+			// The history log gets an entry naming the drawing and the report.
+			string log = File.ReadAllText(Path.Combine(reports, "ExportLog.txt"));
+			string entry = log.Substring(log.LastIndexOf(" failed"));
+			Assert.Contains("Visio file name: Loose.vdx", entry);
+			Assert.Contains("Export file name: " + Path.GetFileName(report), entry);
 		}
 	}
 }
