@@ -295,5 +295,22 @@ namespace TelveBex.Tests
 			Assert.Contains("Visio file name: Loose.vdx", entry);
 			Assert.Contains("Export file name: " + Path.GetFileName(report), entry);
 		}
+
+		[Fact]
+		public void ATransitionStartsAtTheSideOfTheActivityItLeaves()
+		{
+			XmlDocument doc = ExportXpdl("Process.vdx", null);
+			XmlNamespaceManager ns = Xpdl(doc);
+			foreach (XmlElement transition in doc.SelectNodes("//x:Transition", ns))
+			{
+				XmlElement from = (XmlElement)doc.SelectSingleNode("//x:Activity[@Id='" + transition.GetAttribute("From") + "']//x:NodeGraphicsInfo", ns);
+				XmlElement centre = (XmlElement)from.SelectSingleNode("x:Coordinates", ns);
+				XmlElement start = (XmlElement)transition.SelectSingleNode(".//x:Coordinates", ns);
+				// The connectors leave the right side of their shapes, level with the centre.
+				double side = int.Parse(centre.GetAttribute("XCoordinate")) + int.Parse(from.GetAttribute("Width")) / 2.0;
+				Assert.InRange(int.Parse(start.GetAttribute("XCoordinate")), side - 1, side + 1);
+				Assert.InRange(int.Parse(start.GetAttribute("YCoordinate")), int.Parse(centre.GetAttribute("YCoordinate")) - 1, int.Parse(centre.GetAttribute("YCoordinate")) + 1);
+			}
+		}
 	}
 }

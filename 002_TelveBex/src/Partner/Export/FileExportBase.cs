@@ -1696,7 +1696,8 @@ namespace TelveBex.Partner.Export
                         }
                     }
 
-                    XmlNodeList edgeNodes = structure.getEdges(anElement);
+                    // Each edge is moved once, with the node it leaves.
+                    XmlNodeList edgeNodes = structure.getEdgesOut(anElement);
                     if (null != edgeNodes)
                     {
                         foreach(XmlElement aEdge in edgeNodes)
