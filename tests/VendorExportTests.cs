@@ -5,7 +5,6 @@ using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
 using System.Xml;
-using Microsoft.Office.Core;
 using TelveBex.Engine.Context;
 using TelveBex.VisioUI;
 using Xunit;
@@ -107,6 +106,7 @@ namespace TelveBex.Tests
 				Assert.Contains(addIn.Dialogs.Shown, s => s.StartsWith("DialogForm"));
 				Assert.Equal(documents, addIn.App.Documents.Count);
 			}
+			File.Delete(file);
 		}
 
 		[Fact]
