@@ -312,5 +312,44 @@ namespace TelveBex.Tests
 				Assert.InRange(int.Parse(start.GetAttribute("YCoordinate")), int.Parse(centre.GetAttribute("YCoordinate")) - 1, int.Parse(centre.GetAttribute("YCoordinate")) + 1);
 			}
 		}
+
+		[Fact]
+		public void TheSelectionExportsOnlyTheSelectedShapes()
+		{
+			using (AddIn addIn = new AddIn("Process.vdx"))
+			{
+				addIn.Click("Lornerio.SetXPDL2");
+				Microsoft.Office.Interop.Visio.Window window = addIn.App.ActiveWindow;
+				foreach (int id in new[] { 1, 2, 4 })
+				{
+					window.Select(addIn.App.ActivePage.Shapes.get_ItemFromID(id), 2);
+				}
+				XmlDocument doc = Load(Export(addIn, null));
+				Assert.Equal(new[] { "Begin", "Do work" }, Activities(doc));
+				Assert.Equal(1, doc.SelectNodes("//x:Transition", Xpdl(doc)).Count);
+			}
+		}
+
+		[Fact]
+		public void AnXmlExportWhoseFileIsNotChosenWritesNothing()
+		{
+			string earlier;
+			using (AddIn addIn = new AddIn("Process.vdx"))
+			{
+				addIn.Click("Lornerio.SetXML");
+				earlier = Export(addIn, null);
+			}
+			string content = File.ReadAllText(earlier);
+			using (AddIn addIn = new AddIn("Export/Loose.vdx"))
+			{
+				addIn.Click("Lornerio.SetXML");
+				addIn.Dialogs.Answer<frmExtract>(f => Field<Button>(f, "btnOK").PerformClick());
+				addIn.Dialogs.Shown.Clear();
+				// The save dialog is cancelled.
+				addIn.Click("Lornerio.Export");
+				Assert.Equal(new[] { "frmExtract", "DialogForm" }, addIn.Dialogs.Shown.Select(s => s.Substring(0, s.IndexOf(':'))).ToArray());
+			}
+			Assert.Equal(content, File.ReadAllText(earlier));
+		}
 	}
 }

@@ -35,6 +35,10 @@ namespace TelveBex.Partner.Export
             // The base call fills structure.XmlDoc, so it must run before the document is stamped
             // or written.
             bool writeable = base.writeFileOut(currentLayout, TheApplication, theSelection);
+            // An export that stopped early (a cancelled file dialog, a missing mapping) writes
+            // nothing.
+            if (writeable)
+                return writeable;
             // Stamped before either output path so both the transformed and the plain file carry
             // the date format.
             XmlHelper.setAttributeValue(structure.XmlDoc.DocumentElement, "dateFormat", base.VendorContext.DateFormat);
@@ -46,7 +50,6 @@ namespace TelveBex.Partner.Export
             {
                 structure.exportXML(VelteviaContext.CurrentExportFile);
             }
-            // The base result is returned whichever output path ran.
             return writeable;
         }
 
