@@ -1050,7 +1050,13 @@ namespace TelveBex.Partner.Import
                     
                     if (bSetVisioProcId)
                         if ((m_currentSubProcess == null) && (i == 0))
+                        {
                             SetVisioProcessID(m_currentProcess);
+                            // The first node was dropped before its process knew its page, so it
+                            // is marked in the original again now that the page is set.
+                            if (m_structure.getNodeVisioId(current) > 0)
+                                AddVisioInfoToOriginal(current, "Activity", m_structure.getNodeVisioId(current), "", TheActivePage.Name, TheActivePage.ID);
+                        }
 
                     m_structure.setNodeShouldExport(current, false);
                 }
