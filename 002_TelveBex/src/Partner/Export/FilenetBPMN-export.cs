@@ -31,6 +31,66 @@ namespace TelveBex.Partner.Export
             expRules = new ExportRules();
         }
         #endregion
+
+        #region Internal representation
+        /// <summary>
+        /// Reads the page range into the structure the way the export does, without writing a
+        /// file, and saves it where the BPMN validation reads it: debug.xml and validation.xml in
+        /// the executing directory. Returns true when the shapes could not be mapped.
+        /// </summary>
+        public override bool GenerateInternalXmlRepresentation(TelveBex.Engine.Layout currentLayout, Microsoft.Office.Interop.Visio.Application TheApplication, Selection theSelection)
+        {
+            SetVars(TheApplication, structure);
+            EnsurePageRange();
+            structure.setProcessesName(TheCurrentDoc.Name);
+            Page originalActivePage = TheApplication.ActivePage;
+
+            int currentPageIndex = this.MultiPageFrom;
+            do
+            {
+                XmlElement thisProcess = structure.createAndAddProcessElement();
+                structure.setProcessPackageID(thisProcess, this.VelteviaContext.GetUniqueID.ToString());
+
+                int pageIndexToExport = currentPageIndex;
+                do
+                {
+                    TheApplication.ActiveWindow.Page = TheApplication.ActiveDocument.Pages[pageIndexToExport];
+                    this.SetVars(TheApplication, structure);
+                    if (pageIndexToExport == currentPageIndex)
+                    {
+                        structure.setProcessName(thisProcess, TheActivePage.Name);
+                        structure.setProcessVisioPageId(thisProcess, TheActivePage.ID.ToString());
+                    }
+
+                    TelveBex.Engine.Layout copyLayout = new TelveBex.Engine.Layout(TheApplication);
+                    structure.getShapes(thisProcess, copyLayout, this.ExtractRegion ? theSelection : null);
+                    structure.getConnections(thisProcess, copyLayout, this.ExtractRegion ? theSelection : null);
+                    pageIndexToExport++;
+                } while (pageIndexToExport <= this.MultiPageTo && !this.ProcessPerPage);
+
+                TransformTextAnnotations(thisProcess);
+                if (!ExportShapes.preProcess(thisProcess))
+                    return true;
+                linkReferences(thisProcess, structure);
+                structure.removeDNENodes(thisProcess);
+                structure.removeOneEndedConnections(thisProcess);
+                structure.removeDoubleConnections(thisProcess);
+                if (!ExportShapes.postProcess(thisProcess))
+                    return true;
+                structure.AddToEachShape_itsContainers_ofTheCurrentProcess(thisProcess);
+                if (SeparateIntoProcesses)
+                    structure.separateConnectedIntoProcesses(thisProcess);
+
+                currentPageIndex++;
+            } while (currentPageIndex <= this.MultiPageTo && this.ProcessPerPage);
+
+            if (null != originalActivePage)
+                TheApplication.ActiveWindow.Page = originalActivePage;
+            structure.saveXML();
+            structure.saveXML("validation.xml");
+            return false;
+        }
+        #endregion
     }
 
     public class ExportRules
