@@ -11,20 +11,184 @@ using Visio = Microsoft.Office.Interop.Visio;
 
 namespace TelveBex.Tests
 {
+	/// <summary>
+	/// The FileNet engine: its export (FileNet XPDL), its import, the FileNet menu items, the
+	/// validation that runs through the FileNet exporter and the renaming of FileNet pools.
+	/// </summary>
 	public class FileNetTests : IDisposable
 	{
 		private const string XPDL = "http://www.wfmc.org/2004/XPDL2.0alpha";
 		private const string FN = "http://www.filenet.com/ns/fnpe/2005/07/pe/schema/XPDLExtensions";
 
-		/// <summary>FileNet is offered only where its engine is switched on, as in a FileNet build.</summary>
+		/// <summary>
+		/// FileNet is offered where its engine is switched on, as in a FileNet edition. The files
+		/// a session imported are kept for its exports; each test starts a fresh session.
+		/// </summary>
 		public FileNetTests()
 		{
 			new GUIContext().DisplayFilenet = true;
+			ForgetImportedFiles();
 		}
 
 		public void Dispose()
 		{
 			new GUIContext().DisplayFilenet = false;
+			ForgetImportedFiles();
+		}
+
+		private static void ForgetImportedFiles()
+		{
+			typeof(ExportContext).GetField("_htImportedFiles", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+		}
+
+		[Fact]
+		public void ExportWritesTheDrawingAsFileNetSteps()
+		{
+			using (AddIn addIn = new AddIn("Process.vdx"))
+			{
+				addIn.Click("Lornerio.SetFileNetXPDL");
+				XmlDocument doc = Export(addIn, TempFile("Process.xpdl"));
+
+				Assert.Equal("true", Value(doc, "//x:Activity[@Name='Begin']/@StartActivity"));
+				Assert.Equal("2", Value(doc, "//x:Activity[@Name='Do work']/fn:Step/x:ModelAttributes/x:ModelAttribute[@Name='UI_StepType']/x:Value/@Val"));
+				Assert.Equal("terminateProcess", Value(doc, "//x:Activity[@Name='Finish']/fn:CompoundStep/x:Instruction/@Action"));
+				Assert.Equal(new[] { "Begin>Do work", "Do work>Finish" }, Transitions(doc));
+			}
+		}
+
+		[Fact]
+		public void ImportDrawsAnExportedFileBack()
+		{
+			string path = TempFile("RoundTrip.xpdl");
+			using (AddIn addIn = new AddIn("Process.vdx"))
+			{
+				addIn.Click("Lornerio.SetFileNetXPDL");
+				Export(addIn, path);
+			}
+			using (AddIn addIn = new AddIn())
+			{
+				addIn.Click("Lornerio.SetFileNetXPDL");
+				Import(addIn, path);
+
+				Visio.Page page = addIn.App.ActivePage;
+				Assert.Equal(new[] { "Start:Begin", "Task:Do work", "End:Finish" },
+					page.Shapes.Cast<Visio.Shape>().Where(s => s.OneD == 0).Select(s => s.Master.NameU + ":" + s.Text));
+				Assert.Equal(new[] { "Begin>Do work", "Do work>Finish" },
+					page.Shapes.Cast<Visio.Shape>().Where(s => s.OneD != 0).Select(s => Glued(page, s, "BeginX") + ">" + Glued(page, s, "EndX")));
+			}
+		}
+
+		/// <summary>
+		/// An imported FileNet file is kept with its drawing: the export writes back what the
+		/// drawing does not hold (the engine's vendor extension, applications, data fields) and
+		/// each activity once.
+		/// </summary>
+		[Fact]
+		public void ExportOfAnImportedFileKeepsWhatTheDrawingDoesNotHold()
+		{
+			using (AddIn addIn = new AddIn())
+			{
+				addIn.Click("Lornerio.SetFileNetXPDL");
+				Import(addIn, AddIn.Data("FileNet/Order.xpdl"));
+				XmlDocument doc = Export(addIn, TempFile("Order.xpdl"));
+
+				Assert.NotNull(Value(doc, "//x:PackageHeader/x:VendorExtensions/x:VendorExtension[@ToolId='FileNetPE']/@ToolId"));
+				Assert.Equal("Mailer", Value(doc, "/x:Package/x:Applications/x:Application/@Name"));
+				Assert.Equal("Amount", Value(doc, "//x:WorkflowProcess/x:DataFields/x:DataField/@Name"));
+				Assert.Equal(new[] { "Received", "Check order", "Done" },
+					doc.SelectNodes("//x:WorkflowProcess/x:Activities/x:Activity/@Name", Ns(doc)).Cast<XmlNode>().Select(n => n.Value));
+				Assert.Equal(new[] { "Received>Check order", "Check order>Done" }, Transitions(doc));
+			}
+		}
+
+		[Fact]
+		public void FileNetShowsItsOwnMenuItemsInPlaceOfTheGeneralOnes()
+		{
+			string[] fileNet = { "Lornerio.ValidateFN", "Lornerio.Advanced", "Lornerio.HelpFN" };
+			string[] general = { "Lornerio.Validate", "Lornerio.Mapping", "Lornerio.Options", "Lornerio.Help" };
+			using (AddIn addIn = new AddIn("Process.vdx"))
+			{
+				addIn.Click("Lornerio.SetFileNetXPDL");
+				Assert.All(fileNet, tag => Assert.True(addIn.Find(tag).Visible, tag));
+				Assert.All(general, tag => Assert.False(addIn.Find(tag).Visible, tag));
+
+				addIn.Click("Lornerio.SetXPDL2");
+				Assert.All(fileNet, tag => Assert.False(addIn.Find(tag).Visible, tag));
+				Assert.All(general, tag => Assert.True(addIn.Find(tag).Visible, tag));
+			}
+		}
+
+		[Theory]
+		[InlineData("Lornerio.MappingFN", "frmTransformsn", "Mapping-FileNet.xml")]
+		[InlineData("Lornerio.OptionsFN", "frmOptions", "Options")]
+		[InlineData("Lornerio.ExportOptions", "frmExtract", "Export")]
+		[InlineData("Lornerio.ImportOptions", "frmImportOptions", "Import")]
+		public void AdvancedItemsOpenTheirSettings(string tag, string form, string caption)
+		{
+			using (AddIn addIn = new AddIn("Process.vdx"))
+			{
+				addIn.Click("Lornerio.SetFileNetXPDL");
+				addIn.Dialogs.Shown.Clear();
+				addIn.Click(tag);
+				Assert.Contains(addIn.Dialogs.Shown, s => s.StartsWith(form + ":") && s.Contains(caption));
+			}
+		}
+
+		/// <summary>The FileNet validation checks the BPMN rules on the drawing as FileNet reads it.</summary>
+		[Theory]
+		[InlineData("Process.vdx", "BPMN validation: successful")]
+		[InlineData("FileNet/IntoStart.vdx", "BPMN validation: failed")]
+		public void ValidationChecksTheBpmnRules(string drawing, string result)
+		{
+			using (AddIn addIn = new AddIn(drawing))
+			{
+				addIn.Click("Lornerio.SetFileNetXPDL");
+				addIn.Dialogs.Shown.Clear();
+				addIn.Click("Lornerio.ValidateFN");
+				string shown = string.Join("\n", addIn.Dialogs.Shown);
+				Assert.Contains(result, shown);
+				Assert.Contains("Line validation: successful", shown);
+				Assert.Contains("Mapping validation: successful", shown);
+			}
+		}
+
+		/// <summary>
+		/// FileNet names a process by its pool, so renaming a pool offers to rename the pools of
+		/// the same name; other engines leave them.
+		/// </summary>
+		[Theory]
+		[InlineData("Lornerio.SetFileNetXPDL", "Sales Sales")]
+		[InlineData("Lornerio.SetXPDL2", "Sales Orders")]
+		public void RenamingAPoolRenamesItsNamesakesForFileNet(string engine, string texts)
+		{
+			using (AddIn addIn = new AddIn("FileNet/Pools.vdx"))
+			{
+				addIn.Click(engine);
+				Visio.Document doc = addIn.App.ActiveDocument;
+				addIn.Dialogs.AnswerMessage(DialogResult.Yes);
+				addIn.Dialogs.While(() => addIn.App.EditShapeText(doc.Pages[1].Shapes[1], "Sales"));
+				Assert.Equal(texts, doc.Pages[1].Shapes[1].Text + " " + doc.Pages[2].Shapes[1].Text);
+			}
+		}
+
+		/// <summary>Clicks Export, accepts the export settings and saves to the file; gives the file read.</summary>
+		private static XmlDocument Export(AddIn addIn, string path)
+		{
+			addIn.Dialogs.Answer<frmExtract>(f => f.AcceptButton.PerformClick());
+			AnswerFile(addIn.Dialogs, path);
+			addIn.Click("Lornerio.Export");
+			Assert.True(File.Exists(path), string.Join("\n", addIn.Dialogs.Shown));
+			XmlDocument doc = new XmlDocument();
+			doc.Load(path);
+			return doc;
+		}
+
+		/// <summary>Clicks Import, accepts the import options and opens the file.</summary>
+		private static void Import(AddIn addIn, string path)
+		{
+			addIn.Dialogs.Answer<frmImportOptions>(f => f.AcceptButton.PerformClick());
+			AnswerFile(addIn.Dialogs, path);
+			addIn.Click("Lornerio.Import");
 		}
 
 		/// <summary>Answers the next file dialog (save or open) with this file, as a user picks it.</summary>
@@ -45,17 +209,6 @@ namespace TelveBex.Tests
 			string path = Path.Combine(dir, name);
 			File.Delete(path);
 			return path;
-		}
-
-		private static XmlDocument Export(AddIn addIn, string path)
-		{
-			addIn.Dialogs.Answer<frmExtract>(f => f.DialogResult = DialogResult.OK);
-			AnswerFile(addIn.Dialogs, path);
-			addIn.Click("Lornerio.Export");
-			Assert.True(File.Exists(path), string.Join("\n", addIn.Dialogs.Shown));
-			XmlDocument doc = new XmlDocument();
-			doc.Load(path);
-			return doc;
 		}
 
 		private static string Glued(Visio.Page page, Visio.Shape connector, string end)
@@ -83,45 +236,6 @@ namespace TelveBex.Tests
 			return doc.SelectNodes("//x:WorkflowProcess/x:Transitions/x:Transition", Ns(doc)).Cast<XmlElement>()
 				.Select(t => Value(doc, "//x:Activity[@Id='" + t.GetAttribute("From") + "']/@Name") + ">" + Value(doc, "//x:Activity[@Id='" + t.GetAttribute("To") + "']/@Name"))
 				.ToArray();
-		}
-
-		[Fact]
-		public void ExportWritesTheDrawingAsFileNetXpdl()
-		{
-			using (AddIn addIn = new AddIn("Process.vdx"))
-			{
-				addIn.Click("Lornerio.SetFileNetXPDL");
-				Assert.Equal("FileNet", new ExportContext().CurrentVendor);
-				string path = TempFile("Process.xpdl");
-				XmlDocument doc = Export(addIn, path);
-				Assert.Equal("true", Value(doc, "//x:Activity[@Name='Begin']/@StartActivity"));
-				Assert.Equal("2", Value(doc, "//x:Activity[@Name='Do work']/fn:Step/x:ModelAttributes/x:ModelAttribute[@Name='UI_StepType']/x:Value/@Val"));
-				Assert.Equal("terminateProcess", Value(doc, "//x:Activity[@Name='Finish']/fn:CompoundStep/x:Instruction/@Action"));
-				Assert.Equal(new[] { "Begin>Do work", "Do work>Finish" }, Transitions(doc));
-			}
-		}
-
-		[Fact]
-		public void ImportDrawsAnExportedFileBack()
-		{
-			string path = TempFile("RoundTrip.xpdl");
-			using (AddIn addIn = new AddIn("Process.vdx"))
-			{
-				addIn.Click("Lornerio.SetFileNetXPDL");
-				Export(addIn, path);
-			}
-			using (AddIn addIn = new AddIn())
-			{
-				addIn.Click("Lornerio.SetFileNetXPDL");
-				addIn.Dialogs.Answer<frmImportOptions>(f => f.AcceptButton.PerformClick());
-				AnswerFile(addIn.Dialogs, path);
-				addIn.Click("Lornerio.Import");
-				Visio.Page page = addIn.App.ActivePage;
-				Assert.Equal(new[] { "Start:Begin", "Task:Do work", "End:Finish" },
-					page.Shapes.Cast<Visio.Shape>().Where(s => s.OneD == 0).Select(s => s.Master.NameU + ":" + s.Text));
-				Assert.Equal(new[] { "Begin>Do work", "Do work>Finish" },
-					page.Shapes.Cast<Visio.Shape>().Where(s => s.OneD != 0).Select(s => Glued(page, s, "BeginX") + ">" + Glued(page, s, "EndX")));
-			}
 		}
 	}
 }
