@@ -41,14 +41,19 @@ namespace TelveBex.Tests
 			typeof(ExportContext).GetField("_htImportedFiles", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
 		}
 
+		/// <summary>
+		/// Each shape becomes the FileNet step it is mapped to (start: launch step, task: general
+		/// step, end: terminate instruction), and its pool the pool of the process.
+		/// </summary>
 		[Fact]
 		public void ExportWritesTheDrawingAsFileNetSteps()
 		{
-			using (AddIn addIn = new AddIn("Process.vdx"))
+			using (AddIn addIn = new AddIn("FileNet/Pool.vdx"))
 			{
 				addIn.Click("Lornerio.SetFileNetXPDL");
-				XmlDocument doc = Export(addIn, TempFile("Process.xpdl"));
+				XmlDocument doc = Export(addIn, TempFile("Pool.xpdl"));
 
+				Assert.Equal(Value(doc, "//x:WorkflowProcess/@Id"), Value(doc, "//x:Pools/x:Pool[@Name='Orders']/@Process"));
 				Assert.Equal("true", Value(doc, "//x:Activity[@Name='Begin']/@StartActivity"));
 				Assert.Equal("2", Value(doc, "//x:Activity[@Name='Do work']/fn:Step/x:ModelAttributes/x:ModelAttribute[@Name='UI_StepType']/x:Value/@Val"));
 				Assert.Equal("terminateProcess", Value(doc, "//x:Activity[@Name='Finish']/fn:CompoundStep/x:Instruction/@Action"));
@@ -60,7 +65,7 @@ namespace TelveBex.Tests
 		public void ImportDrawsAnExportedFileBack()
 		{
 			string path = TempFile("RoundTrip.xpdl");
-			using (AddIn addIn = new AddIn("Process.vdx"))
+			using (AddIn addIn = new AddIn("FileNet/Pool.vdx"))
 			{
 				addIn.Click("Lornerio.SetFileNetXPDL");
 				Export(addIn, path);
@@ -71,7 +76,7 @@ namespace TelveBex.Tests
 				Import(addIn, path);
 
 				Visio.Page page = addIn.App.ActivePage;
-				Assert.Equal(new[] { "Start:Begin", "Task:Do work", "End:Finish" },
+				Assert.Equal(new[] { "Pool (Horizontal):Orders", "Start:Begin", "Task:Do work", "End:Finish" },
 					page.Shapes.Cast<Visio.Shape>().Where(s => s.OneD == 0).Select(s => s.Master.NameU + ":" + s.Text));
 				Assert.Equal(new[] { "Begin>Do work", "Do work>Finish" },
 					page.Shapes.Cast<Visio.Shape>().Where(s => s.OneD != 0).Select(s => Glued(page, s, "BeginX") + ">" + Glued(page, s, "EndX")));
