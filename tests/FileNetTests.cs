@@ -106,6 +106,29 @@ namespace TelveBex.Tests
 			}
 		}
 
+		/// <summary>
+		/// An imported submap keeps its activity set on a page of its own; exported with a
+		/// process per page, the set goes back into the submap's process, and the submap keeps its
+		/// collector (AND) join.
+		/// </summary>
+		[Fact]
+		public void ExportWritesAnImportedSubmapsActivitySetIntoItsProcess()
+		{
+			using (AddIn addIn = new AddIn())
+			{
+				addIn.Click("Lornerio.SetFileNetXPDL");
+				Import(addIn, AddIn.Data("FileNet/Submap.xpdl"));
+				Assert.Equal(new[] { "Order", "Deliver" }, addIn.App.ActiveDocument.Pages.Cast<Visio.Page>().Select(p => p.Name));
+
+				XmlDocument doc = Export(addIn, TempFile("Submap.xpdl"), f => ((CheckBox)f.Controls.Find("chkSepProcessesByPages", true)[0]).Checked = true);
+				Assert.Equal(new[] { "Order" }, doc.SelectNodes("//x:WorkflowProcess/@Name", Ns(doc)).Cast<XmlNode>().Select(n => n.Value));
+				string set = Value(doc, "//x:Activity[@Name='Deliver']/x:BlockActivity/@ActivitySetId");
+				Assert.Equal(new[] { "Pack", "Ship" },
+					doc.SelectNodes("//x:ActivitySets/x:ActivitySet[@Id='" + set + "']/x:Activities/x:Activity/@Name", Ns(doc)).Cast<XmlNode>().Select(n => n.Value));
+				Assert.Equal("AND", Value(doc, "//x:Activity[@Name='Deliver']/x:TransitionRestrictions/x:TransitionRestriction/x:Join/@Type"));
+			}
+		}
+
 		[Fact]
 		public void FileNetShowsItsOwnMenuItemsInPlaceOfTheGeneralOnes()
 		{
@@ -176,10 +199,22 @@ namespace TelveBex.Tests
 			}
 		}
 
-		/// <summary>Clicks Export, accepts the export settings and saves to the file; gives the file read.</summary>
 		private static XmlDocument Export(AddIn addIn, string path)
 		{
-			addIn.Dialogs.Answer<frmExtract>(f => f.AcceptButton.PerformClick());
+			return Export(addIn, path, null);
+		}
+
+		/// <summary>
+		/// Clicks Export, sets the options in the export settings and accepts them, and saves to
+		/// the file; gives the file read.
+		/// </summary>
+		private static XmlDocument Export(AddIn addIn, string path, Action<frmExtract> options)
+		{
+			addIn.Dialogs.Answer<frmExtract>(f =>
+			{
+				if (options != null) options(f);
+				f.AcceptButton.PerformClick();
+			});
 			AnswerFile(addIn.Dialogs, path);
 			addIn.Click("Lornerio.Export");
 			Assert.True(File.Exists(path), string.Join("\n", addIn.Dialogs.Shown));
