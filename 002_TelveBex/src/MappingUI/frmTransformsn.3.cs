@@ -784,8 +784,9 @@ namespace TelveBex.MappingUI
 
 		private void frmTransformsn_Closed(object sender, System.EventArgs e)
 		{
-			// Disposes the form as soon as it has closed.
-			this.Dispose();
+			// Disposes the form as soon as it has closed. Shown as a dialog, it is disposed by its
+			// caller once ShowDialog returns.
+			if (!Modal) this.Dispose();
 			
 		}
 

@@ -440,8 +440,9 @@ namespace TelveBex.MappingUI
 			    }
 
                 // The form is disposed only after every save step succeeds; an exception skips
-                // this and leaves the dialog open.
-                base.Dispose();
+                // this and leaves the dialog open. Shown as a dialog, it is disposed by its caller
+                // once ShowDialog returns.
+                if (!Modal) base.Dispose();
             }
             catch (VelteviaException exception)
             {

@@ -696,11 +696,11 @@ namespace TelveBex.MappingUI
                         Boolean bNotFound = true;
                         DataRowCollection rows = dataSet.Tables["shapes"].Rows;
 		                // Only one row per VisioName may have OutputDefault. This loop looks for
-		                // an existing default with the same source name.
+		                // an existing default with the same source name, other than the edited row.
 		                for(int i = 0; i < rows.Count; i++)
 		                {
                             DataRow row = rows[i];
-                            if (row["VisioName"].ToString().Equals(sname))
+                            if (row["VisioName"].ToString().Equals(sname) && !row["id"].ToString().Equals(currentShapeMappingID))
 			                {
                                 if (((Boolean)row["OutputDefault"]) == true)
 					            {
