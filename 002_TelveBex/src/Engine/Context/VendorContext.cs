@@ -1953,8 +1953,8 @@ namespace TelveBex.Engine.Context
 
         /// <summary>
         /// Light read of another vendor's file that extracts only ShapeFile and IconDirectory.
-        /// Returns null for an empty name, a missing file or a parse error. Unlike the main reader,
-        /// it looks only at Key elements directly under the root.
+        /// Returns null for an empty name, a missing file or a parse error. Like the main reader,
+        /// it looks at the Key elements inside the root's sections.
         /// </summary>
         public SmallVendorConfig ReadConfiguration(string vendorname)
         {
@@ -1979,7 +1979,7 @@ namespace TelveBex.Engine.Context
                 reader.XmlResolver = null;
                 reader.WhitespaceHandling = WhitespaceHandling.None;
                 xmlConfig.Load(reader);
-                XmlNodeList xmlKeys = xmlConfig.DocumentElement.SelectNodes("./Key");
+                XmlNodeList xmlKeys = xmlConfig.DocumentElement.SelectNodes("./*/Key");
                 for (int i = 0; i < xmlKeys.Count; i++)
                 {
                     configKey = xmlKeys.Item(i);

@@ -1940,7 +1940,7 @@ namespace TelveBex.Engine.Structure
 				retval.Columns.Add("QuantityMin",typeof(int));
 				retval.Columns.Add("QuantityMax",typeof(int));
 				retval.Columns.Add("TypeName");
-				retval.Columns.Add("DateFormat",typeof(int));
+				retval.Columns.Add("DateFormat");
 
 				// custom query for retrieving the attribute node
 				XmlNodeList attributenodes = null;
