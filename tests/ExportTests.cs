@@ -1,0 +1,355 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Windows.Forms;
+using System.Xml;
+using TelveBex.Engine.Context;
+using TelveBex.Partner.Export;
+using TelveBex.VisioUI;
+using Xunit;
+using Xunit.Abstractions;
+
+namespace TelveBex.Tests
+{
+	public class ExportTests
+	{
+		private readonly ITestOutputHelper output;
+		public ExportTests(ITestOutputHelper output) { this.output = output; }
+
+		private static string InstallDir
+		{
+			get { return Path.GetDirectoryName(typeof(Connect).Assembly.Location); }
+		}
+
+		/// <summary>Sets a key of the add-in's saved settings (Config.xml), as a user's last session left it.</summary>
+		private static void SetConfigKey(string name, string value)
+		{
+			string config = Path.Combine(InstallDir, "Config.xml");
+			XmlDocument doc = new XmlDocument();
+			doc.Load(config);
+			((XmlElement)doc.SelectSingleNode("/configuration/Key[@Name='" + name + "']")).SetAttribute("Value", value);
+			doc.Save(config);
+		}
+
+		private static T Field<T>(object owner, string name)
+		{
+			return (T)owner.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(owner);
+		}
+
+		private static IEnumerable<Control> Controls(Control c)
+		{
+			foreach (Control child in c.Controls)
+			{
+				yield return child;
+				foreach (Control grand in Controls(child)) yield return grand;
+			}
+		}
+
+		/// <summary>Answers the next save-file dialog with this file name, as a user types it and clicks Save.</summary>
+		private static void AnswerSave(Dialogs dialogs, string file)
+		{
+			dialogs.Answer(f => f.GetType().Name == "DialogForm", f =>
+			{
+				Controls(f).OfType<ComboBox>().First(c => c.GetType() == typeof(ComboBox) && c.DropDownStyle == ComboBoxStyle.DropDown).Text = file;
+				((Button)f.AcceptButton).PerformClick();
+			});
+		}
+
+		/// <summary>
+		/// Clicks Export with the engine selected, sets the export options in the settings dialog
+		/// (frmExtract) and clicks its OK, saves to a new temporary file and gives its name.
+		/// </summary>
+		private static string Export(AddIn addIn, Action<frmExtract> options)
+		{
+			string file = Path.Combine(Path.GetTempPath(), "export-" + Guid.NewGuid().ToString("N") + ".xml");
+			addIn.Dialogs.Answer<frmExtract>(f =>
+			{
+				// The options are kept from session to session: each export starts from the same ones.
+				foreach (string name in new[] { "chkConvertUnknown", "chkAddStartStop", "chkReplaceProcess", "chkPackage", "chkProcess", "chkSepProcessesByPages", "chkSeparateFilesPerProcess", "chkDelPartialExp" })
+				{
+					Field<CheckBox>(f, name).Checked = false;
+				}
+				Field<RadioButton>(f, "rdbtnExtractAll").Checked = true;
+				if (options != null) options(f);
+				Field<Button>(f, "btnOK").PerformClick();
+			});
+			AnswerSave(addIn.Dialogs, file);
+			addIn.Click("Lornerio.Export");
+			return file;
+		}
+
+		/// <summary>Checks the option (a check box or radio button) of the settings dialog.</summary>
+		private static void Check(frmExtract form, string name)
+		{
+			ButtonBase option = Field<ButtonBase>(form, name);
+			if (option is CheckBox) ((CheckBox)option).Checked = true;
+			else ((RadioButton)option).Checked = true;
+		}
+
+		private static XmlNamespaceManager Xpdl(XmlDocument doc)
+		{
+			XmlNamespaceManager ns = new XmlNamespaceManager(doc.NameTable);
+			ns.AddNamespace("x", "http://www.wfmc.org/2004/XPDL2.0alpha");
+			return ns;
+		}
+
+		private static XmlDocument Load(string file)
+		{
+			Assert.True(File.Exists(file), "no file written");
+			XmlDocument doc = new XmlDocument();
+			doc.Load(file);
+			return doc;
+		}
+
+		/// <summary>Exports the drawing to XPDL with these options, in a session of its own.</summary>
+		private static XmlDocument ExportXpdl(string drawing, Action<frmExtract> options)
+		{
+			using (AddIn addIn = new AddIn(drawing))
+			{
+				addIn.Click("Lornerio.SetXPDL2");
+				return Load(Export(addIn, options));
+			}
+		}
+
+		/// <summary>The activities' names in the XPDL file, in order.</summary>
+		private static string[] Activities(XmlDocument doc)
+		{
+			return doc.SelectNodes("//x:Activity", Xpdl(doc)).Cast<XmlElement>().Select(a => a.GetAttribute("Name")).ToArray();
+		}
+
+		[Fact]
+		public void XpdlExportWritesActivitiesAndTransitions()
+		{
+			using (AddIn addIn = new AddIn("Process.vdx"))
+			{
+				addIn.Click("Lornerio.SetXPDL2");
+				XmlDocument doc = Load(Export(addIn, null));
+				XmlNamespaceManager ns = Xpdl(doc);
+
+				XmlElement process = (XmlElement)doc.SelectSingleNode("/x:Package/x:WorkflowProcesses/x:WorkflowProcess", ns);
+				Assert.Equal("Page-1", process.GetAttribute("Name"));
+				Assert.Equal(new[] { "Begin", "Do work", "Finish" }, Activities(doc));
+				XmlElement begin = (XmlElement)process.SelectSingleNode("x:Activities/x:Activity[@Name='Begin']", ns);
+				XmlElement work = (XmlElement)process.SelectSingleNode("x:Activities/x:Activity[@Name='Do work']", ns);
+				XmlElement finish = (XmlElement)process.SelectSingleNode("x:Activities/x:Activity[@Name='Finish']", ns);
+				Assert.NotNull(begin.SelectSingleNode("x:Event/x:StartEvent", ns));
+				Assert.NotNull(work.SelectSingleNode("x:Implementation/x:Task", ns));
+				Assert.NotNull(finish.SelectSingleNode("x:Event/x:EndEvent", ns));
+
+				string[] transitions = process.SelectNodes("x:Transitions/x:Transition", ns).Cast<XmlElement>()
+					.Select(t => t.GetAttribute("From") + ">" + t.GetAttribute("To")).ToArray();
+				Assert.Equal(new[] { begin.GetAttribute("Id") + ">" + work.GetAttribute("Id"), work.GetAttribute("Id") + ">" + finish.GetAttribute("Id") }, transitions);
+			}
+		}
+
+		[Fact]
+		public void XmlExportWritesNodesAndEdges()
+		{
+			using (AddIn addIn = new AddIn("Process.vdx"))
+			{
+				addIn.Click("Lornerio.SetXML");
+				XmlDocument doc = Load(Export(addIn, null));
+
+				XmlElement process = (XmlElement)doc.SelectSingleNode("/processes/process");
+				Assert.Equal("Page-1", process.GetAttribute("name"));
+				XmlElement[] nodes = process.SelectNodes("nodes/node").Cast<XmlElement>().ToArray();
+				Assert.Equal(new[] { "Begin:Start Event", "Do work:Task", "Finish:End Event" }, nodes.Select(n => n.GetAttribute("text") + ":" + n.GetAttribute("mappedname")).ToArray());
+				string[] edges = process.SelectNodes("edges/edge").Cast<XmlElement>()
+					.Select(e => e.GetAttribute("fromnode") + ">" + e.GetAttribute("tonode")).ToArray();
+				Assert.Equal(new[] { nodes[0].GetAttribute("id") + ">" + nodes[1].GetAttribute("id"), nodes[1].GetAttribute("id") + ">" + nodes[2].GetAttribute("id") }, edges);
+			}
+		}
+
+		[Theory]
+		[InlineData("BPMNv1", "Lornerio.SetBPMN1", "Export to this engine is not included in this release.")]
+		[InlineData("BPEL", "Lornerio.SetBPEL", "This has not been implemented yet.")]
+		public void BpmnAndBpelExportOnlyTellTheyAreNotInThisRelease(string engine, string tag, string notice)
+		{
+			GUIContext gui = new GUIContext();
+			PropertyInfo display = typeof(GUIContext).GetProperty("Display" + engine);
+			// An edition that offers the engine in its engine list (the switches are shared by all
+			// instances, so it is switched off again).
+			display.SetValue(gui, true, null);
+			try
+			{
+				using (AddIn addIn = new AddIn("Process.vdx"))
+				{
+					addIn.Click(tag);
+					string file = Export(addIn, null);
+					Assert.Contains(addIn.Dialogs.Shown, s => s.StartsWith("MessageBoxForm") && s.EndsWith(notice));
+					Assert.DoesNotContain(addIn.Dialogs.Shown, s => s.StartsWith("DialogForm"));
+					Assert.False(File.Exists(file));
+				}
+			}
+			finally
+			{
+				display.SetValue(gui, false, null);
+			}
+		}
+
+		[Fact]
+		public void PageOptionsExportAllPagesTheCurrentPageOrAProcessPerPage()
+		{
+			// A drawing of several pages is exported whole by default, into one process.
+			XmlDocument all = ExportXpdl("Export/Pages.vdx", null);
+			Assert.Equal(new[] { "Begin", "Do work", "Finish", "Start 2", "Second work", "End 2" }, Activities(all));
+			Assert.Equal(1, all.SelectNodes("//x:WorkflowProcess", Xpdl(all)).Count);
+
+			Assert.Equal(new[] { "Begin", "Do work", "Finish" }, Activities(ExportXpdl("Export/Pages.vdx", f => Check(f, "rdbtnCurPage"))));
+
+			XmlDocument perPage = ExportXpdl("Export/Pages.vdx", f => Check(f, "chkSepProcessesByPages"));
+			XmlNamespaceManager ns = Xpdl(perPage);
+			Assert.Equal(new[] { "Page-1:Begin,Do work,Finish", "Page-2:Start 2,Second work,End 2" }, perPage.SelectNodes("//x:WorkflowProcess", ns).Cast<XmlElement>()
+				.Select(p => p.GetAttribute("Name") + ":" + string.Join(",", p.SelectNodes("x:Activities/x:Activity/@Name", ns).Cast<XmlNode>().Select(a => a.Value))).ToArray());
+		}
+
+		[Fact]
+		public void ConnectedShapesOnlyLeavesOutAShapeConnectedToNothing()
+		{
+			Assert.Equal(new[] { "Begin", "Do work", "Finish" }, Activities(ExportXpdl("Export/Loose.vdx", f => Check(f, "rdbtnConnOnly"))));
+		}
+
+		[Fact]
+		public void AnUnknownShapeIsLeftOutOrConvertedToATask()
+		{
+			// Gadget's master has no mapping.
+			Assert.Equal(new[] { "Begin", "Do work", "Finish", "Loose" }, Activities(ExportXpdl("Export/Loose.vdx", null)));
+
+			XmlDocument converted = ExportXpdl("Export/Loose.vdx", f => Check(f, "chkConvertUnknown"));
+			Assert.Equal(new[] { "Begin", "Do work", "Finish", "Loose", "Gadget" }, Activities(converted));
+			Assert.NotNull(converted.SelectSingleNode("//x:Activity[@Name='Gadget']/x:Implementation/x:Task", Xpdl(converted)));
+		}
+
+		[Fact]
+		public void PackageAndProcessDialogsNameThePackageAndProcess()
+		{
+			using (AddIn addIn = new AddIn("Process.vdx"))
+			{
+				addIn.Click("Lornerio.SetXPDL2");
+				addIn.Dialogs.Answer<frmPackageInput>(f =>
+				{
+					f.PackageName = "Orders";
+					f.PackageDescription = "All order handling";
+					f.DialogResult = DialogResult.OK;
+				});
+				addIn.Dialogs.Answer<frmProcessInput>(f =>
+				{
+					f.ProcessName = "Take order";
+					f.ProcessDescription = "From call to confirmation";
+					f.DialogResult = DialogResult.OK;
+				});
+				XmlDocument doc = Load(Export(addIn, f => { Check(f, "chkPackage"); Check(f, "chkProcess"); }));
+				XmlNamespaceManager ns = Xpdl(doc);
+				Assert.Equal("Orders", doc.SelectSingleNode("/x:Package/@Name", ns).Value);
+				Assert.Equal("All order handling", doc.SelectSingleNode("/x:Package/x:PackageHeader/x:Description", ns).InnerText);
+				XmlElement process = (XmlElement)doc.SelectSingleNode("//x:WorkflowProcess", ns);
+				Assert.Equal("Take order", process.GetAttribute("Name"));
+				Assert.Equal("From call to confirmation", process.SelectSingleNode("x:ProcessHeader/x:Description", ns).InnerText);
+			}
+		}
+
+		[Fact]
+		public void TheReportAfterAnExportCountsTheShapesNamesTheUnknownOneAndOpens()
+		{
+			SetConfigKey("HistoryLog", "True");
+			string reports = Path.Combine(InstallDir, "Reports");
+			Directory.CreateDirectory(reports);
+			string[] before = Directory.GetFiles(reports, "ExportReport*.html");
+
+			// The report is opened by the desktop's opener: one that writes down what it is given.
+			string bin = Path.Combine(Path.GetTempPath(), "export-opener-" + Guid.NewGuid().ToString("N"));
+			Directory.CreateDirectory(bin);
+			string opened = Path.Combine(bin, "opened.txt");
+			File.WriteAllText(Path.Combine(bin, "xdg-open"), "#!/bin/sh\necho \"$1\" > \"" + opened + "\"\n");
+			System.Diagnostics.Process.Start("chmod", "+x \"" + Path.Combine(bin, "xdg-open") + "\"").WaitForExit();
+			string path = Environment.GetEnvironmentVariable("PATH");
+			Environment.SetEnvironmentVariable("PATH", bin + Path.PathSeparator + path);
+			try
+			{
+				using (AddIn addIn = new AddIn("Export/Loose.vdx"))
+				{
+					addIn.Click("Lornerio.SetXPDL2");
+					addIn.Dialogs.AnswerMessage(DialogResult.Yes);
+					Export(addIn, null);
+					Assert.Contains(addIn.Dialogs.Shown, x => x.EndsWith("Result of the export: failed. Open the report?"));
+				}
+			}
+			finally
+			{
+				Environment.SetEnvironmentVariable("PATH", path);
+			}
+
+			string report = Directory.GetFiles(reports, "ExportReport*.html").Except(before).Single();
+			string html = File.ReadAllText(report);
+			Assert.Contains("<b>Total shapes:</b> 5<br/><b>Shapes exported:</b> 4<br /><b>Shapes added:</b> 2<br /><b>Shapes failed:</b> 1", html);
+			Assert.Contains("<h3>Unknown shapes</h3>", html);
+			Assert.Matches("rowspan=\"1\" >Widget</td><td [^>]*>Gadget</td>", html.Substring(html.IndexOf("<h3>Unknown shapes</h3>")));
+			for (int i = 0; i < 50 && !File.Exists(opened); i++) System.Threading.Thread.Sleep(100);
+			Assert.Equal(report, File.ReadAllText(opened).Trim());
+
+			// The history log gets an entry naming the drawing and the report.
+			string log = File.ReadAllText(Path.Combine(reports, "ExportLog.txt"));
+			string entry = log.Substring(log.LastIndexOf(" failed"));
+			Assert.Contains("Visio file name: Loose.vdx", entry);
+			Assert.Contains("Export file name: " + Path.GetFileName(report), entry);
+		}
+
+		[Fact]
+		public void ATransitionStartsAtTheSideOfTheActivityItLeaves()
+		{
+			XmlDocument doc = ExportXpdl("Process.vdx", null);
+			XmlNamespaceManager ns = Xpdl(doc);
+			foreach (XmlElement transition in doc.SelectNodes("//x:Transition", ns))
+			{
+				XmlElement from = (XmlElement)doc.SelectSingleNode("//x:Activity[@Id='" + transition.GetAttribute("From") + "']//x:NodeGraphicsInfo", ns);
+				XmlElement centre = (XmlElement)from.SelectSingleNode("x:Coordinates", ns);
+				XmlElement start = (XmlElement)transition.SelectSingleNode(".//x:Coordinates", ns);
+				// The connectors leave the right side of their shapes, level with the centre.
+				double side = int.Parse(centre.GetAttribute("XCoordinate")) + int.Parse(from.GetAttribute("Width")) / 2.0;
+				Assert.InRange(int.Parse(start.GetAttribute("XCoordinate")), side - 1, side + 1);
+				Assert.InRange(int.Parse(start.GetAttribute("YCoordinate")), int.Parse(centre.GetAttribute("YCoordinate")) - 1, int.Parse(centre.GetAttribute("YCoordinate")) + 1);
+			}
+		}
+
+		[Fact]
+		public void TheSelectionExportsOnlyTheSelectedShapes()
+		{
+			using (AddIn addIn = new AddIn("Process.vdx"))
+			{
+				addIn.Click("Lornerio.SetXPDL2");
+				Microsoft.Office.Interop.Visio.Window window = addIn.App.ActiveWindow;
+				foreach (int id in new[] { 1, 2, 4 })
+				{
+					window.Select(addIn.App.ActivePage.Shapes.get_ItemFromID(id), 2);
+				}
+				XmlDocument doc = Load(Export(addIn, null));
+				Assert.Equal(new[] { "Begin", "Do work" }, Activities(doc));
+				Assert.Equal(1, doc.SelectNodes("//x:Transition", Xpdl(doc)).Count);
+			}
+		}
+
+		[Fact]
+		public void AnXmlExportWhoseFileIsNotChosenWritesNothing()
+		{
+			string earlier;
+			using (AddIn addIn = new AddIn("Process.vdx"))
+			{
+				addIn.Click("Lornerio.SetXML");
+				earlier = Export(addIn, null);
+			}
+			string content = File.ReadAllText(earlier);
+			using (AddIn addIn = new AddIn("Export/Loose.vdx"))
+			{
+				addIn.Click("Lornerio.SetXML");
+				addIn.Dialogs.Answer<frmExtract>(f => Field<Button>(f, "btnOK").PerformClick());
+				addIn.Dialogs.Shown.Clear();
+				// The save dialog is cancelled.
+				addIn.Click("Lornerio.Export");
+				Assert.Equal(new[] { "frmExtract", "DialogForm" }, addIn.Dialogs.Shown.Select(s => s.Substring(0, s.IndexOf(':'))).ToArray());
+			}
+			Assert.Equal(content, File.ReadAllText(earlier));
+		}
+	}
+}
