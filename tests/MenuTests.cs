@@ -380,6 +380,31 @@ namespace TelveBex.Tests
 		}
 
 		[Fact]
+		public void ShapeSubstituteReplacesTheShapesOfAMasterAndKeepsTheirText()
+		{
+			using (AddIn addIn = new AddIn("Process.vdx"))
+			{
+				addIn.Dialogs.Answer<frmShapeSubstitute>(f =>
+				{
+					ComboBox original = Control<ComboBox>(f, "cboOriginalShape");
+					original.SelectedItem = original.Items.Cast<ListViewItem>().First(i => i.Text == "Task");
+					ComboBox replacement = Control<ComboBox>(f, "cboNewShape");
+					replacement.SelectedItem = replacement.Items.Cast<ListViewItem>().First(i => i.Text == "Collapsed Sub-Process");
+					Control<CheckBox>(f, "chkbxText").Checked = true;
+					Control<Button>(f, "btnSubstitute").PerformClick();
+				});
+				addIn.Click("Lornerio.ShapeSubstitute");
+
+				Microsoft.Office.Interop.Visio.Shape[] shapes = addIn.App.ActivePage.Shapes.Cast<Microsoft.Office.Interop.Visio.Shape>().ToArray();
+				Assert.DoesNotContain(shapes, s => s.Master != null && s.Master.NameU == "Task");
+				Microsoft.Office.Interop.Visio.Shape task = shapes.Single(s => s.Master != null && s.Master.NameU == "Collapsed Sub-Process");
+				Assert.Equal("Do work", task.Text);
+				Assert.Equal(2, addIn.App.ActivePage.Connects.Cast<Microsoft.Office.Interop.Visio.Connect>().Count(c => c.ToSheet.ID == task.ID));
+				Assert.Empty(Messages(addIn).Skip(4));
+			}
+		}
+
+		[Fact]
 		public void QuittingRemovesTheMenu()
 		{
 			using (AddIn addIn = new AddIn("Process.vdx"))
