@@ -75,6 +75,10 @@ namespace TelveBex.Tests
 				Assert.Equal(4, Messages(addIn).Length);	// the start's licence and version warnings only
 			}
 			Assert.Equal(config, File.ReadAllText(Install("Config.xml")));
+			using (AddIn addIn = new AddIn())
+			{
+				new VendorContext().CK_ExportUnknownToTask.BooleanValue = !unknownToTask;	// as it was
+			}
 		}
 
 		[Fact]
@@ -219,6 +223,8 @@ namespace TelveBex.Tests
 				});
 				addIn.Click("Lornerio.ExportOptions");
 				Assert.Equal("Metric", new ExportContext().Units);
+				new ExportContext().Units = "US";	// as it was
+				new ExportContext().MultiDirection = "Horizontal";
 			}
 		}
 
@@ -236,6 +242,7 @@ namespace TelveBex.Tests
 				});
 				addIn.Click("Lornerio.ImportOptions");
 				Assert.Equal(pagePerProcess, new VendorContext().CK_ImportCreatePageForEachProcess.BooleanValue);
+				new VendorContext().CK_ImportCreatePageForEachProcess.BooleanValue = !pagePerProcess;	// as it was
 			}
 		}
 
@@ -287,7 +294,7 @@ namespace TelveBex.Tests
 		}
 
 		[Fact]
-		public void ALVEROConfigurationRemovesAShapeIcon()
+		public void ALVEROConfigurationListsTheEngineShapes()
 		{
 			GUIContext gui = new GUIContext();
 			gui.DisplayALVERO = true;
@@ -305,7 +312,7 @@ namespace TelveBex.Tests
 						Control<Button>(f, "btnOK").PerformClick();
 					});
 					addIn.Click("Lornerio.ConfigALVERO");
-					Assert.True(rows > 0);
+					Assert.Equal(System.Xml.Linq.XDocument.Load(ExportContext.GetDataDirectory + new VendorContext().ShapeFile).Descendants("Shape").Count(), rows);
 					Assert.Empty(Messages(addIn));
 				}
 			}
@@ -384,6 +391,7 @@ namespace TelveBex.Tests
 		{
 			using (AddIn addIn = new AddIn("Process.vdx"))
 			{
+				new ExportContext().Units = "US";	// the US stencils
 				addIn.Dialogs.Answer<frmShapeSubstitute>(f =>
 				{
 					ComboBox original = Control<ComboBox>(f, "cboOriginalShape");
