@@ -155,6 +155,7 @@ namespace TelveBex.Tests
 					{
 						foreach (System.Data.DataRowView attribute in (System.Data.DataView)((DataGrid)f.Controls.Find("dgAttributes", true)[0]).DataSource)
 						{
+							if (!"Performer".Equals(attribute["Name"])) continue;
 							name = attribute["Name"];
 							attribute["Value"] = "Dave";
 						}
