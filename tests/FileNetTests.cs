@@ -1,9 +1,11 @@
 using System;
 using System.IO;
+using System.Data;
 using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
 using System.Xml;
+using TelveBex.AttributesUI;
 using TelveBex.Engine.Context;
 using TelveBex.VisioUI;
 using Xunit;
@@ -58,6 +60,32 @@ namespace TelveBex.Tests
 				Assert.Equal("2", Value(doc, "//x:Activity[@Name='Do work']/fn:Step/x:ModelAttributes/x:ModelAttribute[@Name='UI_StepType']/x:Value/@Val"));
 				Assert.Equal("terminateProcess", Value(doc, "//x:Activity[@Name='Finish']/fn:CompoundStep/x:Instruction/@Action"));
 				Assert.Equal(new[] { "Begin>Do work", "Do work>Finish" }, Transitions(doc));
+			}
+		}
+
+		/// <summary>A step's performer, set in FileNet's attribute form, becomes its performer and a participant role.</summary>
+		[Fact]
+		public void ExportMakesAStepsPerformerAParticipant()
+		{
+			typeof(CreateMenu).GetField("_bAttrMenuAdded", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
+			using (AddIn addIn = new AddIn("Process.vdx"))
+			{
+				addIn.Click("Lornerio.SetFileNetXPDL");
+				addIn.App.ActiveWindow.Select(addIn.App.ActivePage.Shapes.get_ItemFromID(2), 2);
+				addIn.Dialogs.Answer<frmSpecificAttributes>(f =>
+				{
+					foreach (DataRowView attribute in (DataView)((DataGrid)f.Controls.Find("dgAttributes", true)[0]).DataSource)
+					{
+						if ("Performer".Equals(attribute["Name"])) attribute["Value"] = "Clerk";
+					}
+					((Button)f.Controls.Find("btnOK", true)[0]).PerformClick();
+				});
+				addIn.Click("ShapeContext");
+				Application.RaiseIdle(EventArgs.Empty);
+
+				XmlDocument doc = Export(addIn, TempFile("Performer.xpdl"));
+				Assert.Equal("Clerk", Value(doc, "//x:Activity[@Name='Do work']/x:Performer/text()"));
+				Assert.Equal("Clerk", Value(doc, "//x:Participants/x:Participant[x:ParticipantType/@Type='Role']/@Name"));
 			}
 		}
 
