@@ -128,17 +128,19 @@ namespace TelveBex.Tests
 				handled.Add(form);
 				Shown.Add(form.GetType().Name + ": " + form.Text + " " + MessageText(form));
 				int i = answers.FindIndex(a => a.Key(form));
+				Action<Form> answer = f => f.DialogResult = DialogResult.Cancel;
 				if (i >= 0)
 				{
-					Action<Form> answer = answers[i].Value;
+					answer = answers[i].Value;
 					answers.RemoveAt(i);
-					answer(form);
 				}
-				else
+				// Answered from the dialog's own message loop, not from within this tick, so that a
+				// dialog the answer opens is answered in turn.
+				form.BeginInvoke((MethodInvoker)delegate
 				{
-					form.DialogResult = DialogResult.Cancel;
-				}
-				if (form.Visible && form.DialogResult == DialogResult.None) form.Close();
+					answer(form);
+					if (form.Visible && form.DialogResult == DialogResult.None) form.Close();
+				});
 				return;
 			}
 		}
