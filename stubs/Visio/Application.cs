@@ -333,13 +333,18 @@ namespace Microsoft.Office.Interop.Visio
 
 		#endregion
 
-		/// <summary>The part of the page in view: the whole page (left, top, width, height).</summary>
+		/// <summary>
+		/// The part of the drawing in view (left, top, width, height in inches): the window's size
+		/// at its zoom (96 pixels an inch at 100%), centred on the page.
+		/// </summary>
 		public void GetViewRect(out double pdLeft, out double pdTop, out double pdWidth, out double pdHeight)
 		{
-			pdLeft = 0;
-			pdWidth = page == null ? 0 : page.pageSheet.Value("PageWidth");
-			pdHeight = page == null ? 0 : page.pageSheet.Value("PageHeight");
-			pdTop = pdHeight;
+			double pageWidth = page == null ? 0 : page.pageSheet.Value("PageWidth");
+			double pageHeight = page == null ? 0 : page.pageSheet.Value("PageHeight");
+			pdWidth = Width / (Zoom * 96);
+			pdHeight = Height / (Zoom * 96);
+			pdLeft = (pageWidth - pdWidth) / 2;
+			pdTop = (pageHeight + pdHeight) / 2;
 		}
 
 		public void GetWindowRect(out int pnLeft, out int pnTop, out int pnWidth, out int pnHeight)
