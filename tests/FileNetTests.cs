@@ -89,6 +89,10 @@ namespace TelveBex.Tests
 			}
 		}
 
+		/// <summary>
+		/// An exported file imported back draws the same shapes, connected alike, at their sizes
+		/// and at their places relative to each other.
+		/// </summary>
 		[Fact]
 		public void ImportDrawsAnExportedFileBack()
 		{
@@ -108,6 +112,12 @@ namespace TelveBex.Tests
 					page.Shapes.Cast<Visio.Shape>().Where(s => s.OneD == 0).Select(s => s.Master.NameU + ":" + s.Text));
 				Assert.Equal(new[] { "Begin>Do work", "Do work>Finish" },
 					page.Shapes.Cast<Visio.Shape>().Where(s => s.OneD != 0).Select(s => Glued(page, s, "BeginX") + ">" + Glued(page, s, "EndX")));
+				Visio.Shape start = page.Shapes.Cast<Visio.Shape>().Single(s => s.Text == "Begin");
+				Visio.Shape task = page.Shapes.Cast<Visio.Shape>().Single(s => s.Text == "Do work");
+				Assert.Equal(0.5, start.get_Cells("Width").ResultIU, 2);
+				Assert.Equal(0.5, start.get_Cells("Height").ResultIU, 2);
+				Assert.Equal(3, task.get_Cells("PinX").ResultIU - start.get_Cells("PinX").ResultIU, 2);
+				Assert.Equal(0, task.get_Cells("PinY").ResultIU - start.get_Cells("PinY").ResultIU, 2);
 			}
 		}
 

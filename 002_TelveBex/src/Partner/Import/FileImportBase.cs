@@ -357,6 +357,8 @@ namespace TelveBex.Partner.Import
                 }
 
                 TheActivePage = TheCurrentDoc.Pages.get_Item(1);
+                // Pixels are read back at the zoom factor the export measures them at.
+                TheApplication.ActiveWindow.Zoom = VelteviaContext.ZoomFactor;
                 m_structure.setConversionData(TheActivePage);
 
                 readProcesses();
