@@ -991,7 +991,7 @@ namespace TelveBex.Utility
 				// If the vendor image is found then reduce the size
 				if(CheckForFile(path,false))
 				{
-					img = System.Drawing.Image.FromFile(path);
+					img = System.Drawing.Image.FromFile(Path.GetFullPath(path));
 					// Resize if the image is larger than the new size
 					Size s1 = img.Size;
 					double heightratio = (double)s1.Height/(double)preferredSize.Height;
