@@ -9,15 +9,11 @@ using TelveBex.Engine.Context;
 using TelveBex.Partner.Export;
 using TelveBex.VisioUI;
 using Xunit;
-using Xunit.Abstractions;
 
 namespace TelveBex.Tests
 {
 	public class ExportTests
 	{
-		private readonly ITestOutputHelper output;
-		public ExportTests(ITestOutputHelper output) { this.output = output; }
-
 		private static string InstallDir
 		{
 			get { return Path.GetDirectoryName(typeof(Connect).Assembly.Location); }
@@ -67,7 +63,7 @@ namespace TelveBex.Tests
 			addIn.Dialogs.Answer<frmExtract>(f =>
 			{
 				// The options are kept from session to session: each export starts from the same ones.
-				foreach (string name in new[] { "chkConvertUnknown", "chkAddStartStop", "chkReplaceProcess", "chkPackage", "chkProcess", "chkSepProcessesByPages", "chkSeparateFilesPerProcess", "chkDelPartialExp" })
+				foreach (string name in new[] { "chkConvertUnknown", "chkAddStartStop", "chkReplaceProcess", "chkPackage", "chkProcess", "chkSepProcessesByPages", "chkSeparateFilesPerProcess", "chkDelPartialExp", "chkTransformOutput" })
 				{
 					Field<CheckBox>(f, name).Checked = false;
 				}
@@ -350,6 +346,24 @@ namespace TelveBex.Tests
 				Assert.Equal(new[] { "frmExtract", "DialogForm" }, addIn.Dialogs.Shown.Select(s => s.Substring(0, s.IndexOf(':'))).ToArray());
 			}
 			Assert.Equal(content, File.ReadAllText(earlier));
+		}
+
+		[Fact]
+		public void AnXmlExportCanBeTransformedByAStylesheet()
+		{
+			using (AddIn addIn = new AddIn("Process.vdx"))
+			{
+				addIn.Click("Lornerio.SetXML");
+				XmlDocument doc = Load(Export(addIn, f =>
+				{
+					// The stylesheet is chosen in an open dialog of the settings dialog.
+					Dialogs inner = new Dialogs();
+					AnswerSave(inner, AddIn.Data("Export/Steps.xsl"));
+					inner.While(() => Field<Button>(f, "btnChangeXslt").PerformClick());
+					Check(f, "chkTransformOutput");
+				}));
+				Assert.Equal("<steps><step>Begin</step><step>Do work</step><step>Finish</step></steps>", doc.DocumentElement.OuterXml);
+			}
 		}
 	}
 }
