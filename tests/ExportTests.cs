@@ -365,5 +365,17 @@ namespace TelveBex.Tests
 				Assert.Equal("<steps><step>Begin</step><step>Do work</step><step>Finish</step></steps>", doc.DocumentElement.OuterXml);
 			}
 		}
+
+		[Fact]
+		public void AddStartAndEndEventsToAProcessWithoutThem()
+		{
+			XmlDocument doc = ExportXpdl("Export/Tasks.vdx", f => Check(f, "chkAddStartStop"));
+			XmlNamespaceManager ns = Xpdl(doc);
+			Func<string, string> id = xpath => ((XmlElement)doc.SelectSingleNode(xpath, ns)).GetAttribute("Id");
+			string start = id("//x:Activity[x:Event/x:StartEvent]"), end = id("//x:Activity[x:Event/x:EndEvent]");
+			string receive = id("//x:Activity[@Name='Receive']"), ship = id("//x:Activity[@Name='Ship']");
+			string[] transitions = doc.SelectNodes("//x:Transition", ns).Cast<XmlElement>().Select(t => t.GetAttribute("From") + ">" + t.GetAttribute("To")).OrderBy(t => t).ToArray();
+			Assert.Equal(new[] { receive + ">" + ship, ship + ">" + end, start + ">" + receive }.OrderBy(t => t).ToArray(), transitions);
+		}
 	}
 }
