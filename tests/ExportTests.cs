@@ -377,5 +377,32 @@ namespace TelveBex.Tests
 			string[] transitions = doc.SelectNodes("//x:Transition", ns).Cast<XmlElement>().Select(t => t.GetAttribute("From") + ">" + t.GetAttribute("To")).OrderBy(t => t).ToArray();
 			Assert.Equal(new[] { receive + ">" + ship, ship + ">" + end, start + ">" + receive }.OrderBy(t => t).ToArray(), transitions);
 		}
+
+		[Fact]
+		public void SeparateFilesWriteEachProcessToAFileOfItsOwn()
+		{
+			using (AddIn addIn = new AddIn("Export/Pages.vdx"))
+			{
+				addIn.Click("Lornerio.SetXPDL2");
+				string second = Path.Combine(Path.GetTempPath(), "export-" + Guid.NewGuid().ToString("N") + ".xpdl");
+				AnswerSave(addIn.Dialogs, second);
+				string first = Export(addIn, f => { Check(f, "chkSepProcessesByPages"); Check(f, "chkSeparateFilesPerProcess"); });
+				// The dialog for the first file was answered first.
+				Assert.Equal(new[] { "Begin", "Do work", "Finish" }, Activities(Load(second)));
+				Assert.Equal(new[] { "Start 2", "Second work", "End 2" }, Activities(Load(first)));
+			}
+		}
+
+		[Fact]
+		public void AnExportWithAFailedShapeIsDeletedWhenPartialExportsAreNotKept()
+		{
+			using (AddIn addIn = new AddIn("Export/Loose.vdx"))
+			{
+				addIn.Click("Lornerio.SetXPDL2");
+				string file = Export(addIn, f => Check(f, "chkDelPartialExp"));
+				Assert.Contains(addIn.Dialogs.Shown, x => x.EndsWith("Result of the export: failed. Open the report?"));
+				Assert.False(File.Exists(file));
+			}
+		}
 	}
 }
