@@ -275,6 +275,7 @@ namespace TelveBex.Tests
 			finally
 			{
 				Environment.SetEnvironmentVariable("PATH", path);
+				SetConfigKey("HistoryLog", "False");
 			}
 
 			string report = Directory.GetFiles(reports, "ExportReport*.html").Except(before).Single();
@@ -402,6 +403,36 @@ namespace TelveBex.Tests
 				string file = Export(addIn, f => Check(f, "chkDelPartialExp"));
 				Assert.Contains(addIn.Dialogs.Shown, x => x.EndsWith("Result of the export: failed. Open the report?"));
 				Assert.False(File.Exists(file));
+			}
+		}
+
+		[Fact]
+		public void AnEngineSetToBypassTheSettingsExportsWithoutTheSettingsDialog()
+		{
+			string config = Path.Combine(InstallDir, "Internal", "Configuration", "Configuration-XPDL.xml");
+			string saved = File.ReadAllText(config);
+			try
+			{
+				XmlDocument settings = new XmlDocument();
+				settings.Load(config);
+				XmlElement key = settings.CreateElement("Key");
+				key.SetAttribute("Name", "ByPassSettings");
+				key.SetAttribute("Value", "True");
+				settings.DocumentElement.AppendChild(settings.CreateElement("Mapping")).AppendChild(key);
+				settings.Save(config);
+				using (AddIn addIn = new AddIn("Process.vdx"))
+				{
+					addIn.Click("Lornerio.SetXPDL2");
+					string file = Path.Combine(Path.GetTempPath(), "export-" + Guid.NewGuid().ToString("N") + ".xpdl");
+					AnswerSave(addIn.Dialogs, file);
+					addIn.Click("Lornerio.Export");
+					Assert.DoesNotContain(addIn.Dialogs.Shown, x => x.StartsWith("frmExtract"));
+					Assert.Equal(new[] { "Begin", "Do work", "Finish" }, Activities(Load(file)));
+				}
+			}
+			finally
+			{
+				File.WriteAllText(config, saved);
 			}
 		}
 	}
