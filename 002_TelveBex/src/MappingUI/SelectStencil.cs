@@ -552,7 +552,7 @@ namespace TelveBex.MappingUI
 						{
 							// CommandBars is read late-bound by name through reflection, and the
 							// resulting object is cast to the Office type.
-							Microsoft.Office.Core.CommandBars oCommon =  (Microsoft.Office.Core.CommandBars)ThevsoApplication.CommandBars.GetType().InvokeMember("CommandBars", System.Reflection.BindingFlags.GetProperty, null,ThevsoApplication, null );
+							Microsoft.Office.Core.CommandBars oCommon =  (Microsoft.Office.Core.CommandBars)ThevsoApplication.GetType().InvokeMember("CommandBars", System.Reflection.BindingFlags.GetProperty, null,ThevsoApplication, null );
 							Microsoft.Office.Core.CommandBar oStd = ((CommandBars)oCommon)[3];
 						
 							// The control is found by id. The final true makes the search

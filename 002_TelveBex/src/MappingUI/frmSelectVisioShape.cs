@@ -433,7 +433,7 @@ namespace TelveBex.MappingUI
 					// Following is a work around for double spawning of the docking stencil so that we can add shapes
 					// to it in C#. Interop interface does not expose the add document buttons for us.
 					
-					Microsoft.Office.Core.CommandBars menubars = (Microsoft.Office.Core.CommandBars) _theApplication.CommandBars.GetType().InvokeMember("CommandBars", System.Reflection.BindingFlags.GetProperty,null, _theApplication, null);
+					Microsoft.Office.Core.CommandBars menubars = (Microsoft.Office.Core.CommandBars) _theApplication.GetType().InvokeMember("CommandBars", System.Reflection.BindingFlags.GetProperty,null, _theApplication, null);
 					// The button is looked up by its control ID on this bar. If it is not found,
 					// nothing is executed.
 					Microsoft.Office.Core.CommandBar menubar = (Microsoft.Office.Core.CommandBar) menubars[3];

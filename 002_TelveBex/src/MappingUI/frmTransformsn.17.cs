@@ -285,7 +285,7 @@ namespace TelveBex.MappingUI {
                             if (vs.ActiveDocument.Type == Microsoft.Office.Interop.Visio.VisDocumentTypes.visTypeStencil) {
                                 // The CommandBars property is read by late binding through
                                 // reflection and then cast to the Office CommandBars interface.
-                                CommandBars cbs = (CommandBars)_thevsoApplication.CommandBars.GetType().InvokeMember(
+                                CommandBars cbs = (CommandBars)_thevsoApplication.GetType().InvokeMember(
                             "CommandBars", System.Reflection.BindingFlags.GetProperty, null, _thevsoApplication, null);
                                 CommandBar cb = ((_CommandBars)cbs)[3];
 

@@ -33,11 +33,12 @@ namespace TelveBex.Engine.Context
 		public const String SHAPE_LANE_VERTICAL = "Lane (Vertical)";
 
 		/// <summary>
-		/// Edit zones of the mapping window (1 texts, 2 shapes, 3 attributes), and the state of a
-		/// zone with no edit pending.
+		/// Codes the mapping window refills its lists and resets its grids with, as its literal
+		/// calls use them: 1 the target shapes and the text grid, 2 the Visio shapes and the shape
+		/// grid, 3 the attributes; and the state of a zone with no edit pending.
 		/// </summary>
-		public const int EDIT_TYPE_TEXT = 1;
-		public const int EDIT_TYPE_SHAPE = 2;
+		public const int EDIT_TYPE_TEXT = 2;
+		public const int EDIT_TYPE_SHAPE = 1;
 		public const int SECTION_TYPE_ATTRIBUTES = 3;
 		public const int SAVE_STATE = 0;
 
