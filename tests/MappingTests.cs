@@ -222,6 +222,63 @@ namespace TelveBex.Tests
 				Assert.Contains("Do work:Task", Nodes(ExportXml(addIn)));
 			}
 		}
+
+		private static void SelectTab(frmTransformsn form, string tag)
+		{
+			TabControl tabs = Field<TabControl>(form, "tabCtlMappings");
+			tabs.SelectedTab = tabs.TabPages.Cast<TabPage>().First(p => (string)p.Tag == tag);
+		}
+
+		[Fact]
+		public void AnAttributeDefinedForATargetShapeIsWrittenToTheShapesFile()
+		{
+			string shapes = Path.Combine(InstallDir, "Internal", "Configuration", "Shapes-BPMN-1.xml");
+			using (Kept(MappingFile))
+			using (Kept(shapes))
+			using (AddIn addIn = new AddIn("Process.vdx"))
+			{
+				addIn.Click("Lornerio.SetXML");
+				Mapping(addIn, (f, inner) =>
+				{
+					SelectTab(f, "AD");
+					Click(f, "btnNew");
+					Field<ComboBox>(f, "comboTargetShape").SelectedValue = TaskID;
+					Field<TextBox>(f, "tbAttrName").Text = "Priority";
+					Field<ComboBox>(f, "cmboType").SelectedValue = "number";
+					Field<TextBox>(f, "tbTXmlNodeName").Text = "priority";
+					Field<TextBox>(f, "tbAttrDefault").Text = "3";
+					Click(f, "btnSave");
+					Click(f, "btnOK");
+				});
+
+				XmlElement attribute = (XmlElement)Load(shapes).SelectSingleNode("//Shape[@id='" + TaskID + "']/Attributes/Attribute[@name='Priority']");
+				Assert.Equal("number", attribute.GetAttribute("typeId"));
+				Assert.Equal("priority", attribute.GetAttribute("targetXmlNodeName"));
+				Assert.Equal("3", attribute.GetAttribute("default"));
+			}
+		}
+
+		[Fact]
+		public void TheMappingReportListsTheShapeMappings()
+		{
+			string reports = Path.Combine(InstallDir, "Reports");
+			Directory.CreateDirectory(reports);
+			string[] before = Directory.GetFiles(reports, "MappingReport*.html");
+			using (Kept(MappingFile))
+			using (AddIn addIn = new AddIn("Process.vdx"))
+			{
+				addIn.Click("Lornerio.SetXML");
+				Mapping(addIn, (f, inner) =>
+				{
+					Field<MenuItem>(f, "mnuItemPrint").PerformClick();
+					Click(f, "btnCancel");
+				});
+			}
+			string report = File.ReadAllText(Directory.GetFiles(reports, "MappingReport*.html").Except(before).Single());
+			Assert.Contains("Mapping-BPMN.xml", report);
+			Assert.Contains("<td>Collapsed Sub-Process</td><td>Sub-Process</td>", report);
+			Assert.Contains("<td>Task</td><td>Task</td>", report);
+		}
 	}
 
 	/// <summary>
