@@ -9,15 +9,11 @@ using TelveBex.Engine.Context;
 using TelveBex.Partner.Export;
 using TelveBex.VisioUI;
 using Xunit;
-using Xunit.Abstractions;
 
 namespace TelveBex.Tests
 {
 	public class ExportTests
 	{
-		private readonly ITestOutputHelper output;
-		public ExportTests(ITestOutputHelper output) { this.output = output; }
-
 		private static string InstallDir
 		{
 			get { return Path.GetDirectoryName(typeof(Connect).Assembly.Location); }
@@ -67,7 +63,7 @@ namespace TelveBex.Tests
 			addIn.Dialogs.Answer<frmExtract>(f =>
 			{
 				// The options are kept from session to session: each export starts from the same ones.
-				foreach (string name in new[] { "chkConvertUnknown", "chkAddStartStop", "chkReplaceProcess", "chkPackage", "chkProcess", "chkSepProcessesByPages", "chkSeparateFilesPerProcess", "chkDelPartialExp" })
+				foreach (string name in new[] { "chkConvertUnknown", "chkAddStartStop", "chkReplaceProcess", "chkPackage", "chkProcess", "chkSepProcessesByPages", "chkSeparateFilesPerProcess", "chkDelPartialExp", "chkTransformOutput" })
 				{
 					Field<CheckBox>(f, name).Checked = false;
 				}
@@ -279,6 +275,7 @@ namespace TelveBex.Tests
 			finally
 			{
 				Environment.SetEnvironmentVariable("PATH", path);
+				SetConfigKey("HistoryLog", "False");
 			}
 
 			string report = Directory.GetFiles(reports, "ExportReport*.html").Except(before).Single();
@@ -350,6 +347,93 @@ namespace TelveBex.Tests
 				Assert.Equal(new[] { "frmExtract", "DialogForm" }, addIn.Dialogs.Shown.Select(s => s.Substring(0, s.IndexOf(':'))).ToArray());
 			}
 			Assert.Equal(content, File.ReadAllText(earlier));
+		}
+
+		[Fact]
+		public void AnXmlExportCanBeTransformedByAStylesheet()
+		{
+			using (AddIn addIn = new AddIn("Process.vdx"))
+			{
+				addIn.Click("Lornerio.SetXML");
+				XmlDocument doc = Load(Export(addIn, f =>
+				{
+					// The stylesheet is chosen in an open dialog of the settings dialog.
+					Dialogs inner = new Dialogs();
+					AnswerSave(inner, AddIn.Data("Export/Steps.xsl"));
+					inner.While(() => Field<Button>(f, "btnChangeXslt").PerformClick());
+					Check(f, "chkTransformOutput");
+				}));
+				Assert.Equal("<steps><step>Begin</step><step>Do work</step><step>Finish</step></steps>", doc.DocumentElement.OuterXml);
+			}
+		}
+
+		[Fact]
+		public void AddStartAndEndEventsToAProcessWithoutThem()
+		{
+			XmlDocument doc = ExportXpdl("Export/Tasks.vdx", f => Check(f, "chkAddStartStop"));
+			XmlNamespaceManager ns = Xpdl(doc);
+			Func<string, string> id = xpath => ((XmlElement)doc.SelectSingleNode(xpath, ns)).GetAttribute("Id");
+			string start = id("//x:Activity[x:Event/x:StartEvent]"), end = id("//x:Activity[x:Event/x:EndEvent]");
+			string receive = id("//x:Activity[@Name='Receive']"), ship = id("//x:Activity[@Name='Ship']");
+			string[] transitions = doc.SelectNodes("//x:Transition", ns).Cast<XmlElement>().Select(t => t.GetAttribute("From") + ">" + t.GetAttribute("To")).OrderBy(t => t).ToArray();
+			Assert.Equal(new[] { receive + ">" + ship, ship + ">" + end, start + ">" + receive }.OrderBy(t => t).ToArray(), transitions);
+		}
+
+		[Fact]
+		public void SeparateFilesWriteEachProcessToAFileOfItsOwn()
+		{
+			using (AddIn addIn = new AddIn("Export/Pages.vdx"))
+			{
+				addIn.Click("Lornerio.SetXPDL2");
+				string second = Path.Combine(Path.GetTempPath(), "export-" + Guid.NewGuid().ToString("N") + ".xpdl");
+				AnswerSave(addIn.Dialogs, second);
+				string first = Export(addIn, f => { Check(f, "chkSepProcessesByPages"); Check(f, "chkSeparateFilesPerProcess"); });
+				// The dialog for the first file was answered first.
+				Assert.Equal(new[] { "Begin", "Do work", "Finish" }, Activities(Load(second)));
+				Assert.Equal(new[] { "Start 2", "Second work", "End 2" }, Activities(Load(first)));
+			}
+		}
+
+		[Fact]
+		public void AnExportWithAFailedShapeIsDeletedWhenPartialExportsAreNotKept()
+		{
+			using (AddIn addIn = new AddIn("Export/Loose.vdx"))
+			{
+				addIn.Click("Lornerio.SetXPDL2");
+				string file = Export(addIn, f => Check(f, "chkDelPartialExp"));
+				Assert.Contains(addIn.Dialogs.Shown, x => x.EndsWith("Result of the export: failed. Open the report?"));
+				Assert.False(File.Exists(file));
+			}
+		}
+
+		[Fact]
+		public void AnEngineSetToBypassTheSettingsExportsWithoutTheSettingsDialog()
+		{
+			string config = Path.Combine(InstallDir, "Internal", "Configuration", "Configuration-XPDL.xml");
+			string saved = File.ReadAllText(config);
+			try
+			{
+				XmlDocument settings = new XmlDocument();
+				settings.Load(config);
+				XmlElement key = settings.CreateElement("Key");
+				key.SetAttribute("Name", "ByPassSettings");
+				key.SetAttribute("Value", "True");
+				settings.DocumentElement.AppendChild(settings.CreateElement("Mapping")).AppendChild(key);
+				settings.Save(config);
+				using (AddIn addIn = new AddIn("Process.vdx"))
+				{
+					addIn.Click("Lornerio.SetXPDL2");
+					string file = Path.Combine(Path.GetTempPath(), "export-" + Guid.NewGuid().ToString("N") + ".xpdl");
+					AnswerSave(addIn.Dialogs, file);
+					addIn.Click("Lornerio.Export");
+					Assert.DoesNotContain(addIn.Dialogs.Shown, x => x.StartsWith("frmExtract"));
+					Assert.Equal(new[] { "Begin", "Do work", "Finish" }, Activities(Load(file)));
+				}
+			}
+			finally
+			{
+				File.WriteAllText(config, saved);
+			}
 		}
 	}
 }

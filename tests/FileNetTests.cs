@@ -1,9 +1,11 @@
 using System;
 using System.IO;
+using System.Data;
 using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
 using System.Xml;
+using TelveBex.AttributesUI;
 using TelveBex.Engine.Context;
 using TelveBex.VisioUI;
 using Xunit;
@@ -61,6 +63,36 @@ namespace TelveBex.Tests
 			}
 		}
 
+		/// <summary>A step's performer, set in FileNet's attribute form, becomes its performer and a participant role.</summary>
+		[Fact]
+		public void ExportMakesAStepsPerformerAParticipant()
+		{
+			typeof(CreateMenu).GetField("_bAttrMenuAdded", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
+			using (AddIn addIn = new AddIn("Process.vdx"))
+			{
+				addIn.Click("Lornerio.SetFileNetXPDL");
+				addIn.App.ActiveWindow.Select(addIn.App.ActivePage.Shapes.get_ItemFromID(2), 2);
+				addIn.Dialogs.Answer<frmSpecificAttributes>(f =>
+				{
+					foreach (DataRowView attribute in (DataView)((DataGrid)f.Controls.Find("dgAttributes", true)[0]).DataSource)
+					{
+						if ("Performer".Equals(attribute["Name"])) attribute["Value"] = "Clerk";
+					}
+					((Button)f.Controls.Find("btnOK", true)[0]).PerformClick();
+				});
+				addIn.Click("ShapeContext");
+				Application.RaiseIdle(EventArgs.Empty);
+
+				XmlDocument doc = Export(addIn, TempFile("Performer.xpdl"));
+				Assert.Equal("Clerk", Value(doc, "//x:Activity[@Name='Do work']/x:Performer/text()"));
+				Assert.Equal("Clerk", Value(doc, "//x:Participants/x:Participant[x:ParticipantType/@Type='Role']/@Name"));
+			}
+		}
+
+		/// <summary>
+		/// An exported file imported back draws the same shapes, connected alike, at their sizes
+		/// and at their places relative to each other.
+		/// </summary>
 		[Fact]
 		public void ImportDrawsAnExportedFileBack()
 		{
@@ -80,6 +112,12 @@ namespace TelveBex.Tests
 					page.Shapes.Cast<Visio.Shape>().Where(s => s.OneD == 0).Select(s => s.Master.NameU + ":" + s.Text));
 				Assert.Equal(new[] { "Begin>Do work", "Do work>Finish" },
 					page.Shapes.Cast<Visio.Shape>().Where(s => s.OneD != 0).Select(s => Glued(page, s, "BeginX") + ">" + Glued(page, s, "EndX")));
+				Visio.Shape start = page.Shapes.Cast<Visio.Shape>().Single(s => s.Text == "Begin");
+				Visio.Shape task = page.Shapes.Cast<Visio.Shape>().Single(s => s.Text == "Do work");
+				Assert.Equal(0.5, start.get_Cells("Width").ResultIU, 2);
+				Assert.Equal(0.5, start.get_Cells("Height").ResultIU, 2);
+				Assert.Equal(3, task.get_Cells("PinX").ResultIU - start.get_Cells("PinX").ResultIU, 2);
+				Assert.Equal(0, task.get_Cells("PinY").ResultIU - start.get_Cells("PinY").ResultIU, 2);
 			}
 		}
 
