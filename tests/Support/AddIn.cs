@@ -101,11 +101,15 @@ namespace TelveBex.Tests
 			Answer(f => f.GetType().Name == "MessageBoxForm", f => f.DialogResult = result);
 		}
 
+		/// <summary>The Dialogs of the innermost While running; only they answer.</summary>
+		private static readonly Stack<Dialogs> running = new Stack<Dialogs>();
+
 		public void While(Action action)
 		{
 			Timer timer = new Timer();
 			timer.Interval = 50;
-			timer.Tick += delegate { AnswerOpenDialogs(); };
+			timer.Tick += delegate { if (running.Peek() == this) AnswerOpenDialogs(); };
+			running.Push(this);
 			timer.Start();
 			try
 			{
@@ -115,6 +119,7 @@ namespace TelveBex.Tests
 			{
 				timer.Stop();
 				timer.Dispose();
+				running.Pop();
 			}
 		}
 
