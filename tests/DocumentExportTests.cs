@@ -115,7 +115,7 @@ namespace TelveBex.Tests
 		public void MSWordExportPutsPageAndShapePicturesInPlaceOfTheirTokens()
 		{
 			string file = Path.Combine(output, "Pictures.doc");
-			File.Delete(Path.Combine(Path.GetDirectoryName(typeof(AddIn).Assembly.Location), "Internal", "Templates", "temp.png"));
+			File.Delete(AddIn.Install("Internal", "Templates", "temp.png"));
 			using (AddIn addIn = new AddIn("Process.vdx"))
 			{
 				addIn.Click("Lornerio.SetMSWord");

@@ -14,15 +14,10 @@ namespace TelveBex.Tests
 {
 	public class ExportTests
 	{
-		private static string InstallDir
-		{
-			get { return Path.GetDirectoryName(typeof(Connect).Assembly.Location); }
-		}
-
 		/// <summary>Sets a key of the add-in's saved settings (Config.xml), as a user's last session left it.</summary>
 		private static void SetConfigKey(string name, string value)
 		{
-			string config = Path.Combine(InstallDir, "Config.xml");
+			string config = AddIn.Install("Config.xml");
 			XmlDocument doc = new XmlDocument();
 			doc.Load(config);
 			((XmlElement)doc.SelectSingleNode("/configuration/Key[@Name='" + name + "']")).SetAttribute("Value", value);
@@ -250,7 +245,7 @@ namespace TelveBex.Tests
 		public void TheReportAfterAnExportCountsTheShapesNamesTheUnknownOneAndOpens()
 		{
 			SetConfigKey("HistoryLog", "True");
-			string reports = Path.Combine(InstallDir, "Reports");
+			string reports = AddIn.Install("Reports");
 			Directory.CreateDirectory(reports);
 			string[] before = Directory.GetFiles(reports, "ExportReport*.html");
 
@@ -275,7 +270,6 @@ namespace TelveBex.Tests
 			finally
 			{
 				Environment.SetEnvironmentVariable("PATH", path);
-				SetConfigKey("HistoryLog", "False");
 			}
 
 			string report = Directory.GetFiles(reports, "ExportReport*.html").Except(before).Single();
@@ -409,30 +403,22 @@ namespace TelveBex.Tests
 		[Fact]
 		public void AnEngineSetToBypassTheSettingsExportsWithoutTheSettingsDialog()
 		{
-			string config = Path.Combine(InstallDir, "Internal", "Configuration", "Configuration-XPDL.xml");
-			string saved = File.ReadAllText(config);
-			try
+			string config = AddIn.Install("Internal", "Configuration", "Configuration-XPDL.xml");
+			XmlDocument settings = new XmlDocument();
+			settings.Load(config);
+			XmlElement key = settings.CreateElement("Key");
+			key.SetAttribute("Name", "ByPassSettings");
+			key.SetAttribute("Value", "True");
+			settings.DocumentElement.AppendChild(settings.CreateElement("Mapping")).AppendChild(key);
+			settings.Save(config);
+			using (AddIn addIn = new AddIn("Process.vdx"))
 			{
-				XmlDocument settings = new XmlDocument();
-				settings.Load(config);
-				XmlElement key = settings.CreateElement("Key");
-				key.SetAttribute("Name", "ByPassSettings");
-				key.SetAttribute("Value", "True");
-				settings.DocumentElement.AppendChild(settings.CreateElement("Mapping")).AppendChild(key);
-				settings.Save(config);
-				using (AddIn addIn = new AddIn("Process.vdx"))
-				{
-					addIn.Click("Lornerio.SetXPDL2");
-					string file = Path.Combine(Path.GetTempPath(), "export-" + Guid.NewGuid().ToString("N") + ".xpdl");
-					AnswerSave(addIn.Dialogs, file);
-					addIn.Click("Lornerio.Export");
-					Assert.DoesNotContain(addIn.Dialogs.Shown, x => x.StartsWith("frmExtract"));
-					Assert.Equal(new[] { "Begin", "Do work", "Finish" }, Activities(Load(file)));
-				}
-			}
-			finally
-			{
-				File.WriteAllText(config, saved);
+				addIn.Click("Lornerio.SetXPDL2");
+				string file = Path.Combine(Path.GetTempPath(), "export-" + Guid.NewGuid().ToString("N") + ".xpdl");
+				AnswerSave(addIn.Dialogs, file);
+				addIn.Click("Lornerio.Export");
+				Assert.DoesNotContain(addIn.Dialogs.Shown, x => x.StartsWith("frmExtract"));
+				Assert.Equal(new[] { "Begin", "Do work", "Finish" }, Activities(Load(file)));
 			}
 		}
 	}

@@ -26,7 +26,7 @@ namespace TelveBex.Tests
 				Import(addIn, "Process.xpdl");
 
 				AssertProcessDrawn(addIn);
-				string report = File.ReadAllText(Directory.GetFiles(Path.Combine(Installed(), "Reports"), "ImportReport*.html")
+				string report = File.ReadAllText(Directory.GetFiles(AddIn.Install("Reports"), "ImportReport*.html")
 					.OrderBy(File.GetLastWriteTime).Last());
 				Assert.Contains("Process.xpdl", report);
 				Assert.Contains("<b>Shapes imported:</b> 3<br />", report);
@@ -99,11 +99,6 @@ namespace TelveBex.Tests
 		private static string Glued(Visio.Page page, Visio.Shape connector, string end)
 		{
 			return page.Connects.Cast<Visio.Connect>().Single(c => c.FromSheet == connector && c.FromCell.Name == end).ToSheet.Text;
-		}
-
-		private static string Installed()
-		{
-			return Path.GetDirectoryName(typeof(Connect).Assembly.Location);
 		}
 
 		/// <summary>Clicks Import, accepts the import options and opens the file.</summary>

@@ -21,15 +21,10 @@ namespace TelveBex.Tests
 		private const string TaskID = "fdf662f9-1238-4245-8c54-052b16ece936";
 		private const string SubProcessID = "09aebcc0-23a7-4e3e-8d5a-26b8809f13a6";
 
-		private static string InstallDir
-		{
-			get { return Path.GetDirectoryName(typeof(Connect).Assembly.Location); }
-		}
-
 		/// <summary>The BPMN mapping file, which the XML engine reads and writes.</summary>
 		private static string MappingFile
 		{
-			get { return Path.Combine(InstallDir, "Internal", "Mapping", "Mapping-BPMN.xml"); }
+			get { return AddIn.Install("Internal", "Mapping", "Mapping-BPMN.xml"); }
 		}
 
 		private static T Field<T>(object owner, string name)
@@ -53,31 +48,17 @@ namespace TelveBex.Tests
 
 		/// <summary>
 		/// Clicks Mapping and works the mapping form as the user does; the dialogs the form opens
-		/// meanwhile are answered by the Inner answers queued.
+		/// meanwhile are answered by the inner Dialogs.
 		/// </summary>
-		private static void Mapping(AddIn addIn, Action<frmTransformsn, Inner> user)
+		private static void Mapping(AddIn addIn, Action<frmTransformsn, Dialogs> user)
 		{
 			addIn.Dialogs.Answer<frmTransformsn>(f =>
 			{
-				Inner inner = new Inner();
+				Dialogs inner = new Dialogs();
 				inner.While(() => user(f, inner));
 			});
 			addIn.Click("Lornerio.Mapping");
 			Assert.Contains(addIn.Dialogs.Shown, s => s.StartsWith("frmTransformsn"));
-		}
-
-		/// <summary>Puts the file back as it was when the test is done.</summary>
-		private static IDisposable Kept(string file)
-		{
-			return new Restore(file);
-		}
-
-		private sealed class Restore : IDisposable
-		{
-			private readonly string file;
-			private readonly byte[] content;
-			public Restore(string file) { this.file = file; content = File.ReadAllBytes(file); }
-			public void Dispose() { File.WriteAllBytes(file, content); }
 		}
 
 		private static XmlDocument Load(string file)
@@ -124,7 +105,6 @@ namespace TelveBex.Tests
 		[Fact]
 		public void AShapeMergedFromTheDrawingIsMappedSavedAndExportedAsItsTarget()
 		{
-			using (Kept(MappingFile))
 			using (AddIn addIn = new AddIn("Export/Loose.vdx"))
 			{
 				addIn.Click("Lornerio.SetXML");
@@ -149,7 +129,6 @@ namespace TelveBex.Tests
 		[Fact]
 		public void AnEditedMappingARemovedOneAndTheFileDescriptionAreSaved()
 		{
-			using (Kept(MappingFile))
 			using (AddIn addIn = new AddIn("Process.vdx"))
 			{
 				addIn.Click("Lornerio.SetXML");
@@ -160,12 +139,12 @@ namespace TelveBex.Tests
 					Click(f, "btnSave");
 
 					ClickRow(f, "dgShapes", "shapes", "VisioName", "Text Annotation");
-					inner.Then(DialogResult.Yes);
+					inner.AnswerMessage(DialogResult.Yes);
 					Click(f, "btnRemove");
 
-					inner.Then(d =>
+					inner.Answer<frmDescription>(d =>
 					{
-						((frmDescription)d).textboxDescription.Text = "Order handling";
+						d.textboxDescription.Text = "Order handling";
 						Click(d, "btnOK");
 					});
 					Click(f, "btnFileDescription");
@@ -188,7 +167,6 @@ namespace TelveBex.Tests
 		[Fact]
 		public void ASecondMappingOfAShapeIsItsDefaultOrChosenAtExport()
 		{
-			using (Kept(MappingFile))
 			using (AddIn addIn = new AddIn("Process.vdx"))
 			{
 				addIn.Click("Lornerio.SetXML");
@@ -232,9 +210,7 @@ namespace TelveBex.Tests
 		[Fact]
 		public void AnAttributeDefinedForATargetShapeIsWrittenToTheShapesFile()
 		{
-			string shapes = Path.Combine(InstallDir, "Internal", "Configuration", "Shapes-BPMN-1.xml");
-			using (Kept(MappingFile))
-			using (Kept(shapes))
+			string shapes = AddIn.Install("Internal", "Configuration", "Shapes-BPMN-1.xml");
 			using (AddIn addIn = new AddIn("Process.vdx"))
 			{
 				addIn.Click("Lornerio.SetXML");
@@ -261,10 +237,9 @@ namespace TelveBex.Tests
 		[Fact]
 		public void TheMappingReportListsTheShapeMappings()
 		{
-			string reports = Path.Combine(InstallDir, "Reports");
+			string reports = AddIn.Install("Reports");
 			Directory.CreateDirectory(reports);
 			string[] before = Directory.GetFiles(reports, "MappingReport*.html");
-			using (Kept(MappingFile))
 			using (AddIn addIn = new AddIn("Process.vdx"))
 			{
 				addIn.Click("Lornerio.SetXML");
@@ -278,59 +253,6 @@ namespace TelveBex.Tests
 			Assert.Contains("Mapping-BPMN.xml", report);
 			Assert.Contains("<td>Collapsed Sub-Process</td><td>Sub-Process</td>", report);
 			Assert.Contains("<td>Task</td><td>Task</td>", report);
-		}
-	}
-
-	/// <summary>
-	/// Answers the dialogs that a dialog's own actions open while the answer to it runs (the
-	/// add-in's Dialogs answers one dialog at a time): each gets the next answer queued, else
-	/// Cancel. What they showed is kept.
-	/// </summary>
-	public sealed class Inner
-	{
-		private readonly Queue<Action<Form>> answers = new Queue<Action<Form>>();
-		public readonly List<string> Shown = new List<string>();
-
-		public Inner Then(Action<Form> answer)
-		{
-			answers.Enqueue(answer);
-			return this;
-		}
-
-		public Inner Then(DialogResult result)
-		{
-			return Then(f => f.DialogResult = result);
-		}
-
-		public void While(Action action)
-		{
-			HashSet<Form> seen = new HashSet<Form>(AddIn.OpenForms());
-			Timer timer = new Timer();
-			timer.Interval = 50;
-			timer.Tick += delegate
-			{
-				foreach (Form form in AddIn.OpenForms())
-				{
-					if (seen.Contains(form) || !form.Visible || !form.Modal) continue;
-					seen.Add(form);
-					FieldInfo text = form.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance);
-					Shown.Add(form.GetType().Name + ": " + form.Text + " " + (text == null ? "" : (string)text.GetValue(form)));
-					if (answers.Count > 0) answers.Dequeue()(form);
-					else form.DialogResult = DialogResult.Cancel;
-					if (form.Visible && form.DialogResult == DialogResult.None) form.Close();
-					return;
-				}
-			};
-			timer.Start();
-			try
-			{
-				action();
-			}
-			finally
-			{
-				timer.Stop();
-				timer.Dispose();
-			}
 		}
 	}
 }

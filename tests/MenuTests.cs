@@ -23,11 +23,6 @@ namespace TelveBex.Tests
 			Environment.SetEnvironmentVariable("PATH", AddIn.Data("Menu") + Path.PathSeparator + Environment.GetEnvironmentVariable("PATH"));
 		}
 
-		private static string Install(string name)
-		{
-			return Path.Combine(Path.GetDirectoryName(typeof(Connect).Assembly.Location), name);
-		}
-
 		private static T Control<T>(Form form, string name) where T : Control
 		{
 			return (T)form.Controls.Find(name, true)[0];
@@ -53,7 +48,7 @@ namespace TelveBex.Tests
 		public void DisconnectionSavesTheSettingsAndTheNextStartReadsThemBack()
 		{
 			bool unknownToTask;
-			using (AddIn addIn = new AddIn("Process.vdx"))
+			using (AddIn addIn = new AddIn("Process.vdx") { KeepSettings = true })
 			{
 				addIn.Click("Lornerio.SetXPDL2");
 				unknownToTask = !new VendorContext().CK_ExportUnknownToTask.BooleanValue;
@@ -64,9 +59,9 @@ namespace TelveBex.Tests
 				});
 				addIn.Click("Lornerio.ExportOptions");
 			}
-			string config = File.ReadAllText(Install("Config.xml"));
+			string config = File.ReadAllText(AddIn.Install("Config.xml"));
 
-			using (AddIn addIn = new AddIn("Process.vdx"))
+			using (AddIn addIn = new AddIn("Process.vdx") { KeepSettings = true })
 			{
 				Assert.Equal("XPDL", new ExportContext().CurrentVendor);
 				Assert.Equal(6290, ((CommandBarButton)addIn.Find("Lornerio.SetXPDL2")).FaceId);
@@ -74,11 +69,8 @@ namespace TelveBex.Tests
 				Assert.True(File.Exists(new VendorContext().MappingInFile), new VendorContext().MappingInFile);
 				Assert.Equal(4, Messages(addIn).Length);	// the start's licence and version warnings only
 			}
-			Assert.Equal(config, File.ReadAllText(Install("Config.xml")));
-			using (AddIn addIn = new AddIn())
-			{
-				new VendorContext().CK_ExportUnknownToTask.BooleanValue = !unknownToTask;	// as it was
-			}
+			Assert.Equal(config, File.ReadAllText(AddIn.Install("Config.xml")));
+			AddIn.RestoreSettings();
 		}
 
 		[Fact]
@@ -156,8 +148,8 @@ namespace TelveBex.Tests
 		[Fact]
 		public void StartWithoutAnEngineConfigurationLeavesTheEngineJobsDisabled()
 		{
-			string config = File.ReadAllText(Install("Config.xml"));
-			File.WriteAllText(Install("Config.xml"), System.Text.RegularExpressions.Regex.Replace(config, "Name=\"CurrentVendor\" Value=\"[^\"]*\"", "Name=\"CurrentVendor\" Value=\"Unknown\""));
+			string config = File.ReadAllText(AddIn.Install("Config.xml"));
+			File.WriteAllText(AddIn.Install("Config.xml"), System.Text.RegularExpressions.Regex.Replace(config, "Name=\"CurrentVendor\" Value=\"[^\"]*\"", "Name=\"CurrentVendor\" Value=\"Unknown\""));
 			try
 			{
 				using (AddIn addIn = new AddIn("Process.vdx"))
@@ -169,7 +161,6 @@ namespace TelveBex.Tests
 			}
 			finally
 			{
-				File.WriteAllText(Install("Config.xml"), config);
 				frmOptions.Mode = 0;
 			}
 		}
@@ -196,7 +187,7 @@ namespace TelveBex.Tests
 				addIn.Click("Lornerio.Options");
 				Assert.Equal("1033", language);
 				Assert.False(File.Exists(report));
-				Assert.Equal(new[] { Install("Config.xml") }, opened);
+				Assert.Equal(new[] { AddIn.Install("Config.xml") }, opened);
 			}
 		}
 
@@ -370,7 +361,7 @@ namespace TelveBex.Tests
 		{
 			using (AddIn addIn = new AddIn("Process.vdx"))
 			{
-				addIn.App.Documents.OpenEx(Install(Path.Combine("Internal", "Shadow", "Stencils", "9", "BPMN_U.vss")), 4);
+				addIn.App.Documents.OpenEx(AddIn.Install("Internal", "Shadow", "Stencils", "9", "BPMN_U.vss"), 4);
 				Func<int> stencilWindows = () => addIn.App.ActiveWindow.Windows.Count;
 				Assert.Equal(1, stencilWindows());
 

@@ -18,7 +18,7 @@ namespace TelveBex.Tests
 
 		private static string ReportsFolder
 		{
-			get { return Path.Combine(Path.GetDirectoryName(typeof(Connect).Assembly.Location), "Reports"); }
+			get { return AddIn.Install("Reports"); }
 		}
 
 		/// <summary>Clicks the item and returns the text of the report it wrote whose name starts so.</summary>

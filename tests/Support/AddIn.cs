@@ -20,6 +20,31 @@ namespace TelveBex.Tests
 		public readonly Connect Connect = new Connect();
 		public readonly Dialogs Dialogs = new Dialogs();
 
+		/// <summary>Leaves the settings this AddIn saves for the next one to start from.</summary>
+		public bool KeepSettings;
+
+		/// <summary>The settings files of the install folder as built, put back when an AddIn is done.</summary>
+		private static readonly Dictionary<string, byte[]> settings = new Dictionary<string, byte[]>();
+
+		static AddIn()
+		{
+			List<string> files = new List<string>(Directory.GetFiles(Install("Internal"), "*.xml", SearchOption.AllDirectories));
+			files.Add(Install("Config.xml"));
+			foreach (string file in files) settings[file] = File.ReadAllBytes(file);
+		}
+
+		/// <summary>A path in the add-in's install folder, the folder of TelveBex.dll.</summary>
+		public static string Install(params string[] path)
+		{
+			return Path.Combine(Path.GetDirectoryName(typeof(Connect).Assembly.Location), Path.Combine(path));
+		}
+
+		/// <summary>Puts the settings files back as they were built.</summary>
+		public static void RestoreSettings()
+		{
+			foreach (KeyValuePair<string, byte[]> file in settings) File.WriteAllBytes(file.Key, file.Value);
+		}
+
 		public AddIn(params string[] drawings)
 		{
 			foreach (string drawing in drawings)
@@ -65,6 +90,7 @@ namespace TelveBex.Tests
 			Array custom = new object[0];
 			Dialogs.While(() => Connect.OnDisconnection(ext_DisconnectMode.ext_dm_HostShutdown, ref custom));
 			foreach (Form form in new List<Form>(OpenForms())) form.Close();
+			if (!KeepSettings) RestoreSettings();
 		}
 
 		internal static IEnumerable<Form> OpenForms()
