@@ -249,42 +249,33 @@ namespace TelveBex.Tests
 			Directory.CreateDirectory(reports);
 			string[] before = Directory.GetFiles(reports, "ExportReport*.html");
 
-			// The report is opened by the desktop's opener: one that writes down what it is given.
-			string bin = Path.Combine(Path.GetTempPath(), "export-opener-" + Guid.NewGuid().ToString("N"));
-			Directory.CreateDirectory(bin);
-			string opened = Path.Combine(bin, "opened.txt");
-			File.WriteAllText(Path.Combine(bin, "xdg-open"), "#!/bin/sh\necho \"$1\" > \"" + opened + "\"\n");
-			System.Diagnostics.Process.Start("chmod", "+x \"" + Path.Combine(bin, "xdg-open") + "\"").WaitForExit();
-			string path = Environment.GetEnvironmentVariable("PATH");
-			Environment.SetEnvironmentVariable("PATH", bin + Path.PathSeparator + path);
-			try
+			using (AddIn addIn = new AddIn("Export/Loose.vdx"))
 			{
-				using (AddIn addIn = new AddIn("Export/Loose.vdx"))
+				addIn.Click("Lornerio.SetXPDL2");
+				addIn.Dialogs.AnswerMessage(DialogResult.Yes);
+				string[] opened = AddIn.Opened(() => Export(addIn, null));
+				Assert.Contains(addIn.Dialogs.Shown, x => x.EndsWith("Result of the export: failed. Open the report?"));
+
+				string report = Directory.GetFiles(reports, "ExportReport*.html").Except(before).Single();
+				string html = File.ReadAllText(report);
+				Assert.Contains("<b>Total shapes:</b> 5<br/><b>Shapes exported:</b> 4<br /><b>Shapes added:</b> 2<br /><b>Shapes failed:</b> 1", html);
+				Assert.Contains("<h3>Unknown shapes</h3>", html);
+				Assert.Matches("rowspan=\"1\" >Widget</td><td [^>]*>Gadget</td>", html.Substring(html.IndexOf("<h3>Unknown shapes</h3>")));
+				Assert.Equal(new[] { report }, opened);
+
+				// The history log gets an entry naming the drawing and the report, and the options show it.
+				string log = Path.Combine(reports, "ExportLog.txt");
+				string entry = File.ReadAllText(log).Substring(File.ReadAllText(log).LastIndexOf(" failed"));
+				Assert.Contains("Visio file name: Loose.vdx", entry);
+				Assert.Contains("Export file name: " + Path.GetFileName(report), entry);
+				addIn.Dialogs.Answer<frmOptions>(f =>
 				{
-					addIn.Click("Lornerio.SetXPDL2");
-					addIn.Dialogs.AnswerMessage(DialogResult.Yes);
-					Export(addIn, null);
-					Assert.Contains(addIn.Dialogs.Shown, x => x.EndsWith("Result of the export: failed. Open the report?"));
-				}
+					opened = AddIn.Opened(() => Field<Button>(f, "btnExportLog").PerformClick());
+					Field<Button>(f, "btnOK").PerformClick();
+				});
+				addIn.Click("Lornerio.Options");
+				Assert.Equal(new[] { Path.GetFullPath(log) }, opened);
 			}
-			finally
-			{
-				Environment.SetEnvironmentVariable("PATH", path);
-			}
-
-			string report = Directory.GetFiles(reports, "ExportReport*.html").Except(before).Single();
-			string html = File.ReadAllText(report);
-			Assert.Contains("<b>Total shapes:</b> 5<br/><b>Shapes exported:</b> 4<br /><b>Shapes added:</b> 2<br /><b>Shapes failed:</b> 1", html);
-			Assert.Contains("<h3>Unknown shapes</h3>", html);
-			Assert.Matches("rowspan=\"1\" >Widget</td><td [^>]*>Gadget</td>", html.Substring(html.IndexOf("<h3>Unknown shapes</h3>")));
-			for (int i = 0; i < 50 && !File.Exists(opened); i++) System.Threading.Thread.Sleep(100);
-			Assert.Equal(report, File.ReadAllText(opened).Trim());
-
-			// The history log gets an entry naming the drawing and the report.
-			string log = File.ReadAllText(Path.Combine(reports, "ExportLog.txt"));
-			string entry = log.Substring(log.LastIndexOf(" failed"));
-			Assert.Contains("Visio file name: Loose.vdx", entry);
-			Assert.Contains("Export file name: " + Path.GetFileName(report), entry);
 		}
 
 		[Fact]

@@ -17,26 +17,9 @@ namespace TelveBex.Tests
 	/// </summary>
 	public class MenuTests
 	{
-		static MenuTests()
-		{
-			// The system's opener (xdg-open) is the one in Data/Menu, which records what it is given.
-			Environment.SetEnvironmentVariable("PATH", AddIn.Data("Menu") + Path.PathSeparator + Environment.GetEnvironmentVariable("PATH"));
-		}
-
 		private static T Control<T>(Form form, string name) where T : Control
 		{
 			return (T)form.Controls.Find(name, true)[0];
-		}
-
-		/// <summary>What the opener was handed while the action ran, one entry a call.</summary>
-		private static string[] Opened(Action action)
-		{
-			string log = AddIn.Data(Path.Combine("Menu", "opened.txt"));
-			File.Delete(log);
-			action();
-			for (int i = 0; i < 100 && !File.Exists(log); i++) Thread.Sleep(50);
-			Thread.Sleep(100);
-			return File.Exists(log) ? File.ReadAllLines(log) : new string[0];
 		}
 
 		private static string[] Messages(AddIn addIn)
@@ -181,13 +164,43 @@ namespace TelveBex.Tests
 					addIn.Dialogs.AnswerMessage(DialogResult.Yes);
 					addIn.Dialogs.While(() => Control<Button>(f, "btnClearReports").PerformClick());
 					addIn.Dialogs.AnswerMessage(DialogResult.Yes);
-					opened = Opened(() => addIn.Dialogs.While(() => Control<Button>(f, "btnViewConfig").PerformClick()));
+					opened = AddIn.Opened(() => addIn.Dialogs.While(() => Control<Button>(f, "btnViewConfig").PerformClick()));
 					Control<Button>(f, "btnOK").PerformClick();
 				});
 				addIn.Click("Lornerio.Options");
 				Assert.Equal("1033", language);
 				Assert.False(File.Exists(report));
 				Assert.Equal(new[] { AddIn.Install("Config.xml") }, opened);
+			}
+		}
+
+		/// <summary>
+		/// The options' reset copies the shipped settings, engine settings and mappings back and
+		/// reads the settings again.
+		/// </summary>
+		[Fact]
+		public void ResetPutsTheShippedSettingsBack()
+		{
+			string[] files = { AddIn.Install("Config.xml"), AddIn.Install("Internal", "Configuration", "Configuration-XPDL.xml"), AddIn.Install("Internal", "Mapping", "Mapping-BPMN.xml") };
+			string[] shipped = files.Select(File.ReadAllText).ToArray();
+			using (AddIn addIn = new AddIn("Process.vdx"))
+			{
+				foreach (string file in files) File.WriteAllText(file, "<changed/>");
+				addIn.Dialogs.Answer<frmOptions>(f =>
+				{
+					addIn.Dialogs.AnswerMessage(DialogResult.Yes);
+					addIn.Dialogs.Answer<frmResetConfig>(r =>
+					{
+						Control<CheckBox>(r, "chkbxAppConfig").Checked = Control<CheckBox>(r, "chkbxVendorConfig").Checked = Control<CheckBox>(r, "chkbxMappingFiles").Checked = true;
+						Control<Button>(r, "btnOK").PerformClick();
+					});
+					addIn.Dialogs.While(() => Control<Button>(f, "btnResetConfig").PerformClick());
+				});
+				addIn.Click("Lornerio.Options");
+				Assert.Equal(shipped.Skip(1), files.Skip(1).Select(File.ReadAllText));
+				Assert.Equal("BPMN", new ExportContext().CurrentVendor);	// read back from the shipped Config.xml
+				Assert.Equal(1, addIn.Dialogs.Shown.Count(s => s.StartsWith("frmResetConfig")));
+				Assert.Empty(Messages(addIn).Skip(5));	// the start's licence and version warnings and the reset's question only
 			}
 		}
 
@@ -243,11 +256,11 @@ namespace TelveBex.Tests
 			using (AddIn addIn = new AddIn("Process.vdx"))
 			{
 				addIn.Click("Lornerio.SetXPDL2");
-				Assert.Equal(new[] { Path.GetFullPath(ExportContext.GetHelpFile) }, Opened(() => addIn.Click("Lornerio.Help")));
+				Assert.Equal(new[] { Path.GetFullPath(ExportContext.GetHelpFile) }, AddIn.Opened(() => addIn.Click("Lornerio.Help")));
 				Assert.True(File.Exists(Path.GetFullPath(ExportContext.GetHelpFile)));
-				Assert.Equal(new[] { "http://www.lornerio.example" }, Opened(() => addIn.Click("Lornerio.Online")));
-				Assert.Equal(new[] { new VendorContext().VendorURL }, Opened(() => addIn.Click("Lornerio.VendOnline")));
-				string[] mail = Opened(() => addIn.Click("Lornerio.Contact"));
+				Assert.Equal(new[] { "http://www.lornerio.example" }, AddIn.Opened(() => addIn.Click("Lornerio.Online")));
+				Assert.Equal(new[] { new VendorContext().VendorURL }, AddIn.Opened(() => addIn.Click("Lornerio.VendOnline")));
+				string[] mail = AddIn.Opened(() => addIn.Click("Lornerio.Contact"));
 				Assert.Single(mail);
 				Assert.StartsWith("mailto:" + new VendorContext().VendorSupport + "?subject=", mail[0]);
 				Assert.Contains("XPDL", mail[0]);

@@ -189,6 +189,9 @@ namespace VisioHost
         [STAThread]
         public static void Main(string[] args)
         {
+            // The stand-ins for Windows' own programs (xcopy.exe) sit beside the host; Windows finds
+            // those on its path.
+            Environment.SetEnvironmentVariable("PATH", AppDomain.CurrentDomain.BaseDirectory + Path.PathSeparator + Environment.GetEnvironmentVariable("PATH"));
             List<string> clicks = new List<string>();
             Visio.Application app = new Visio.Application();
             for (int i = 0; i < args.Length; i++)

@@ -28,6 +28,9 @@ namespace TelveBex.Tests
 
 		static AddIn()
 		{
+			// Windows' own programs' stand-ins (xcopy.exe) sit beside the add-in, found on the path;
+			// the system's opener (xdg-open) is the one in Data/Menu, which records what it is given.
+			Environment.SetEnvironmentVariable("PATH", Install() + Path.PathSeparator + Data("Menu") + Path.PathSeparator + Environment.GetEnvironmentVariable("PATH"));
 			List<string> files = new List<string>(Directory.GetFiles(Install("Internal"), "*.xml", SearchOption.AllDirectories));
 			files.Add(Install("Config.xml"));
 			foreach (string file in files) settings[file] = File.ReadAllBytes(file);
@@ -53,6 +56,17 @@ namespace TelveBex.Tests
 			}
 			Array custom = new object[0];
 			Dialogs.While(() => Connect.OnConnection(App, ext_ConnectMode.ext_cm_Startup, null, ref custom));
+		}
+
+		/// <summary>What the opener was handed while the action ran, one entry a call.</summary>
+		public static string[] Opened(Action action)
+		{
+			string log = Data(Path.Combine("Menu", "opened.txt"));
+			File.Delete(log);
+			action();
+			for (int i = 0; i < 100 && !File.Exists(log); i++) System.Threading.Thread.Sleep(50);
+			System.Threading.Thread.Sleep(100);
+			return File.Exists(log) ? File.ReadAllLines(log) : new string[0];
 		}
 
 		/// <summary>The full path of a file in the tests' Data folder.</summary>

@@ -159,9 +159,9 @@ namespace TelveBex.Reporting
             {
                 Debug ShowLogFile = new Debug();
                 // The path is quoted so a reports directory with spaces reaches WordPad as one
-                // argument.
-                string strFile = "\"" + ExportContext.GetReportsDirectory + LogFileName + "\"";
-                System.Diagnostics.Process.Start("WordPad.exe", strFile);
+                // argument. Unix has no WordPad; the system's opener takes its place.
+                string strFile = "\"" + Path.GetFullPath(ExportContext.GetReportsDirectory + LogFileName) + "\"";
+                System.Diagnostics.Process.Start(Environment.OSVersion.Platform == PlatformID.Unix ? "xdg-open" : "WordPad.exe", strFile);
             }
             catch (Exception Err)
             {

@@ -331,7 +331,7 @@ namespace TelveBex.VisioUI
 								// configuration files need "configuration".
 								if (CheckFile(filename, "Transformation"))
 								{
-									string parms = MakeXCopyCmd(filename, ExportContext.GetInstallDirectory + @"Mapping\*.*");
+									string parms = MakeXCopyCmd(filename, ExportContext.GetTransformsDirectory + @"*.*");
 									using (Process p = System.Diagnostics.Process.Start("xcopy.exe", parms))
 									{
 										p.WaitForExit();
@@ -410,14 +410,15 @@ namespace TelveBex.VisioUI
 			}
 			finally 
 			{
-				// The form is closed whatever the outcome, including after an error.
-				Dispose();
+				// The form is closed whatever the outcome, including after an error; the options
+				// dispose of it. (Disposed within its own modal loop, Mono leaves the options disabled.)
+				Close();
 			}
 		}
 
 		private void btnCancel_Click(object sender, System.EventArgs e)
 		{
-			Dispose();
+			Close();
 		}
 		/// <summary>
 		/// Constructs a run parameter string for XCopy based on parts passed
