@@ -169,13 +169,7 @@ namespace TelveBex.Tests
 				if (options != null) options(f);
 				OK(f);
 			});
-			addIn.Dialogs.Answer(f => f.GetType().Name == "DialogForm", f =>
-			{
-				object dialog = f.GetType().GetField("owner", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(f);
-				if (dialog is FileDialog) ((FileDialog)dialog).FileName = path;
-				else ((FolderBrowserDialog)dialog).SelectedPath = path;
-				f.DialogResult = DialogResult.OK;
-			});
+			addIn.Dialogs.AnswerFile(path);
 			addIn.Click("Lornerio.Export");
 		}
 

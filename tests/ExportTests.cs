@@ -29,25 +29,6 @@ namespace TelveBex.Tests
 			return (T)owner.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(owner);
 		}
 
-		private static IEnumerable<Control> Controls(Control c)
-		{
-			foreach (Control child in c.Controls)
-			{
-				yield return child;
-				foreach (Control grand in Controls(child)) yield return grand;
-			}
-		}
-
-		/// <summary>Answers the next save-file dialog with this file name, as a user types it and clicks Save.</summary>
-		private static void AnswerSave(Dialogs dialogs, string file)
-		{
-			dialogs.Answer(f => f.GetType().Name == "DialogForm", f =>
-			{
-				Controls(f).OfType<ComboBox>().First(c => c.GetType() == typeof(ComboBox) && c.DropDownStyle == ComboBoxStyle.DropDown).Text = file;
-				((Button)f.AcceptButton).PerformClick();
-			});
-		}
-
 		/// <summary>
 		/// Clicks Export with the engine selected, sets the export options in the settings dialog
 		/// (frmExtract) and clicks its OK, saves to a new temporary file and gives its name.
@@ -66,7 +47,7 @@ namespace TelveBex.Tests
 				if (options != null) options(f);
 				Field<Button>(f, "btnOK").PerformClick();
 			});
-			AnswerSave(addIn.Dialogs, file);
+			addIn.Dialogs.AnswerFile(file);
 			addIn.Click("Lornerio.Export");
 			return file;
 		}
@@ -344,7 +325,7 @@ namespace TelveBex.Tests
 				{
 					// The stylesheet is chosen in an open dialog of the settings dialog.
 					Dialogs inner = new Dialogs();
-					AnswerSave(inner, AddIn.Data("Export/Steps.xsl"));
+					inner.AnswerFile(AddIn.Data("Export/Steps.xsl"));
 					inner.While(() => Field<Button>(f, "btnChangeXslt").PerformClick());
 					Check(f, "chkTransformOutput");
 				}));
@@ -371,7 +352,7 @@ namespace TelveBex.Tests
 			{
 				addIn.Click("Lornerio.SetXPDL2");
 				string second = Path.Combine(Path.GetTempPath(), "export-" + Guid.NewGuid().ToString("N") + ".xpdl");
-				AnswerSave(addIn.Dialogs, second);
+				addIn.Dialogs.AnswerFile(second);
 				string first = Export(addIn, f => { Check(f, "chkSepProcessesByPages"); Check(f, "chkSeparateFilesPerProcess"); });
 				// The dialog for the first file was answered first.
 				Assert.Equal(new[] { "Begin", "Do work", "Finish" }, Activities(Load(second)));
@@ -406,7 +387,7 @@ namespace TelveBex.Tests
 			{
 				addIn.Click("Lornerio.SetXPDL2");
 				string file = Path.Combine(Path.GetTempPath(), "export-" + Guid.NewGuid().ToString("N") + ".xpdl");
-				AnswerSave(addIn.Dialogs, file);
+				addIn.Dialogs.AnswerFile(file);
 				addIn.Click("Lornerio.Export");
 				Assert.DoesNotContain(addIn.Dialogs.Shown, x => x.StartsWith("frmExtract"));
 				Assert.Equal(new[] { "Begin", "Do work", "Finish" }, Activities(Load(file)));

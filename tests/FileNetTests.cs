@@ -253,7 +253,7 @@ namespace TelveBex.Tests
 				if (options != null) options(f);
 				f.AcceptButton.PerformClick();
 			});
-			AnswerFile(addIn.Dialogs, path);
+			addIn.Dialogs.AnswerFile(path);
 			addIn.Click("Lornerio.Export");
 			Assert.True(File.Exists(path), string.Join("\n", addIn.Dialogs.Shown));
 			XmlDocument doc = new XmlDocument();
@@ -265,19 +265,8 @@ namespace TelveBex.Tests
 		private static void Import(AddIn addIn, string path)
 		{
 			addIn.Dialogs.Answer<frmImportOptions>(f => f.AcceptButton.PerformClick());
-			AnswerFile(addIn.Dialogs, path);
+			addIn.Dialogs.AnswerFile(path);
 			addIn.Click("Lornerio.Import");
-		}
-
-		/// <summary>Answers the next file dialog (save or open) with this file, as a user picks it.</summary>
-		private static void AnswerFile(Dialogs dialogs, string path)
-		{
-			dialogs.Answer(f => f.GetType().Name == "DialogForm", f =>
-			{
-				FileDialog dialog = (FileDialog)f.GetType().GetField("owner", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(f);
-				dialog.FileName = path;
-				f.DialogResult = DialogResult.OK;
-			});
 		}
 
 		private static string TempFile(string name)

@@ -74,7 +74,7 @@ namespace TelveBex.Tests
 					((CheckBox)f.Controls.Find("chkDelPartialImp", true)[0]).Checked = deletePartial;
 					f.AcceptButton.PerformClick();
 				});
-				AnswerFile(addIn, "Unknown.xpdl");
+				addIn.Dialogs.AnswerFile(AddIn.Data("Import/Unknown.xpdl"));
 				addIn.Click("Lornerio.Import");
 
 				Assert.Contains(addIn.Dialogs.Shown, s => s.Contains("Result of the import: " + status + "."));
@@ -105,19 +105,9 @@ namespace TelveBex.Tests
 		private static void Import(AddIn addIn, string file)
 		{
 			addIn.Dialogs.Answer<frmImportOptions>(f => f.AcceptButton.PerformClick());
-			AnswerFile(addIn, file);
+			addIn.Dialogs.AnswerFile(AddIn.Data("Import/" + file));
 			addIn.Click("Lornerio.Import");
 		}
 
-		/// <summary>Answers the next open-file dialog with this file of the tests' Import data.</summary>
-		private static void AnswerFile(AddIn addIn, string file)
-		{
-			addIn.Dialogs.Answer(f => f.GetType().Name == "DialogForm", f =>
-			{
-				FileDialog dialog = (FileDialog)f.GetType().GetField("owner", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(f);
-				dialog.FileName = AddIn.Data("Import/" + file);
-				f.DialogResult = DialogResult.OK;
-			});
-		}
 	}
 }

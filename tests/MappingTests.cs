@@ -77,22 +77,9 @@ namespace TelveBex.Tests
 			Application.RaiseIdle(EventArgs.Empty);
 			string file = Path.Combine(Path.GetTempPath(), "mapping-" + Guid.NewGuid().ToString("N") + ".xml");
 			addIn.Dialogs.Answer<frmExtract>(f => Field<Button>(f, "btnOK").PerformClick());
-			addIn.Dialogs.Answer(f => f.GetType().Name == "DialogForm", f =>
-			{
-				Descendants(f).OfType<ComboBox>().First(c => c.GetType() == typeof(ComboBox) && c.DropDownStyle == ComboBoxStyle.DropDown).Text = file;
-				((Button)f.AcceptButton).PerformClick();
-			});
+			addIn.Dialogs.AnswerFile(file);
 			addIn.Click("Lornerio.Export");
 			return Load(file);
-		}
-
-		private static IEnumerable<Control> Descendants(Control control)
-		{
-			foreach (Control child in control.Controls)
-			{
-				yield return child;
-				foreach (Control grandchild in Descendants(child)) yield return grandchild;
-			}
 		}
 
 		/// <summary>The exported nodes as "text:target shape".</summary>

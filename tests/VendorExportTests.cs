@@ -68,7 +68,7 @@ namespace TelveBex.Tests
 				{
 					addIn.Click("Lornerio.Set" + engine.Key);
 					AnswerExtract(addIn);
-					AnswerFile(addIn, file);
+					addIn.Dialogs.AnswerFile(file);
 					addIn.Dialogs.Shown.Clear();
 					addIn.Click("Lornerio.Export");
 
@@ -99,7 +99,7 @@ namespace TelveBex.Tests
 
 				File.WriteAllText(file, "<Package />");
 				addIn.Dialogs.Answer<frmImportOptions>(f => f.DialogResult = DialogResult.OK);
-				AnswerFile(addIn, file);
+				addIn.Dialogs.AnswerFile(file);
 				int documents = addIn.App.Documents.Count;
 				addIn.Dialogs.Shown.Clear();
 				addIn.Click("Lornerio.ImportALVERO");
@@ -117,7 +117,7 @@ namespace TelveBex.Tests
 			{
 				addIn.Click("Lornerio.SetFujitsu");
 				addIn.Dialogs.Answer<frmImportOptions>(f => f.DialogResult = DialogResult.OK);
-				AnswerFile(addIn, AddIn.Data("Vendors/Fujitsu.xpdl"));
+				addIn.Dialogs.AnswerFile(AddIn.Data("Vendors/Fujitsu.xpdl"));
 				addIn.Click("Lornerio.Import");
 
 				Visio.Page page = (Visio.Page)addIn.App.ActiveDocument.Pages[1];
@@ -140,7 +140,7 @@ namespace TelveBex.Tests
 			{
 				addIn.Click("Lornerio.SetSavvion");
 				AnswerExtract(addIn);
-				AnswerFile(addIn, file);
+				addIn.Dialogs.AnswerFile(file);
 				addIn.Click("Lornerio.Export");
 			}
 			XmlDocument spt = new XmlDocument { XmlResolver = null };
@@ -163,17 +163,6 @@ namespace TelveBex.Tests
 		private static void AnswerExtract(AddIn addIn)
 		{
 			addIn.Dialogs.Answer<frmExtract>(f => f.DialogResult = DialogResult.OK);
-		}
-
-		/// <summary>Answers the next file dialog (open or save) with this file.</summary>
-		private static void AnswerFile(AddIn addIn, string file)
-		{
-			addIn.Dialogs.Answer(f => f.GetType().Name == "DialogForm", f =>
-			{
-				FileDialog dialog = (FileDialog)f.GetType().GetField("owner", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(f);
-				dialog.FileName = file;
-				f.DialogResult = DialogResult.OK;
-			});
 		}
 
 		/// <summary>

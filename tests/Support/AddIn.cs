@@ -141,6 +141,18 @@ namespace TelveBex.Tests
 			Answer(f => f.GetType().Name == "MessageBoxForm", f => f.DialogResult = result);
 		}
 
+		/// <summary>Answers the next file or folder dialog with this path, as a user picks it.</summary>
+		public void AnswerFile(string path)
+		{
+			Answer(f => f.GetType().Name == "DialogForm", f =>
+			{
+				object dialog = f.GetType().GetField("owner", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(f);
+				if (dialog is FileDialog) ((FileDialog)dialog).FileName = path;
+				else ((FolderBrowserDialog)dialog).SelectedPath = path;
+				f.DialogResult = DialogResult.OK;
+			});
+		}
+
 		/// <summary>The Dialogs of the innermost While running; only they answer.</summary>
 		private static readonly Stack<Dialogs> running = new Stack<Dialogs>();
 
