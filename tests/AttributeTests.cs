@@ -14,13 +14,9 @@ namespace TelveBex.Tests
 		private const string Performer = "Prop.ZAttr_79fb6a02_6feb_554f_b07d_3b9bc57c57ea_0";
 		private const string Author = "Prop.ZAttr_68efe028_a7ef_5225_8b8c_63e097ade6f5_0";
 
-		/// <summary>
-		/// The add-in loaded as into a new Visio: the context items, which it adds once per Visio
-		/// process, are added to this Visio's command bar too.
-		/// </summary>
+		/// <summary>The add-in loaded, Visio idle after its start.</summary>
 		private static AddIn Load()
 		{
-			typeof(CreateMenu).GetField("_bAttrMenuAdded", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
 			AddIn addIn = new AddIn("Process.vdx");
 			Idle();
 			return addIn;

@@ -23,24 +23,16 @@ namespace TelveBex.Tests
 		private const string FN = "http://www.filenet.com/ns/fnpe/2005/07/pe/schema/XPDLExtensions";
 
 		/// <summary>
-		/// FileNet is offered where its engine is switched on, as in a FileNet edition. The files
-		/// a session imported are kept for its exports; each test starts a fresh session.
+		/// FileNet is offered where its engine is switched on, as in a FileNet edition.
 		/// </summary>
 		public FileNetTests()
 		{
 			new GUIContext().DisplayFilenet = true;
-			ForgetImportedFiles();
 		}
 
 		public void Dispose()
 		{
 			new GUIContext().DisplayFilenet = false;
-			ForgetImportedFiles();
-		}
-
-		private static void ForgetImportedFiles()
-		{
-			typeof(ExportContext).GetField("_htImportedFiles", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
 		}
 
 		/// <summary>
@@ -67,7 +59,6 @@ namespace TelveBex.Tests
 		[Fact]
 		public void ExportMakesAStepsPerformerAParticipant()
 		{
-			typeof(CreateMenu).GetField("_bAttrMenuAdded", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
 			using (AddIn addIn = new AddIn("Process.vdx"))
 			{
 				addIn.Click("Lornerio.SetFileNetXPDL");

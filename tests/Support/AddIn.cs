@@ -50,6 +50,9 @@ namespace TelveBex.Tests
 
 		public AddIn(params string[] drawings)
 		{
+			// A new Visio process: the add-in's once-per-process state starts afresh.
+			typeof(CreateMenu).GetField("_bAttrMenuAdded", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, false);
+			typeof(Engine.Context.ExportContext).GetField("_htImportedFiles", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
 			foreach (string drawing in drawings)
 			{
 				App.Documents.Open(Data(drawing));
