@@ -11,11 +11,11 @@ namespace TelveBex.Partner.Export
 	/// </summary>
 	public class frmPackageInput : System.Windows.Forms.Form
 	{
-		private System.Windows.Forms.Label lblVisioDocName;
+		protected System.Windows.Forms.Label lblVisioDocName;
 		private System.Windows.Forms.TextBox txtVisioDocName;
-		private System.Windows.Forms.Label lblPackageName;
+		protected System.Windows.Forms.Label lblPackageName;
 		private System.Windows.Forms.TextBox txtPackageName;
-		private System.Windows.Forms.Label lblPackageDescription;
+		protected System.Windows.Forms.Label lblPackageDescription;
 		private System.Windows.Forms.TextBox txtPackageDescription;
 		private System.Windows.Forms.Button btnOk;
 		private System.Windows.Forms.Button btnCancel;
