@@ -504,20 +504,7 @@ namespace TelveBex.AttributesUI
 				if(!DesignMode)
 				{
 					attrHelper = new AttributesHelper(shape, AttributeEditType.Process, ProcessId);
-
-					// Seteo el estilo de la grilla
-					SetupStyleDataFieldsDefinitionGrid(dgDataFields);
-
-					// Creo el DataSet que contenga los DataField definidos
-					DataTable dsDataFieldsDefinition  = CreateDSDataFieldsDefinition();					
-
-					dsDataFieldsDefinition.DefaultView.Sort				= "Name ASC";
-					// Add and delete through the grid's own UI are turned off; only the buttons
-					// change rows, so IDs and default values are always set.
-					dsDataFieldsDefinition.DefaultView.AllowDelete		= false;
-					dsDataFieldsDefinition.DefaultView.AllowNew			= false;
-					dgDataFields.DataSource								= dsDataFieldsDefinition.DefaultView;
-					Utilities.ResizeColumnsInGrid(dgDataFields, dsDataFieldsDefinition.TableName, null);
+					InitializeControls();
 				}
 			}
 			catch (VelteviaException bizEx)
@@ -565,9 +552,14 @@ namespace TelveBex.AttributesUI
 			{
 				if(!DesignMode)
 				{
+					// Seteo el estilo de la grilla
 					SetupStyleDataFieldsDefinitionGrid(dgDataFields);
+
+					// Creo el DataSet que contenga los DataField definidos
 					DataTable dsDataFieldsDefinition  = CreateDSDataFieldsDefinition();
 					dsDataFieldsDefinition.DefaultView.Sort				= "Name ASC";
+					// Add and delete through the grid's own UI are turned off; only the buttons
+					// change rows, so IDs and default values are always set.
 					dsDataFieldsDefinition.DefaultView.AllowDelete		= false;
 					dsDataFieldsDefinition.DefaultView.AllowNew			= false;
 					dgDataFields.DataSource								= dsDataFieldsDefinition.DefaultView;
