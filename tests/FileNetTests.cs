@@ -191,7 +191,10 @@ namespace TelveBex.Tests
 			}
 		}
 
-		/// <summary>The FileNet validation checks the BPMN rules on the drawing as FileNet reads it.</summary>
+		/// <summary>
+		/// The FileNet validation checks the BPMN rules on the drawing as FileNet reads it; its
+		/// report names the drawing.
+		/// </summary>
 		[Theory]
 		[InlineData("Process.vdx", "BPMN validation: successful")]
 		[InlineData("FileNet/IntoStart.vdx", "BPMN validation: failed")]
@@ -201,11 +204,15 @@ namespace TelveBex.Tests
 			{
 				addIn.Click("Lornerio.SetFileNetXPDL");
 				addIn.Dialogs.Shown.Clear();
+				if (Directory.Exists(AddIn.Install("Reports"))) Directory.Delete(AddIn.Install("Reports"), true);
+				addIn.Dialogs.AnswerMessage(DialogResult.Yes);
 				addIn.Click("Lornerio.ValidateFN");
 				string shown = string.Join("\n", addIn.Dialogs.Shown);
 				Assert.Contains(result, shown);
 				Assert.Contains("Line validation: successful", shown);
 				Assert.Contains("Mapping validation: successful", shown);
+				string report = File.ReadAllText(Directory.GetFiles(AddIn.Install("Reports"), "ValidationAllReport*.html").Single());
+				Assert.Contains("Visio file : </b>" + Path.GetFileName(drawing) + "<", report);
 			}
 		}
 

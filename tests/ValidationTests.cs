@@ -86,7 +86,14 @@ namespace TelveBex.Tests
 				Assert.Contains("Task Do work Task Shape", report);
 				Assert.Contains("End Finish End Event Shape", report);
 				Assert.Contains("Normal Flow Sequence Flow Shape", report);
+				Assert.Contains("Normal Flow.5 Sequence Flow Shape", report);
 				// The shape made from no master has no mapping and no engine shape.
+				Assert.DoesNotContain("Cloud", report);
+
+				// With it alone on the page, nothing is mapped.
+				for (int id = 1; id <= 5; id++) addIn.App.ActivePage.Shapes.get_ItemFromID(id).Delete();
+				report = ClickForReport(addIn, "Lornerio.ValidateMapping", "ValidationLinesReport");
+				Assert.Contains("No shape or text of the drawing is mapped to an engine shape.", report);
 				Assert.DoesNotContain("Cloud", report);
 			}
 		}

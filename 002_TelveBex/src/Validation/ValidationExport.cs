@@ -208,6 +208,7 @@ namespace TelveBex.Validation
 				oFileNetBPMNExport.SeperateFiles			= VendorContext.CK_ExportSeparateFilePerProcess.BooleanValue;
 
 				Layout TheLayout = new Layout( VelteviaContext.vsoApplication );
+				VelteviaContext.CurrentVisioFile = TheLayout.TheCurrentDoc.Name;
 
 				oFileNetBPMNExport.GenerateInternalXmlRepresentation( TheLayout, VelteviaContext.vsoApplication, null );
 

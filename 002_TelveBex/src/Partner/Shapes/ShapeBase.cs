@@ -349,12 +349,12 @@ namespace TelveBex.Partner.Shapes
                     string sTargetName = (targetID.Length > 0) ? CreateMenu.Global.DataShapesDoc.GetShapeName(targetID, LANG_DEFAULT) : string.Empty;
                     if (bTextMapping)
                     {
-                        _ValidationMappingReport.AddTextMapping(structure.getNodePage(element), structure.getNodeShape(element),
+                        _ValidationMappingReport.AddTextMapping(structure.getNodePage(element), structure.getNodeName(element),
                             structure.getNodeOriginalName(element), sTargetName);
                     }
                     else
                     {
-                        _ValidationMappingReport.AddShapeMapping(structure.getNodePage(element), structure.getNodeShape(element),
+                        _ValidationMappingReport.AddShapeMapping(structure.getNodePage(element), structure.getNodeName(element),
                             structure.getNodeOriginalName(element), sTargetName, bMapColor, bMapPattern, bMapFont);
                     }
                 }
