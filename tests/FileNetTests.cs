@@ -82,7 +82,7 @@ namespace TelveBex.Tests
 
 		/// <summary>
 		/// An exported file imported back draws the same shapes, connected alike, at their sizes
-		/// and at their places relative to each other.
+		/// and at their places relative to each other, upright.
 		/// </summary>
 		[Fact]
 		public void ImportDrawsAnExportedFileBack()
@@ -105,17 +105,19 @@ namespace TelveBex.Tests
 					page.Shapes.Cast<Visio.Shape>().Where(s => s.OneD != 0).Select(s => Glued(page, s, "BeginX") + ">" + Glued(page, s, "EndX")));
 				Visio.Shape start = page.Shapes.Cast<Visio.Shape>().Single(s => s.Text == "Begin");
 				Visio.Shape task = page.Shapes.Cast<Visio.Shape>().Single(s => s.Text == "Do work");
+				Visio.Shape end = page.Shapes.Cast<Visio.Shape>().Single(s => s.Text == "Finish");
 				Assert.Equal(0.5, start.get_Cells("Width").ResultIU, 2);
 				Assert.Equal(0.5, start.get_Cells("Height").ResultIU, 2);
 				Assert.Equal(3, task.get_Cells("PinX").ResultIU - start.get_Cells("PinX").ResultIU, 2);
 				Assert.Equal(0, task.get_Cells("PinY").ResultIU - start.get_Cells("PinY").ResultIU, 2);
+				Assert.Equal(-1, end.get_Cells("PinY").ResultIU - start.get_Cells("PinY").ResultIU, 1);
 			}
 		}
 
 		/// <summary>
 		/// An imported FileNet file is kept with its drawing: the export writes back what the
 		/// drawing does not hold (the engine's vendor extension, applications, data fields) and
-		/// each activity once.
+		/// each pool, activity and transition once, the transitions between the file's activities.
 		/// </summary>
 		[Fact]
 		public void ExportOfAnImportedFileKeepsWhatTheDrawingDoesNotHold()
@@ -129,6 +131,7 @@ namespace TelveBex.Tests
 				Assert.NotNull(Value(doc, "//x:PackageHeader/x:VendorExtensions/x:VendorExtension[@ToolId='FileNetPE']/@ToolId"));
 				Assert.Equal("Mailer", Value(doc, "/x:Package/x:Applications/x:Application/@Name"));
 				Assert.Equal("Amount", Value(doc, "//x:WorkflowProcess/x:DataFields/x:DataField/@Name"));
+				Assert.Equal(new[] { "Order" }, doc.SelectNodes("//x:Pools/x:Pool/@Name", Ns(doc)).Cast<XmlNode>().Select(n => n.Value));
 				Assert.Equal(new[] { "Received", "Check order", "Done" },
 					doc.SelectNodes("//x:WorkflowProcess/x:Activities/x:Activity/@Name", Ns(doc)).Cast<XmlNode>().Select(n => n.Value));
 				Assert.Equal(new[] { "Received>Check order", "Check order>Done" }, Transitions(doc));
@@ -137,8 +140,8 @@ namespace TelveBex.Tests
 
 		/// <summary>
 		/// An imported submap keeps its activity set on a page of its own; exported with a
-		/// process per page, the set goes back into the submap's process, and the submap keeps its
-		/// collector (AND) join.
+		/// process per page, the set goes back into the submap's process, the submap keeps its
+		/// collector (AND) join, and the process its data fields.
 		/// </summary>
 		[Fact]
 		public void ExportWritesAnImportedSubmapsActivitySetIntoItsProcess()
@@ -155,6 +158,7 @@ namespace TelveBex.Tests
 				Assert.Equal(new[] { "Pack", "Ship" },
 					doc.SelectNodes("//x:ActivitySets/x:ActivitySet[@Id='" + set + "']/x:Activities/x:Activity/@Name", Ns(doc)).Cast<XmlNode>().Select(n => n.Value));
 				Assert.Equal("AND", Value(doc, "//x:Activity[@Name='Deliver']/x:TransitionRestrictions/x:TransitionRestriction/x:Join/@Type"));
+				Assert.Equal("Amount", Value(doc, "//x:WorkflowProcess/x:DataFields/x:DataField/@Name"));
 			}
 		}
 

@@ -260,12 +260,13 @@ namespace TelveBex.Partner.Export
                         strID = XmlHelper.getAttributeValue(poolElement, "newid", "");
 
                         // Pools are removed as duplicates by newid, so two pool nodes that share a
-                        // newid produce one Pool element. recordedPools keeps the exported ids so
+                        // newid produce one Pool element. recordedPools keeps the exported pools by
+                        // their original ids (new ids where they have none) so
                         // writeUnimportedPools can skip them.
                         if (!exportedPools.Contains(strID))
                         {
                             exportedPools.Add(strID);
-                            recordedPools.Add(strID, strID);
+                            recordedPools[structure.getNodeOutId(poolElement)] = strID;
 
                             xmlWriter.WriteStartElement("Pool");
                             xmlWriter.WriteAttributeString("Id", strID);
@@ -299,7 +300,8 @@ namespace TelveBex.Partner.Export
                         }
                     }
                 }
-                writeUnimportedPools(recordedPools);
+                foreach (XmlElement processElement in globalDoc.SelectNodes("//process[@packageid='" + packageID + "']"))
+                    writeUnimportedPools(recordedPools, processElement);
             }
             catch (VelteviaException bex)
             {
@@ -311,6 +313,22 @@ namespace TelveBex.Partner.Export
                 VelteviaException bex = new VelteviaException(ex);
                 bex.ProcessError();
                 throw bex;
+            }
+        }
+
+        /// <summary>
+        /// A pool drawn from an imported file takes the Id of the original pool of its name as its
+        /// original id, so that writeUnimportedPools does not write that original beside it.
+        /// </summary>
+        protected override void CorrelateIdsFromOriginalDocument(Structure structure)
+        {
+            // This runs before WriteBeginPackage, so the paths are prepared for this document here.
+            ExportContext.PreparePaths(TheCurrentDocID.ToString());
+            foreach (XmlElement poolElement in structure.getProcessesElement().SelectNodes("//nodes/node[@BPMNType='Pool']"))
+            {
+                XmlNode xnPool = ExportContext.GetOriginalPool(TheCurrentDocID.ToString(), XmlHelper.getAttributeValue(poolElement, "text", ""));
+                if (xnPool != null)
+                    structure.setNodeOriginalId(poolElement, XmlHelper.getAttributeValue(xnPool, "Id", ""));
             }
         }
 
@@ -584,7 +602,7 @@ namespace TelveBex.Partner.Export
 
 
                 //Need to iterate over all of the process header elements still in the original node that were not imported.
-                writeUnimportedProcessHeaderInfo();
+                writeUnimportedProcessHeaderInfo(processElement);
 
                 xmlWriter.WriteEndElement();
             }
@@ -604,14 +622,14 @@ namespace TelveBex.Partner.Export
         /// <summary>
         /// Check each element in the process header to see if it can be written.
         /// </summary>
-        protected void writeUnimportedProcessHeaderInfo()
+        protected void writeUnimportedProcessHeaderInfo(XmlElement processElement)
         {
             // Description and WorkflowDefinition are written above, so original children with
             // these local names are not copied.
             string[] xmlNames = { "Description", "WorkflowDefinition" };
             try
             {
-                XmlNode xmlNodeBpmnProcessElem = ExportContext.GetOriginalProcessHeader(TheCurrentDocID.ToString(), TheActivePageID);
+                XmlNode xmlNodeBpmnProcessElem = ExportContext.GetOriginalProcessHeader(TheCurrentDocID.ToString(), Convert.ToInt32(structure.getProcessVisioPageId(processElement)));
                 if (xmlNodeBpmnProcessElem != null)
                 {
                     for (int i = 0; i < xmlNodeBpmnProcessElem.ChildNodes.Count; i++)
@@ -988,7 +1006,7 @@ namespace TelveBex.Partner.Export
                 // a region is extracted.
                 if (!ExtractRegion)
                 {
-                    writeExtraActivities();
+                    writeExtraActivities(processElement);
                 }
             }
             catch (VelteviaException bex)
@@ -1006,11 +1024,11 @@ namespace TelveBex.Partner.Export
             xmlWriter.WriteEndElement();
         }
 
-        protected void writeExtraActivities()
+        protected void writeExtraActivities(XmlElement processElement)
         {
             try
             {
-                XmlNodeList xnlNodes = ExportContext.GetUnimportedNodes(TheCurrentDocID.ToString(), TheActivePageID);
+                XmlNodeList xnlNodes = ExportContext.GetUnimportedNodes(TheCurrentDocID.ToString(), Convert.ToInt32(structure.getProcessVisioPageId(processElement)));
                 if (xnlNodes != null)
                 {
                     foreach (XmlNode xnNode in xnlNodes)
@@ -1736,7 +1754,7 @@ namespace TelveBex.Partner.Export
                 // when a region is extracted.
                 if (!ExtractRegion)
                 {
-                    writeExtraTransitions();
+                    writeExtraTransitions(processElement);
                 }
             }
             catch (VelteviaException bex)
@@ -1754,11 +1772,11 @@ namespace TelveBex.Partner.Export
             xmlWriter.WriteEndElement();
         }
 
-        protected void writeExtraTransitions()
+        protected void writeExtraTransitions(XmlElement processElement)
         {
             try
             {
-                XmlNodeList xnlEdges = ExportContext.GetUnimportedTransitions(TheCurrentDocID.ToString(), TheActivePageID);
+                XmlNodeList xnlEdges = ExportContext.GetUnimportedTransitions(TheCurrentDocID.ToString(), Convert.ToInt32(structure.getProcessVisioPageId(processElement)));
                 if (xnlEdges != null)
                 {
                     foreach (XmlNode xnEdge in xnlEdges)
@@ -2021,7 +2039,7 @@ namespace TelveBex.Partner.Export
         {
             try
             {
-                writeUnimportedProcessInfo();
+                writeUnimportedProcessInfo(processElement);
             }
             catch (VelteviaException bex)
             {
@@ -2038,7 +2056,7 @@ namespace TelveBex.Partner.Export
             xmlWriter.WriteEndElement();
         }
 
-        protected void writeUnimportedProcessInfo()
+        protected void writeUnimportedProcessInfo(XmlElement processElement)
         {
             // These sections are written by this export for each process. Other children of the
             // original process are copied before the process element is closed.
@@ -2046,7 +2064,7 @@ namespace TelveBex.Partner.Export
 
             try
             {
-                XmlNode xmlNodeUnimportedProc = ExportContext.GetOriginalWfProcess(TheCurrentDocID.ToString(), TheActivePageID);
+                XmlNode xmlNodeUnimportedProc = ExportContext.GetOriginalWfProcess(TheCurrentDocID.ToString(), Convert.ToInt32(structure.getProcessVisioPageId(processElement)));
                 if (xmlNodeUnimportedProc != null)
                 {
                     for (int i = 0; i < xmlNodeUnimportedProc.ChildNodes.Count; i++)
@@ -2118,7 +2136,7 @@ namespace TelveBex.Partner.Export
                     }
 
                     //Need to iterate over all of the DataFields still in the original node that were not imported.
-                    writeUnimportedDataFields(htDataFields);
+                    writeUnimportedDataFields(htDataFields, processElement);
 
                     xmlWriter.WriteEndElement();
                 }
@@ -2242,11 +2260,11 @@ namespace TelveBex.Partner.Export
         /// Used to copy all of the datafields existing from the original node into this node as well.
         /// Hashtable hsDataFields represents the unique dataFields that we are exporting as part of the file.
         /// </summary>
-        protected void writeUnimportedDataFields(Hashtable hsDataFields)
+        protected void writeUnimportedDataFields(Hashtable hsDataFields, XmlElement processElement)
         {
             try
             {
-                XmlNode xmlNodeWfProc = ExportContext.GetOriginalWfProcess(TheCurrentDocID.ToString(), TheActivePageID);
+                XmlNode xmlNodeWfProc = ExportContext.GetOriginalWfProcess(TheCurrentDocID.ToString(), Convert.ToInt32(structure.getProcessVisioPageId(processElement)));
                 XmlNode xmlNodeDataFields = null;
 
                 if (xmlNodeWfProc != null)
@@ -2302,7 +2320,7 @@ namespace TelveBex.Partner.Export
         /// Used to copy all of the pools of the same process existing in the original package as well.
         /// Hashtable hsPools represents the unique pools that we are exporting as part of the file.
         /// </summary>
-        protected void writeUnimportedPools(Hashtable hsPools)
+        protected void writeUnimportedPools(Hashtable hsPools, XmlElement processElement)
         {
             XmlNode xmlNodeWfProc = null;
             string strProcessId = null;
@@ -2312,7 +2330,7 @@ namespace TelveBex.Partner.Export
             string strPoolId = null;
             try
             {
-                xmlNodeWfProc = ExportContext.GetOriginalWfProcess(TheCurrentDocID.ToString(), TheActivePageID);
+                xmlNodeWfProc = ExportContext.GetOriginalWfProcess(TheCurrentDocID.ToString(), Convert.ToInt32(structure.getProcessVisioPageId(processElement)));
                 if (xmlNodeWfProc != null)
                 {
                     strProcessId = XmlHelper.getAttributeValue(xmlNodeWfProc, "Id", String.Empty);
@@ -2320,9 +2338,9 @@ namespace TelveBex.Partner.Export
                     {
 
 
-                        // Pools are searched in the whole original package, not just on the active
-                        // page. A pool is copied when it belongs to the same process Id and was
-                        // not exported under the same Id.
+                        // Pools are searched in the whole original package, not just on the
+                        // process's page. A pool is copied when it belongs to the same process Id
+                        // and was not exported as a pool drawn from it.
                         xmlNodeDoc = xmlNodeWfProc.OwnerDocument.DocumentElement;
 
                         //The unimported pool may not necessarily be in the same activePage as the imported pool that 

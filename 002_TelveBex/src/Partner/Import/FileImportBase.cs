@@ -1726,6 +1726,12 @@ namespace TelveBex.Partner.Import
                                 else if (Utilities.connect2Shapes_withDynamicConnector(TheCurrentDoc, shapeFrom, shapeTo))
                                 {
                                     importReport.TotalConnectionsTransformed++;
+                                    // The connector just drawn is the page's last shape. Its original
+                                    // transition is marked as drawn too, so that the export does not
+                                    // copy it back beside the connector.
+                                    connectorShape = TheActivePage.Shapes[TheActivePage.Shapes.Count];
+                                    AddVisioInfoToOriginal(edgeElement, "Transition",
+                                        connectorShape.ID, connectorShape.NameID, TheActivePage.Name, TheActivePage.ID);
                                 }
                                 else
                                 {
