@@ -37,7 +37,8 @@ namespace TelveBex.Tests
 
 		/// <summary>
 		/// Each shape becomes the FileNet step it is mapped to (start: launch step, task: general
-		/// step, end: terminate instruction), and its pool the pool of the process.
+		/// step, end: terminate instruction), and its pool the pool of the process; a flow takes
+		/// its default mapping without asking.
 		/// </summary>
 		[Fact]
 		public void ExportWritesTheDrawingAsFileNetSteps()
@@ -52,6 +53,7 @@ namespace TelveBex.Tests
 				Assert.Equal("2", Value(doc, "//x:Activity[@Name='Do work']/fn:Step/x:ModelAttributes/x:ModelAttribute[@Name='UI_StepType']/x:Value/@Val"));
 				Assert.Equal("terminateProcess", Value(doc, "//x:Activity[@Name='Finish']/fn:CompoundStep/x:Instruction/@Action"));
 				Assert.Equal(new[] { "Begin>Do work", "Do work>Finish" }, Transitions(doc));
+				Assert.DoesNotContain(addIn.Dialogs.Shown, s => s.StartsWith("frmDefaultMapping"));
 			}
 		}
 
@@ -109,6 +111,21 @@ namespace TelveBex.Tests
 				Assert.Equal(0.5, start.get_Cells("Height").ResultIU, 2);
 				Assert.Equal(3, task.get_Cells("PinX").ResultIU - start.get_Cells("PinX").ResultIU, 2);
 				Assert.Equal(0, task.get_Cells("PinY").ResultIU - start.get_Cells("PinY").ResultIU, 2);
+			}
+		}
+
+		/// <summary>Conditional and default flows are drawn as the stencil's flows, named as in the file.</summary>
+		[Fact]
+		public void ImportDrawsConditionalAndDefaultFlowsWithTheirNames()
+		{
+			using (AddIn addIn = new AddIn())
+			{
+				addIn.Click("Lornerio.SetFileNetXPDL");
+				Import(addIn, AddIn.Data("FileNet/Flows.xpdl"));
+
+				Visio.Page page = addIn.App.ActivePage;
+				Assert.Equal(new[] { "Normal Flow:yes:Received>Ship", "Normal Flow:no:Received>Reject" },
+					page.Shapes.Cast<Visio.Shape>().Where(s => s.OneD != 0).Select(s => s.Master.NameU + ":" + s.Text + ":" + Glued(page, s, "BeginX") + ">" + Glued(page, s, "EndX")));
 			}
 		}
 

@@ -56,6 +56,65 @@ namespace TelveBex.Tests
 		}
 
 		/// <summary>
+		/// Pools whose graphics info names no page are drawn on their processes' pages, and the
+		/// transitions' names are the texts of their connectors.
+		/// </summary>
+		[Fact]
+		public void XpdlImportDrawsPoolsWithoutAPageAndTheTransitionsNames()
+		{
+			using (AddIn addIn = new AddIn())
+			{
+				addIn.Click("Lornerio.SetXPDL2");
+				Import(addIn, "Pools.xpdl");
+
+				Assert.Equal(new[] { "Order:Order", "Ship:Ship" }, addIn.App.ActiveDocument.Pages.Cast<Visio.Page>()
+					.SelectMany(p => p.Shapes.Cast<Visio.Shape>().Where(s => s.Master.NameU == "Pool (Horizontal)").Select(s => p.Name + ":" + s.Text)));
+				Visio.Page page = addIn.App.ActiveDocument.Pages[1];
+				Assert.Equal(new[] { "Received>Check order:yes", "Received>Done:no" },
+					page.Shapes.Cast<Visio.Shape>().Where(s => s.OneD != 0).Select(s => Glued(page, s, "BeginX") + ">" + Glued(page, s, "EndX") + ":" + s.Text));
+			}
+		}
+
+		/// <summary>
+		/// Join gateways and an XOR of no XORType are drawn from the stencil's gateway masters with
+		/// all their connections, and the drawing exports without asking which mapping a gateway
+		/// takes.
+		/// </summary>
+		[Fact]
+		public void BpmnImportDrawsJoinGateways()
+		{
+			GUIContext edition = new GUIContext();
+			edition.DisplayBPMNv1 = true;
+			try
+			{
+				using (AddIn addIn = new AddIn())
+				{
+					addIn.Click("Lornerio.SetBPMN1");
+					Import(addIn, "Gateways.bpmn.xml");
+
+					Visio.Page page = addIn.App.ActivePage;
+					List<Visio.Shape> shapes = page.Shapes.Cast<Visio.Shape>().ToList();
+					Assert.Equal(new[] { "Start:Received", "Parallel AND:Split", "Task:Pack", "Task:Bill", "Parallel AND:Join",
+						"Exclusive XOR (Data-Based):Paid?", "Exclusive XOR (Data-Based):Merge", "Inclusive OR:Any", "End:Done" },
+						shapes.Where(s => s.OneD == 0).Select(s => s.Master.NameU + ":" + s.Text));
+					Assert.Equal(new[] { "Received>Split", "Split>Pack", "Split>Bill", "Pack>Join", "Bill>Join", "Join>Paid?", "Paid?>Merge", "Merge>Any", "Any>Done" },
+						shapes.Where(s => s.OneD != 0).Select(s => Glued(page, s, "BeginX") + ">" + Glued(page, s, "EndX")));
+
+					addIn.Click("Lornerio.SetXPDL2");
+					addIn.Dialogs.Answer<frmExtract>(f => f.AcceptButton.PerformClick());
+					addIn.Dialogs.AnswerFile(Path.Combine(Path.GetTempPath(), "Gateways.xpdl"));
+					addIn.Click("Lornerio.Export");
+					Assert.Contains(addIn.Dialogs.Shown, s => s.Contains("Result of the export: successful."));
+					Assert.DoesNotContain(addIn.Dialogs.Shown, s => s.StartsWith("frmDefaultMapping"));
+				}
+			}
+			finally
+			{
+				edition.DisplayBPMNv1 = false;
+			}
+		}
+
+		/// <summary>
 		/// An activity of no known kind becomes a task when the options ask for it; otherwise it is
 		/// left out and the import fails, and a failed import's drawing is deleted when asked.
 		/// </summary>

@@ -1101,7 +1101,7 @@ namespace TelveBex.Partner.Import
                                 sPageName = m_structure.getNodePage(nodeElement);
                                 if (sPageName.Length == 0)
                                 {
-                                    string sPoolNode = "nodes/node[@BPMNType != 'Pool']";
+                                    string sPoolNode = "nodes/node[not(@BPMNType = 'Pool')]";
                                     // A pool without a page takes the page of the first non-pool
                                     // node in its process. With no such node the pool is skipped
                                     // without a report entry.
@@ -1725,6 +1725,8 @@ namespace TelveBex.Partner.Import
                                 }
                                 else if (Utilities.connect2Shapes_withDynamicConnector(TheCurrentDoc, shapeFrom, shapeTo))
                                 {
+                                    // The connector just drawn is the newest shape of the page.
+                                    IDSheetShapes.SetShapeText(TheActivePage.Shapes[TheActivePage.Shapes.Count], m_structure.getNodeName(edgeElement));
                                     importReport.TotalConnectionsTransformed++;
                                 }
                                 else

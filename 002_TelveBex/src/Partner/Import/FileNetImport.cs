@@ -1111,6 +1111,7 @@ namespace TelveBex.Partner.Import
 					m_structure.setEdgeToNodeID(m_currentEdgeElement,		m_structure.getNodeID(xeToNode)) ;
 				}
 
+				m_structure.setNodeName(m_currentEdgeElement,				XmlHelper.getAttributeValue(edgeNode, "Name", string.Empty)) ;
 				m_structure.setNodeText(m_currentEdgeElement,				XmlHelper.getAttributeValue(edgeNode, "Text", string.Empty)) ;
 				
 				XmlNode		xeCondition									= edgeNode.SelectSingleNode("./" + PREFIX + @"Condition", m_xmlNamespaceMgr);
