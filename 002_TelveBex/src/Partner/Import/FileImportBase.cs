@@ -1725,13 +1725,12 @@ namespace TelveBex.Partner.Import
                                 }
                                 else if (Utilities.connect2Shapes_withDynamicConnector(TheCurrentDoc, shapeFrom, shapeTo))
                                 {
-                                    // The connector just drawn is the newest shape of the page.
-                                    IDSheetShapes.SetShapeText(TheActivePage.Shapes[TheActivePage.Shapes.Count], m_structure.getNodeName(edgeElement));
                                     importReport.TotalConnectionsTransformed++;
-                                    // The connector just drawn is the page's last shape. Its original
-                                    // transition is marked as drawn too, so that the export does not
-                                    // copy it back beside the connector.
+                                    // The connector just drawn is the page's last shape. It takes the
+                                    // edge's name, and its original transition is marked as drawn too,
+                                    // so that the export does not copy it back beside the connector.
                                     connectorShape = TheActivePage.Shapes[TheActivePage.Shapes.Count];
+                                    IDSheetShapes.SetShapeText(connectorShape, m_structure.getNodeName(edgeElement));
                                     AddVisioInfoToOriginal(edgeElement, "Transition",
                                         connectorShape.ID, connectorShape.NameID, TheActivePage.Name, TheActivePage.ID);
                                 }
