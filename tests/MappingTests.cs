@@ -38,10 +38,10 @@ namespace TelveBex.Tests
 		}
 
 		/// <summary>Clicks a row of one of the form's grids, as a user does.</summary>
-		private static void ClickRow(frmTransformsn form, string grid, string table, string column, string value)
+		private static void ClickRow(frmTransformsn form, string grid, string column, string value)
 		{
 			DataGrid dataGrid = Field<DataGrid>(form, grid);
-			DataView view = (DataView)((CurrencyManager)form.BindingContext[Field<DataSet>(form, "dataSet"), table]).List;
+			DataView view = (DataView)((CurrencyManager)form.BindingContext[dataGrid.DataSource, dataGrid.DataMember]).List;
 			dataGrid.CurrentRowIndex = Enumerable.Range(0, view.Count).First(i => view[i][column].ToString() == value);
 			form.GetType().GetMethod(grid + "_Click", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(form, new object[] { dataGrid, EventArgs.Empty });
 		}
@@ -98,7 +98,7 @@ namespace TelveBex.Tests
 				Mapping(addIn, (f, inner) =>
 				{
 					Field<MenuItem>(f, "mnuMergeCurrentSheet").PerformClick();
-					ClickRow(f, "dgShapes", "shapes", "VisioName", "Widget");
+					ClickRow(f, "dgShapes", "VisioName", "Widget");
 					Assert.Equal("Widget", Field<ComboBox>(f, "cmboSourceShapeName").SelectedValue);
 					Field<ComboBox>(f, "comboTargetShape").SelectedValue = TaskID;
 					Field<CheckBox>(f, "chkbxShouldExport").Checked = true;
@@ -121,11 +121,11 @@ namespace TelveBex.Tests
 				addIn.Click("Lornerio.SetXML");
 				Mapping(addIn, (f, inner) =>
 				{
-					ClickRow(f, "dgShapes", "shapes", "VisioName", "Task");
+					ClickRow(f, "dgShapes", "VisioName", "Task");
 					Field<ComboBox>(f, "comboTargetShape").SelectedValue = SubProcessID;
 					Click(f, "btnSave");
 
-					ClickRow(f, "dgShapes", "shapes", "VisioName", "Text Annotation");
+					ClickRow(f, "dgShapes", "VisioName", "Text Annotation");
 					inner.AnswerMessage(DialogResult.Yes);
 					Click(f, "btnRemove");
 
@@ -194,16 +194,22 @@ namespace TelveBex.Tests
 			tabs.SelectedTab = tabs.TabPages.Cast<TabPage>().First(p => (string)p.Tag == tag);
 		}
 
+		/// <summary>
+		/// A new attribute is the user's own, not predefined, even after a predefined one was
+		/// shown: it is written to the shapes file and can be removed again.
+		/// </summary>
 		[Fact]
-		public void AnAttributeDefinedForATargetShapeIsWrittenToTheShapesFile()
+		public void AnAttributeDefinedForATargetShapeIsWrittenToTheShapesFileAndRemovedAgain()
 		{
-			string shapes = AddIn.Install("Internal", "Configuration", "Shapes-BPMN-1.xml");
+			string shapes = AddIn.Install("Internal", "Configuration", "Shapes-XPDL-1.xml");
+			string priority = "//Shape[@id='" + TaskID + "']/Attributes/Attribute[@name='Priority']";
 			using (AddIn addIn = new AddIn("Process.vdx"))
 			{
-				addIn.Click("Lornerio.SetXML");
+				addIn.Click("Lornerio.SetXPDL2");
 				Mapping(addIn, (f, inner) =>
 				{
 					SelectTab(f, "AD");
+					ClickRow(f, "dgAttributes", "AttributeName", "Performer");
 					Click(f, "btnNew");
 					Field<ComboBox>(f, "comboTargetShape").SelectedValue = TaskID;
 					Field<TextBox>(f, "tbAttrName").Text = "Priority";
@@ -214,32 +220,149 @@ namespace TelveBex.Tests
 					Click(f, "btnOK");
 				});
 
-				XmlElement attribute = (XmlElement)Load(shapes).SelectSingleNode("//Shape[@id='" + TaskID + "']/Attributes/Attribute[@name='Priority']");
+				XmlElement attribute = (XmlElement)Load(shapes).SelectSingleNode(priority);
 				Assert.Equal("number", attribute.GetAttribute("typeId"));
 				Assert.Equal("priority", attribute.GetAttribute("targetXmlNodeName"));
 				Assert.Equal("3", attribute.GetAttribute("default"));
+				Assert.Equal("False", attribute.GetAttribute("predefined"));
+
+				List<string> shown = null;
+				Mapping(addIn, (f, inner) =>
+				{
+					SelectTab(f, "AD");
+					ClickRow(f, "dgAttributes", "AttributeName", "Priority");
+					Click(f, "btnRemove");
+					Click(f, "btnOK");
+					shown = inner.Shown;
+				});
+				Assert.DoesNotContain(shown, s => s.StartsWith("MessageBoxForm"));
+				Assert.Null(Load(shapes).SelectSingleNode(priority));
 			}
 		}
 
+		/// <summary>The report names the mapping file open in the form and lists its mappings.</summary>
 		[Fact]
-		public void TheMappingReportListsTheShapeMappings()
+		public void TheMappingReportNamesAndListsTheFileOpen()
 		{
 			string reports = AddIn.Install("Reports");
 			Directory.CreateDirectory(reports);
 			string[] before = Directory.GetFiles(reports, "MappingReport*.html");
+			string orders = Path.Combine(Path.GetTempPath(), "Orders-" + Guid.NewGuid().ToString("N") + ".xml");
+			File.Copy(MappingFile, orders);
 			using (AddIn addIn = new AddIn("Process.vdx"))
 			{
-				addIn.Click("Lornerio.SetXML");
+				addIn.Click("Lornerio.SetXPDL2");
 				Mapping(addIn, (f, inner) =>
 				{
+					inner.AnswerFile(orders);
+					Field<MenuItem>(f, "mnuItemOpen").PerformClick();
 					Field<MenuItem>(f, "mnuItemPrint").PerformClick();
 					Click(f, "btnCancel");
 				});
 			}
 			string report = File.ReadAllText(Directory.GetFiles(reports, "MappingReport*.html").Except(before).Single());
-			Assert.Contains("Mapping-BPMN.xml", report);
+			Assert.Contains(Path.GetFileName(orders), report);
+			Assert.DoesNotContain("Mapping-BPMN.xml", report);
 			Assert.Contains("<td>Collapsed Sub-Process</td><td>Sub-Process</td>", report);
 			Assert.Contains("<td>Task</td><td>Task</td>", report);
+		}
+
+		/// <summary>
+		/// A master added to the Visio names with the picker leaves no name chosen; New and Save
+		/// go on from there, and the master is mapped once chosen.
+		/// </summary>
+		[Fact]
+		public void AMasterAddedWithTheVisioShapePickerIsMapped()
+		{
+			string stencil = AddIn.Install("1033", "Own_U.vss");
+			File.Copy(AddIn.Data(Path.Combine("Mapping", "Own_U.vss")), stencil, true);
+			try
+			{
+				using (AddIn addIn = new AddIn("Process.vdx"))
+				{
+					addIn.Click("Lornerio.SetXPDL2");
+					List<string> shown = null;
+					Mapping(addIn, (f, inner) =>
+					{
+						Click(f, "btnNew");
+						inner.Answer<frmSelectVisioShape>(d =>
+						{
+							Field<ListView>(d, "lwStencils").Items.Cast<ListViewItem>().First(i => i.Text == "Own_U.vss").Selected = true;
+							Field<ListView>(d, "lwShapes").Items[0].Selected = true;
+							Click(d, "btnOK");
+						});
+						Click(f, "bAddVisioShape");
+						Field<ComboBox>(f, "comboTargetShape").SelectedValue = TaskID;
+						Click(f, "btnSave");
+						Click(f, "btnNew");
+						Field<ComboBox>(f, "cmboSourceShapeName").SelectedValue = "Gadget";
+						Field<ComboBox>(f, "comboTargetShape").SelectedValue = TaskID;
+						Click(f, "btnSave");
+						Click(f, "btnOK");
+						shown = inner.Shown;
+					});
+					Assert.DoesNotContain(shown, s => s.StartsWith("MessageBoxForm"));
+					XmlElement gadget = (XmlElement)Load(MappingFile).SelectSingleNode("//ShapeMapping/Shape[@VisioName='Gadget']");
+					Assert.Equal(TaskID, gadget.GetAttribute("TargetShapeID"));
+				}
+			}
+			finally
+			{
+				File.Delete(stencil);
+			}
+		}
+
+		/// <summary>
+		/// XPDL's shapes file is listed by the switch dialog; a new one added there is used, and a
+		/// target shape added to it is mapped.
+		/// </summary>
+		[Fact]
+		public void ANewShapesFileIsSwitchedToAndATargetShapeAddedToIt()
+		{
+			string added = AddIn.Install("Internal", "Configuration", "Shapes-XPDL-2.xml");
+			try
+			{
+				using (AddIn addIn = new AddIn("Process.vdx"))
+				{
+					addIn.Click("Lornerio.SetXPDL2");
+					string[] listed = null;
+					Mapping(addIn, (f, inner) =>
+					{
+						inner.Answer<frmSwitchShapesFile>(d =>
+						{
+							ListView files = Field<ListView>(d, "listView1");
+							listed = files.Items.Cast<ListViewItem>().Select(i => i.Text + (i.Selected ? "*" : "")).ToArray();
+							Click(d, "btnAddNew");
+							// The user clicks the new file, which leaves it selected alone.
+							foreach (ListViewItem file in files.Items) file.Selected = file.Text == "Shapes-XPDL-2.xml";
+							Click(d, "btnOK");
+						});
+						Click(f, "btnSwitchShapesFile");
+
+						Click(f, "btnNew");
+						inner.AnswerMessage(DialogResult.Yes);
+						inner.Answer<frmAddTargetShape>(d =>
+						{
+							Field<TextBox>(d, "tbName").Text = "Gizmo";
+							Click(d, "btnOK");
+						});
+						Click(f, "btnAddWizard");
+						ComboBox target = Field<ComboBox>(f, "comboTargetShape");
+						target.SelectedIndex = target.Items.Cast<object>().ToList().FindIndex(i => target.GetItemText(i) == "Gizmo");
+						Field<ComboBox>(f, "cmboSourceShapeName").SelectedValue = "Task";
+						Click(f, "btnSave");
+						Click(f, "btnOK");
+					});
+					Assert.Equal(new[] { "Shapes-XPDL-1.xml*" }, listed);
+					Assert.Equal("Shapes-XPDL-2.xml", new TelveBex.Engine.Context.VendorContext().ShapeFile);
+					string gizmo = ((XmlElement)Load(added).SelectSingleNode("//Shape[@name='Gizmo']")).GetAttribute("id");
+					Assert.NotNull(Load(MappingFile).SelectSingleNode("//ShapeMapping/Shape[@VisioName='Task' and @TargetShapeID='" + gizmo + "']"));
+				}
+			}
+			finally
+			{
+				File.Delete(added);
+			}
 		}
 	}
 }

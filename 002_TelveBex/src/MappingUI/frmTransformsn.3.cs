@@ -989,6 +989,7 @@ namespace TelveBex.MappingUI
                 Report.MappingData = dataSet;
                 Report.AttributeData = _dsAttributes; //12Jan2009
                 Report.FileDescription = description;   //12Jan2009       
+                Report.MappingFile = transformsXMLFile;
                 Report.CreateReport();
                 Report.ShowReport();
  

@@ -72,6 +72,7 @@ namespace TelveBex.MappingUI
             txtQMax.Text = string.Empty;
             cmboType.SelectedValue = "string";
             cmboLangs.SelectedValue = DBNull.Value;
+            chkboxPreDefine.Checked = false;
             break;
           }
         case 4:  // editing the mapping of target shape to another shape

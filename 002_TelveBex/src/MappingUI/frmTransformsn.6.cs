@@ -430,10 +430,9 @@ namespace TelveBex.MappingUI
 						break;
 
 					case (int)EditZoneTabs.ShapeMapping:
-						// SelectedValue is read with ToString, so this line throws when the combo
-						// has no selected value; the exception is reported by the catch at the end
-						// of this handler and the form is not reset.
-						ItemChanged=this.cmboSourceShapeName.SelectedValue.ToString()!=string.Empty && this.comboTargetShape.SelectedIndex>0;
+						// A combo with no selected value (as after the Visio-shape picker adds
+						// names) counts as an empty source name.
+						ItemChanged=Convert.ToString(this.cmboSourceShapeName.SelectedValue)!=string.Empty && this.comboTargetShape.SelectedIndex>0;
 						if (_ShapeEditedIndex==-1)
 						{
 							if (ItemChanged && System.Windows.Forms.MessageBox.Show(this,GUILanguage.Instance.GetMessageString("msgPromptSaveMapping"),GUILanguage.Instance.GetMessageString("titleVelteviaMapping"),MessageBoxButtons.YesNo,MessageBoxIcon.Question)==DialogResult.Yes)

@@ -685,10 +685,10 @@ namespace TelveBex.MappingUI
 					if(_ShapeEditedIndex == -1)
 					{
 						isnewentry = true;
-						isvalidated = this.cmboSourceShapeName.SelectedValue.ToString() != string.Empty  && this.comboTargetShape.SelectedIndex > 0;
+						isvalidated = Convert.ToString(this.cmboSourceShapeName.SelectedValue) != string.Empty  && this.comboTargetShape.SelectedIndex > 0;
 					}
 					else
-						isvalidated = this.cmboSourceShapeName.SelectedValue.ToString() != string.Empty;
+						isvalidated = Convert.ToString(this.cmboSourceShapeName.SelectedValue) != string.Empty;
 				
 					if(isvalidated)
 					{

@@ -23,6 +23,7 @@ namespace TelveBex.Reporting.HTML
 		/// </summary>
 		private DataSet _AttributeData;
 		private string _FileDescription;
+		private string _MappingFile;
 
 		#region Constructors
 		/// <summary>
@@ -50,6 +51,14 @@ namespace TelveBex.Reporting.HTML
 		public DataSet AttributeData
 		{
 			set { _AttributeData = value; }
+		}
+
+		/// <summary>
+		/// Specify the mapping XML file the report lists
+		/// </summary>
+		public string MappingFile
+		{
+			set { _MappingFile = value; }
 		}
 
 		/// <summary>
@@ -112,7 +121,7 @@ namespace TelveBex.Reporting.HTML
 		{
 			// The file name and description pass through EncodeText before WriteRaw, so markup
 			// characters in them cannot break the page.
-			_xmlWriter.WriteRaw("<b>" + GUILanguage.Instance.GetMessageString("msgMapFileN") + " : </b>" + EncodeText(VendorContext.MappingOutFile.ToString()) + "<br />");
+			_xmlWriter.WriteRaw("<b>" + GUILanguage.Instance.GetMessageString("msgMapFileN") + " : </b>" + EncodeText(_MappingFile) + "<br />");
 			_xmlWriter.WriteRaw("<b>" + GUILanguage.Instance.GetMessageString("msgFileDesc") + " : </b>" + 
 			(_FileDescription != null ? EncodeText(_FileDescription) : String.Empty) + "<br />");
 			// The "f" format gives the full date with short time in the current culture, taken
