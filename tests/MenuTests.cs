@@ -185,6 +185,14 @@ namespace TelveBex.Tests
 			string[] shipped = files.Select(File.ReadAllText).ToArray();
 			using (AddIn addIn = new AddIn("Process.vdx"))
 			{
+				// Settings changed in the session, not yet saved: the engine and one of its options.
+				addIn.Click("Lornerio.SetRTF");
+				addIn.Dialogs.Answer<frmExtract>(f =>
+				{
+					Control<CheckBox>(f, "chkConvertUnknown").Checked ^= true;
+					Control<Button>(f, "btnOK").PerformClick();
+				});
+				addIn.Click("Lornerio.ExportOptions");
 				foreach (string file in files) File.WriteAllText(file, "<changed/>");
 				addIn.Dialogs.Answer<frmOptions>(f =>
 				{
@@ -197,8 +205,8 @@ namespace TelveBex.Tests
 					addIn.Dialogs.While(() => Control<Button>(f, "btnResetConfig").PerformClick());
 				});
 				addIn.Click("Lornerio.Options");
-				Assert.Equal(shipped.Skip(1), files.Skip(1).Select(File.ReadAllText));
-				Assert.Equal("BPMN", new ExportContext().CurrentVendor);	// read back from the shipped Config.xml
+				Assert.Equal(shipped, files.Select(File.ReadAllText));
+				Assert.Equal("XPDL", new ExportContext().CurrentVendor);	// read back from the shipped Config.xml
 				Assert.Equal(1, addIn.Dialogs.Shown.Count(s => s.StartsWith("frmResetConfig")));
 				Assert.Empty(Messages(addIn).Skip(5));	// the start's licence and version warnings and the reset's question only
 			}
@@ -255,28 +263,43 @@ namespace TelveBex.Tests
 		{
 			using (AddIn addIn = new AddIn("Process.vdx"))
 			{
-				addIn.Click("Lornerio.SetXPDL2");
+				addIn.Click("Lornerio.SetRTF");
 				Assert.Equal(new[] { Path.GetFullPath(ExportContext.GetHelpFile) }, AddIn.Opened(() => addIn.Click("Lornerio.Help")));
 				Assert.True(File.Exists(Path.GetFullPath(ExportContext.GetHelpFile)));
 				Assert.Equal(new[] { "http://www.lornerio.example" }, AddIn.Opened(() => addIn.Click("Lornerio.Online")));
-				Assert.Equal(new[] { new VendorContext().VendorURL }, AddIn.Opened(() => addIn.Click("Lornerio.VendOnline")));
+				Assert.True(addIn.Find("Lornerio.VendOnline").Visible);
+				Assert.Equal(new[] { "http://www.vendor.example" }, AddIn.Opened(() => addIn.Click("Lornerio.VendOnline")));
 				string[] mail = AddIn.Opened(() => addIn.Click("Lornerio.Contact"));
 				Assert.Single(mail);
-				Assert.StartsWith("mailto:" + new VendorContext().VendorSupport + "?subject=", mail[0]);
-				Assert.Contains("XPDL", mail[0]);
+				Assert.StartsWith("mailto:support@vendor.example?subject=", mail[0]);
+				Assert.Contains("RTF", mail[0]);
 				Assert.Empty(Messages(addIn).Skip(4));
 			}
 		}
 
 		[Fact]
-		public void ActivationIsRefusedWithoutTheLicenceComponent()
+		public void ActivationShowsTheStatusAndRefusesEveryCodeWithoutTheLicenceComponent()
 		{
 			using (AddIn addIn = new AddIn("Process.vdx"))
 			{
-				addIn.Dialogs.Shown.Clear();
+				List<string> status = new List<string>();
+				Func<Form, string> shown = f => Control<Label>(f, "lblStatus").Text + "|" + Control<Label>(f, "lblDate").Text;
+				// Answered once shown, after its Load and the messages the licence component's absence opens there.
+				addIn.Dialogs.Answer<TelveBex.Security.frmAuthRequest>(f => f.Shown += delegate
+				{
+					status.Add(shown(f));
+					addIn.Dialogs.While(() => Control<ComboBox>(f, "cmboAuthReqCode").SelectedValue = "3");	// activate licence
+					foreach (string code in new[] { "", "no code", "1A2B-3C4D-5E6F-7A8B" })
+					{
+						f.textBoxActivationCode.Text = code;
+						int messages = addIn.Dialogs.Shown.Count;
+						addIn.Dialogs.While(() => Control<Button>(f, "btnActivationCode").PerformClick());
+						status.Add(shown(f) + addIn.Dialogs.Shown.Skip(messages).Count(m => m.Contains("activation code could not be processed")));
+					}
+					f.Close();
+				});
 				addIn.Click("Lornerio.Activate");
-				Assert.StartsWith("frmAuthRequest", addIn.Dialogs.Shown[0]);
-				Assert.Contains(addIn.Dialogs.Shown, s => s.Contains("activation code could not be processed"));
+				Assert.Equal(new[] { "Status: Not activated|", "Status: Not activated|0", "Status: Not activated|0", "Status: Not activated|1" }, status);
 				bool activated = true;
 				addIn.Dialogs.While(() => activated = Connect.SoftSecurity.bIsActivated);
 				Assert.False(activated);
@@ -292,7 +315,7 @@ namespace TelveBex.Tests
 				string version = null;
 				addIn.Dialogs.Answer<frmAbout>(f => version = Control<Label>(f, "LblVersion").Text);
 				addIn.Click("Lornerio.About");
-				Assert.Equal("Version " + new ExportContext().GetVersionString, version);
+				Assert.Equal("Version 0.1.0.0i", version);
 				Assert.Empty(Messages(addIn));
 			}
 		}

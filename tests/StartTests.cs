@@ -17,6 +17,9 @@ namespace TelveBex.Tests
 				{
 					Assert.NotNull(popup.CommandBar.FindControl(System.Type.Missing, System.Type.Missing, tag, System.Type.Missing, true));
 				}
+				// The start's engine is the first one the menu offers, marked.
+				Assert.Equal("XPDL", new ExportContext().CurrentVendor);
+				Assert.Equal(6290, ((CommandBarButton)((CommandBarPopup)addIn.Find("Lornerio.MultiEngine")).Controls[1]).FaceId);
 
 				addIn.Click("Lornerio.SetRTF");
 				Assert.Equal("RTF", new ExportContext().CurrentVendor);

@@ -580,8 +580,9 @@ namespace TelveBex.Security
         private void CheckDate()
         {
             resetExpireDate();
-            // This throws if resetExpireDate left iYear, iMonth and iDay at zero or at an invalid
-            // combination, because DateTime rejects month 0 and day 0.
+            // Without a date from the library, iYear, iMonth and iDay stay zero and there is
+            // nothing to tell.
+            if (iYear == 0) return;
             System.DateTime date = new System.DateTime(iYear, iMonth, iDay);
             System.DateTime today;
 

@@ -723,10 +723,15 @@ namespace TelveBex.Security
                 lblStatus = lblStatus + " " + (string)Language.GUILanguage.Instance.GetMessageString("Inactivated");
             }
 
-            // Refreshes iYear, iMonth and iDay before they are read. The DateTime constructor
-            // throws ArgumentOutOfRangeException if any of them is out of range, for example a
-            // zero month.
+            // Refreshes iYear, iMonth and iDay before they are read. They stay zero when the
+            // licence component gives no date; then only the status is shown.
             Connect.SoftSecurity.resetExpireDate();
+            if (Connect.SoftSecurity.iYear == 0)
+            {
+                this.lblStatus.Text = lblStatus;
+                this.lblDate.Text = "";
+                return;
+            }
 
             DateTime dtExpired = new DateTime(Connect.SoftSecurity.iYear, Connect.SoftSecurity.iMonth, Connect.SoftSecurity.iDay);
 

@@ -243,6 +243,10 @@ namespace TelveBex.VisioUI
 		{
 			try
 			{
+				// The session's unsaved settings are written first, so that SetConfig below has
+				// none left to write over the shipped files copied back.
+				VelteviaContext.SaveConfig();
+				VendorContext.SaveConfig();
 				string statusreport = null;
 				StringBuilder sb = new StringBuilder();
 				if (this.chkbxAppConfig.Checked)
