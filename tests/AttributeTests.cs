@@ -134,6 +134,41 @@ namespace TelveBex.Tests
 			}
 		}
 
+		/// <summary>
+		/// The data fields defined from a task's parameters: "+" adds a field to the empty list and
+		/// selects each new one.
+		/// </summary>
+		[Fact]
+		public void DataFieldsAreAddedFromAnEmptyListAndSelected()
+		{
+			using (AddIn addIn = Load())
+			{
+				addIn.Click("Lornerio.SetXPDL2");
+				addIn.App.ActiveWindow.Select(addIn.App.ActivePage.Shapes.get_ItemFromID(2), 2);
+				addIn.Dialogs.Shown.Clear();
+				int[] current = new int[2];
+				addIn.Dialogs.Answer<frmFillShapeAttributes>(f =>
+				{
+					addIn.Dialogs.Answer<frmDataFieldsDefinition>(d =>
+					{
+						DataGrid grid = (DataGrid)d.Controls.Find("dgDataFields", true)[0];
+						for (int i = 0; i < current.Length; i++)
+						{
+							addIn.Dialogs.While(() => ((Button)d.Controls.Find("btnAddDF", true)[0]).PerformClick());
+							current[i] = grid.CurrentRowIndex;
+						}
+					});
+					TabControl tabs = (TabControl)f.Controls.Find("tabAttrs", true)[0];
+					tabs.SelectedTab = tabs.TabPages["tabBizDef"];
+					addIn.Dialogs.While(() => ((Button)f.Controls.Find("btnDefine", true)[0]).PerformClick());
+				});
+				addIn.Click("ShapeContext");
+
+				Assert.Equal(new[] { 0, 1 }, current);	// FieldName1, then FieldName2 after it
+				Assert.DoesNotContain(addIn.Dialogs.Shown, s => s.StartsWith("MessageBoxForm"));
+			}
+		}
+
 		[Fact]
 		public void FileNetEditsShapeAttributesInItsOwnForm()
 		{

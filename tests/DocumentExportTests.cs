@@ -85,6 +85,10 @@ namespace TelveBex.Tests
 			Find(transitions[2], "^(\\d+),\"Sequence Flow\\.\\1\",," + task[1] + "," + end[1] + ",1,," + process[1] + ",");
 		}
 
+		/// <summary>
+		/// The MS Word export fills the templates and shows its result; without its document
+		/// definition it shows and reports its failure.
+		/// </summary>
 		[Fact]
 		public void MSWordExportFillsTheTemplatesForTheProcessActivitiesAndTransitions()
 		{
@@ -95,6 +99,16 @@ namespace TelveBex.Tests
 				new VendorContext().DocumentDefinitionFile = "WordDocument.xml";
 				Export(addIn, file, null);
 				Assert.Contains(addIn.Dialogs.Shown, s => s.Contains("Result of the export: successful."));
+
+				// Without its document definition the export writes no document; its result and
+				// report tell why.
+				new VendorContext().DocumentDefinitionFile = "Missing.xml";
+				Application.RaiseIdle(EventArgs.Empty);	// Visio has finished the first export
+				addIn.Dialogs.AnswerMessage(DialogResult.Yes);
+				string[] opened = AddIn.Opened(() => Export(addIn, Path.Combine(output, "Missing.doc"), null));
+				new VendorContext().DocumentDefinitionFile = "WordDocument.xml";
+				Assert.Contains(addIn.Dialogs.Shown, s => s.EndsWith("Result of the export: failed. Open the report?"));
+				Assert.Contains("Could not load Document definition file.", File.ReadAllText(opened.Single()));
 			}
 
 			string text = PlainText(File.ReadAllText(file));

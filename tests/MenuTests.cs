@@ -22,6 +22,13 @@ namespace TelveBex.Tests
 			return (T)form.Controls.Find(name, true)[0];
 		}
 
+		/// <summary>Whether the window takes input again (Mono disables it under a modal dialog).</summary>
+		private static bool TakesInput(Form form)
+		{
+			Type xplatUI = typeof(Form).Assembly.GetType("System.Windows.Forms.XplatUI");
+			return (bool)xplatUI.GetMethod("IsEnabled", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).Invoke(null, new object[] { form.Handle });
+		}
+
 		private static string[] Messages(AddIn addIn)
 		{
 			return addIn.Dialogs.Shown.Where(s => s.StartsWith("MessageBoxForm")).ToArray();
@@ -297,11 +304,37 @@ namespace TelveBex.Tests
 			}
 		}
 
+		/// <summary>
+		/// Answers the next file dialog with this path once the dialog has drawn the thumbnails of
+		/// the pictures in its folder (Mono's file dialog, closed while drawing them, waits for good).
+		/// </summary>
+		private static void AnswerPicture(Dialogs dialogs, string path)
+		{
+			dialogs.Answer(f => f.GetType().Name == "DialogForm", f =>
+			{
+				for (int i = 0; i < 20; i++)
+				{
+					Application.DoEvents();
+					Thread.Sleep(25);
+				}
+				((FileDialog)f.GetType().GetField("owner", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(f)).FileName = path;
+				f.DialogResult = DialogResult.OK;
+			});
+		}
+
+		/// <summary>
+		/// The ALVERO configuration lists the engine's shapes; a clicked shape shows its icon, and an
+		/// icon picked for it is kept among the icons (a picture from elsewhere is stored there) and
+		/// saved with the shape.
+		/// </summary>
 		[Fact]
-		public void ALVEROConfigurationListsTheEngineShapes()
+		public void ALVEROConfigurationListsTheEngineShapesAndSetsTheirIcons()
 		{
 			GUIContext gui = new GUIContext();
 			gui.DisplayALVERO = true;
+			string picked = Path.Combine(Path.GetTempPath(), "Pick.gif");
+			File.Copy(AddIn.Install("Internal", "Images", "logo_veltevia.gif"), picked, true);
+			string[] icons = Directory.GetFiles(AddIn.Install("Internal", "Images"));
 			try
 			{
 				using (AddIn addIn = new AddIn("Process.vdx"))
@@ -309,20 +342,42 @@ namespace TelveBex.Tests
 					addIn.Click("Lornerio.SetALVERO");
 					addIn.Dialogs.Shown.Clear();
 					int rows = -1;
+					System.Drawing.Size[] shown = new System.Drawing.Size[2];
 					addIn.Dialogs.Answer<TelveBex.Partner.SpecificUI.frmALVEROConfig>(f =>
 					{
 						DataGrid grid = Control<DataGrid>(f, "dgShapes");
+						PictureBox picture = Control<PictureBox>(f, "pictureBox");
 						rows = ((System.Data.DataSet)grid.DataSource).Tables["shapes"].Rows.Count;
+						Action<int> click = row =>
+						{
+							grid.CurrentRowIndex = row;
+							f.GetType().GetMethod("dgShapes_Click", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(f, new object[] { grid, EventArgs.Empty });
+						};
+						click(3);	// Default Flow, the grid being sorted by name: no icon yet (Unknown.gif)
+						shown[0] = picture.Image == null ? System.Drawing.Size.Empty : picture.Image.Size;
+						AnswerPicture(addIn.Dialogs, picked);
+						addIn.Dialogs.While(() => Control<Button>(f, "btnSelectBmp").PerformClick());
+						shown[1] = picture.Image == null ? System.Drawing.Size.Empty : picture.Image.Size;
+						click(4);	// End Event gets an icon of the folder, as the dialog gives a file of its first folder
+						AnswerPicture(addIn.Dialogs, new VendorContext().GetIconsDirectory + "information.gif");
+						addIn.Dialogs.While(() => Control<Button>(f, "btnSelectBmp").PerformClick());
 						Control<Button>(f, "btnOK").PerformClick();
 					});
 					addIn.Click("Lornerio.ConfigALVERO");
-					Assert.Equal(System.Xml.Linq.XDocument.Load(ExportContext.GetDataDirectory + new VendorContext().ShapeFile).Descendants("Shape").Count(), rows);
+					System.Xml.Linq.XDocument shapes = System.Xml.Linq.XDocument.Load(ExportContext.GetDataDirectory + new VendorContext().ShapeFile);
+					Assert.Equal(shapes.Descendants("Shape").Count(), rows);
+					Assert.Equal(new[] { new System.Drawing.Size(16, 16), new System.Drawing.Size(32, 32) }, shown);
+					Assert.Equal(new[] { "End Event:information.gif", "Default Flow:Pick.gif" },
+						shapes.Descendants("Shape").Where(e => e.Attribute("TargetBmp") != null).Select(e => e.Attribute("name").Value + ":" + e.Attribute("TargetBmp").Value));
+					Assert.Equal(new[] { AddIn.Install("Internal", "Images", "Pick.gif") }, Directory.GetFiles(AddIn.Install("Internal", "Images")).Except(icons));
 					Assert.Empty(Messages(addIn));
 				}
 			}
 			finally
 			{
 				gui.DisplayALVERO = false;
+				File.Delete(picked);
+				File.Delete(AddIn.Install("Internal", "Images", "Pick.gif"));
 			}
 		}
 
@@ -330,7 +385,9 @@ namespace TelveBex.Tests
 		public void UtilitiesAddPagesGoToAPageAndExportThemAsImages()
 		{
 			using (AddIn addIn = new AddIn("Process.vdx"))
+			using (Form host = new Form())
 			{
+				host.Show();	// Visio's window, which a dialog of the add-in disables while it is open
 				Microsoft.Office.Interop.Visio.Document drawing = addIn.App.ActiveDocument;
 				addIn.Dialogs.Answer<frmAddPages>(f =>
 				{
@@ -359,6 +416,7 @@ namespace TelveBex.Tests
 					Control<Button>(f, "btnOk").PerformClick();
 				});
 				addIn.Click("Lornerio.ExportToImage");
+				Assert.True(TakesInput(host));
 				Assert.Equal(drawing.Pages.Cast<Microsoft.Office.Interop.Visio.Page>().Select(p => p.Name + ".jpg").OrderBy(n => n),
 					Directory.GetFiles(folder).Select(Path.GetFileName).OrderBy(n => n));
 				using (System.Drawing.Image image = System.Drawing.Image.FromFile(Path.Combine(folder, drawing.Pages[1].Name + ".jpg")))

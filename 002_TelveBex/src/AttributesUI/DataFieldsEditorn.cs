@@ -704,7 +704,11 @@ namespace TelveBex.AttributesUI
 
 			// ExTypeId is set last; ColumnChanged rewrites TypeId, IsArray and MergeType from it.
 			row["ExTypeId"]						= row["TypeId"];
+			// Mono's grid moves to a first row before it holds it and fails, so a first row is
+			// added with the grid unbound.
+			if (tableDF.DefaultView.Count == 0) dgDataFields.DataSource = null;
 			tableDF.Rows.Add(row);
+			if (dgDataFields.DataSource == null) dgDataFields.DataSource = tableDF.DefaultView;
 
 			return row;
 		}

@@ -74,7 +74,7 @@ namespace TelveBex.VisioUI
 					{
 						SelectedIconFile = UnknownImage;
 					}
-					_SelectedImage = Image.FromFile(_VendorContext.GetIconsDirectory + this.SelectedIconFile);
+					_SelectedImage = Image.FromFile(Path.GetFullPath(_VendorContext.GetIconsDirectory + this.SelectedIconFile));
 				}
 				catch (VelteviaException ex)
 				{
@@ -103,10 +103,10 @@ namespace TelveBex.VisioUI
 
 					if ((iconName.Equals(UnknownImage) == false))
 					{
-						// The comparison ignores case and a trailing backslash. An image already
-						// in the icons directory is only reduced to its file name; any other image
-						// is saved into the directory.
-						if (String.Compare(selIcon.DirectoryName, _VendorContext.GetIconsDirectory.TrimEnd(new char[] { '\\' }), true) != 0)
+						// The full paths are compared, ignoring case and a trailing separator. An
+						// image already in the icons directory is only reduced to its file name; any
+						// other image is saved into the directory.
+						if (String.Compare(selIcon.DirectoryName, Path.GetFullPath(_VendorContext.GetIconsDirectory).TrimEnd(new char[] { Path.DirectorySeparatorChar }), true) != 0)
 						{
 							string uniqueIconName = iconName;
 
@@ -132,7 +132,7 @@ namespace TelveBex.VisioUI
 
 							// Saves the in-memory image, which may be the shrunk one, rather than
 							// copying the source file.
-							_SelectedImage.Save(_VendorContext.GetIconsDirectory + uniqueIconName);
+							_SelectedImage.Save(Path.GetFullPath(_VendorContext.GetIconsDirectory + uniqueIconName));
 							SelectedIconFile = uniqueIconName;
 						}
 						else
@@ -163,7 +163,7 @@ namespace TelveBex.VisioUI
 				// An empty path leaves the current selection unchanged.
 				if (imagePath.Length > 0)
 				{
-					Image pickedImage = Image.FromFile(imagePath);
+					Image pickedImage = Image.FromFile(Path.GetFullPath(imagePath));
 					bool bShrinkImage = false;
 					if (_ShrinkImage)
 					{

@@ -277,10 +277,10 @@ namespace TelveBex.VisioUI
 				MessageBox.Show("Please select the pages to be saved.", "Select pages", MessageBoxButtons.OK, MessageBoxIcon.Information);
 				return;
 			}
-			// An exception from Export leaves this handler before Dispose, so the dialog stays
-			// open.
+			// An exception from Export leaves this handler before the dialog result is set, so the
+			// dialog stays open. The caller disposes of the closed dialog.
 			SavePagesAsImage(ThevsoApplication, lblOutputPath.Tag.ToString() , chkAllPages.Checked);
-			Dispose();
+			DialogResult = DialogResult.OK;
 		}
 		/// <summary>
 		/// This function displays the help file

@@ -387,9 +387,9 @@ namespace TelveBex.Partner.Export
 
 				this.DoWriting();
 
-				// False means written without errors, as base.writeFileOut returns; a cancel
-				// returns true.
-				return this._HasErrors;
+				// False means the export ran to its end, as base.writeFileOut returns, whether or
+				// not it had errors: the result and the report tell which. A cancel returns true.
+				return false;
 			}	
 			catch(CancelException)
 			{

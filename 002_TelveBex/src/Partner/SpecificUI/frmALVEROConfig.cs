@@ -209,6 +209,9 @@ namespace TelveBex.Partner.SpecificUI
 			{
 				setupShapeGrid();
 				readShapesFile();
+				// Bound once its rows are read: a first row added to a bound empty grid leaves Mono's
+				// grid unable to move its current row.
+				dgShapes.SetDataBinding(dataSet, "shapes");
 
 			}
 			catch(Exception ex)
@@ -338,8 +341,6 @@ namespace TelveBex.Partner.SpecificUI
 
 				//Sort method
 				dataSet.DefaultViewManager.DataViewSettings["shapes"].Sort = "Name ASC";
-
-				dgShapes.SetDataBinding(dataSet, "shapes");
 
 			}
 			catch(VelteviaException myError )
