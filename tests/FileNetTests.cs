@@ -134,14 +134,19 @@ namespace TelveBex.Tests
 		/// <summary>
 		/// An imported FileNet file is kept with its drawing: the export writes back what the
 		/// drawing does not hold (the engine's vendor extension, applications, data fields) and
-		/// each pool, activity and transition once, the transitions between the file's activities.
+		/// each pool, activity and transition once, the transitions between the file's activities,
+		/// also where a transition has no mapped master and is drawn as a plain connector.
 		/// </summary>
-		[Fact]
-		public void ExportOfAnImportedFileKeepsWhatTheDrawingDoesNotHold()
+		[Theory]
+		[InlineData(false)]
+		[InlineData(true)]
+		public void ExportOfAnImportedFileKeepsWhatTheDrawingDoesNotHold(bool unmappedConditions)
 		{
 			using (AddIn addIn = new AddIn())
 			{
 				addIn.Click("Lornerio.SetFileNetXPDL");
+				string mapping = AddIn.Install("Internal", "Mapping", "Mapping-FileNet.xml");
+				if (unmappedConditions) File.WriteAllLines(mapping, File.ReadAllLines(mapping).Where(l => !l.Contains("38a25f6a")));
 				Import(addIn, AddIn.Data("FileNet/Order.xpdl"));
 				XmlDocument doc = Export(addIn, TempFile("Order.xpdl"));
 
