@@ -3,7 +3,9 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
+using TelveBex.Engine.Attributes;
 using TelveBex.Engine.Context;
+using TelveBex.MappingUI;
 using TelveBex.VisioUI;
 using Xunit;
 using Visio = Microsoft.Office.Interop.Visio;
@@ -77,8 +79,8 @@ namespace TelveBex.Tests
 
 		/// <summary>
 		/// Join gateways and an XOR of no XORType are drawn from the stencil's gateway masters with
-		/// all their connections, and the drawing exports without asking which mapping a gateway
-		/// takes.
+		/// all their connections and target shapes, also after OK in the mapping form, and the
+		/// drawing exports without asking which mapping a gateway takes.
 		/// </summary>
 		[Fact]
 		public void BpmnImportDrawsJoinGateways()
@@ -89,6 +91,9 @@ namespace TelveBex.Tests
 			{
 				using (AddIn addIn = new AddIn())
 				{
+					addIn.Click("Lornerio.SetXPDL2");
+					addIn.Dialogs.Answer<frmTransformsn>(f => f.AcceptButton.PerformClick());
+					addIn.Click("Lornerio.Mapping");
 					addIn.Click("Lornerio.SetBPMN1");
 					Import(addIn, "Gateways.bpmn.xml");
 
@@ -97,6 +102,8 @@ namespace TelveBex.Tests
 					Assert.Equal(new[] { "Start:Received", "Parallel AND:Split", "Task:Pack", "Task:Bill", "Parallel AND:Join",
 						"Exclusive XOR (Data-Based):Paid?", "Exclusive XOR (Data-Based):Merge", "Inclusive OR:Any", "End:Done" },
 						shapes.Where(s => s.OneD == 0).Select(s => s.Master.NameU + ":" + s.Text));
+					Assert.Equal(new[] { "6d4ef17a", "c60df53f", "4acfa929", "1c5bb5ef" }, shapes.Where(s => new[] { "Join", "Paid?", "Merge", "Any" }.Contains(s.Text))
+						.Select(s => (AttributesHelper.GetVelteviaPropertyValue(s, PropType.Attribute, AttributesHelper.PropTargetID) ?? "").Split('-')[0]));
 					Assert.Equal(new[] { "Received>Split", "Split>Pack", "Split>Bill", "Pack>Join", "Bill>Join", "Join>Paid?", "Paid?>Merge", "Merge>Any", "Any>Done" },
 						shapes.Where(s => s.OneD != 0).Select(s => Glued(page, s, "BeginX") + ">" + Glued(page, s, "EndX")));
 
