@@ -182,8 +182,15 @@ namespace TelveBex.Tests
 					Visio.Shape task = addIn.App.ActivePage.Shapes.get_ItemFromID(2);
 					addIn.App.ActiveWindow.Select(task, 2);
 					object name = null;
+					int parameter = -1;
+					addIn.Dialogs.Shown.Clear();
 					addIn.Dialogs.Answer<frmSpecificAttributes>(f =>
 					{
+						// A parameter is added to the empty list and selected.
+						TabControl tabs = (TabControl)f.Controls.Find("tabAttr", true)[0];
+						tabs.SelectedTab = tabs.TabPages["tpageParameters"];
+						addIn.Dialogs.While(() => ((Button)f.Controls.Find("btnAddParam", true)[0]).PerformClick());
+						parameter = ((DataGrid)f.Controls.Find("dgDataFieldsVals", true)[0]).CurrentRowIndex;
 						foreach (System.Data.DataRowView attribute in (System.Data.DataView)((DataGrid)f.Controls.Find("dgAttributes", true)[0]).DataSource)
 						{
 							if (!"Performer".Equals(attribute["Name"])) continue;
@@ -197,6 +204,8 @@ namespace TelveBex.Tests
 
 					Assert.Equal("Performer", name);
 					Assert.Equal("Dave", Value(task, Performer));
+					Assert.Equal(0, parameter);
+					Assert.DoesNotContain(addIn.Dialogs.Shown, s => s.StartsWith("MessageBoxForm"));
 				}
 			}
 			finally

@@ -133,8 +133,8 @@ namespace TelveBex.Tests
 
 		/// <summary>
 		/// An imported FileNet file is kept with its drawing: the export writes back what the
-		/// drawing does not hold (the engine's vendor extension, applications, data fields) and
-		/// each pool, activity and transition once, the transitions between the file's activities,
+		/// drawing does not hold (the engine's vendor extension, applications) and each data
+		/// field, pool, activity and transition once, the transitions between the file's activities,
 		/// also where a transition has no mapped master and is drawn as a plain connector.
 		/// </summary>
 		[Theory]
@@ -152,11 +152,39 @@ namespace TelveBex.Tests
 
 				Assert.NotNull(Value(doc, "//x:PackageHeader/x:VendorExtensions/x:VendorExtension[@ToolId='FileNetPE']/@ToolId"));
 				Assert.Equal("Mailer", Value(doc, "/x:Package/x:Applications/x:Application/@Name"));
-				Assert.Equal("Amount", Value(doc, "//x:WorkflowProcess/x:DataFields/x:DataField/@Name"));
+				Assert.Equal(new[] { "Amount" }, doc.SelectNodes("//x:WorkflowProcess/x:DataFields/x:DataField/@Name", Ns(doc)).Cast<XmlNode>().Select(n => n.Value));
 				Assert.Equal(new[] { "Order" }, doc.SelectNodes("//x:Pools/x:Pool/@Name", Ns(doc)).Cast<XmlNode>().Select(n => n.Value));
 				Assert.Equal(new[] { "Received", "Check order", "Done" },
 					doc.SelectNodes("//x:WorkflowProcess/x:Activities/x:Activity/@Name", Ns(doc)).Cast<XmlNode>().Select(n => n.Value));
 				Assert.Equal(new[] { "Received>Check order", "Check order>Done" }, Transitions(doc));
+			}
+		}
+
+		/// <summary>
+		/// The data fields defined for the process, on its pool or with no pool selected, are
+		/// written in its export.
+		/// </summary>
+		[Theory]
+		[InlineData(true)]
+		[InlineData(false)]
+		public void ExportWritesTheDataFieldsDefinedForTheProcess(bool onThePool)
+		{
+			using (AddIn addIn = new AddIn("FileNet/Pool.vdx"))
+			{
+				addIn.Click("Lornerio.SetFileNetXPDL");
+				if (onThePool) addIn.App.ActiveWindow.Select(addIn.App.ActivePage.Shapes.Cast<Visio.Shape>().Single(s => s.Text == "Orders"), 2);
+				addIn.Dialogs.Answer<frmSpecificAttributes>(f =>
+				{
+					TabControl tabs = (TabControl)f.Controls.Find("tabAttr", true)[0];
+					tabs.SelectedTab = tabs.TabPages["tpageDataFields"];
+					((Button)f.Controls.Find("btnAddDF", true)[0]).PerformClick();
+					((Button)f.Controls.Find("btnOK", true)[0]).PerformClick();
+				});
+				addIn.Click("ProcessContext");
+				Application.RaiseIdle(EventArgs.Empty);
+
+				XmlDocument doc = Export(addIn, TempFile("Fields.xpdl"));
+				Assert.Equal("FieldName1", Value(doc, "//x:WorkflowProcess/x:DataFields/x:DataField/@Name"));
 			}
 		}
 

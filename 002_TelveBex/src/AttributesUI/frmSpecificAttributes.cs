@@ -1612,7 +1612,11 @@ namespace TelveBex.AttributesUI
 			newRow["ExTypeId"] = newRow["TypeId"];
 			newRow["Direction"] = "IN";
 			
+			// Mono's grid moves to a first row before it holds it and fails, so a first row is
+			// added with the grid unbound.
+			if (tableParams.DefaultView.Count == 0) dgDataFieldsVals.DataSource = null;
 			tableParams.Rows.Add(newRow);
+			if (dgDataFieldsVals.DataSource == null) dgDataFieldsVals.DataSource = tableParams.DefaultView;
 			
 			return newRow;
 		}

@@ -390,8 +390,9 @@ namespace TelveBex.Partner.Export
                 structure.removeAllNodes(thisProcess);
 
                 // Page-level extended data comes from the page that starts this process, by its
-                // 1-based index.
-                attribsHelper = new AttributesHelper(((Visio.Page)TheApplication.ActiveDocument.Pages[currentPageIndex]).PageSheet, AttributeEditType.Process, ((Visio.Page)TheApplication.ActiveDocument.Pages[currentPageIndex]).ID.ToString());
+                // 1-based index. FileNet keeps it under "(default_process)", other engines under
+                // the page's id.
+                attribsHelper = new AttributesHelper(((Visio.Page)TheApplication.ActiveDocument.Pages[currentPageIndex]).PageSheet, AttributeEditType.Process, VelteviaContext.CurrentVendor == "FileNet" ? Constants.DEFAULT_PROCESS_ID : ((Visio.Page)TheApplication.ActiveDocument.Pages[currentPageIndex]).ID.ToString());
                 if (attribsHelper.IsShapeTargetValid())
                     structure.populateExtendedData(attribsHelper, thisProcess);
 

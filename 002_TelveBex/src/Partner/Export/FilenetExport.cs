@@ -2109,7 +2109,9 @@ namespace TelveBex.Partner.Export
         {
             try
             {
-                XmlNodeList xnlDataFields = structure.getExtendedDataFieldList(processElement);
+                // For FileNet a pool is the process: its fields are those of its pool and those
+                // defined with no pool selected, which the process holds.
+                XmlNodeList xnlDataFields = processElement.SelectNodes("extended/dataField | nodes/node[@BPMNType='Pool'][1]/extended/dataField");
                 Hashtable htDataFields = new Hashtable();
 
                 if (xnlDataFields != null)
@@ -2290,9 +2292,9 @@ namespace TelveBex.Partner.Export
                         //At this point, we are sure that xmlNodeDataFields is the DataFields element.
                         for (int i = 0; i < xmlNodeDataFields.ChildNodes.Count; i++)
                         {
-                            // Original DataField children whose Id is not a key in the table are
+                            // Original DataField children whose Name is not a key in the table are
                             // copied as-is.
-                            string strKey = XmlHelper.getAttributeValue(xmlNodeDataFields.ChildNodes[i], "Id", "");
+                            string strKey = XmlHelper.getAttributeValue(xmlNodeDataFields.ChildNodes[i], "Name", "");
                             //Here we are exempting all data fields child nodes, regardless
                             //if we did export them or not, pull all unexported datafields through.
                             if (!hsDataFields.ContainsKey(strKey))
