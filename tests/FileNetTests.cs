@@ -184,6 +184,26 @@ namespace TelveBex.Tests
 			}
 		}
 
+		/// <summary>
+		/// An imported file of two processes, exported with a process per page under FileNet or
+		/// XPDL 2.0, keeps in each process its own original header and data fields.
+		/// </summary>
+		[Theory]
+		[InlineData("Lornerio.SetFileNetXPDL")]
+		[InlineData("Lornerio.SetXPDL2")]
+		public void ExportOfAnImportedFileKeepsEachProcesssOwnData(string engine)
+		{
+			using (AddIn addIn = new AddIn())
+			{
+				addIn.Click("Lornerio.SetFileNetXPDL");
+				Import(addIn, AddIn.Data("FileNet/Claims.xpdl"));
+				addIn.Click(engine);
+				XmlDocument doc = Export(addIn, TempFile("Claims.xpdl"), f => ((CheckBox)f.Controls.Find("chkSepProcessesByPages", true)[0]).Checked = true);
+				Assert.Equal(new[] { "Handle claim 1 ClaimNo", "Pay out 5 IBAN" }, doc.SelectNodes("//x:WorkflowProcess", Ns(doc)).Cast<XmlElement>()
+					.Select(p => p.GetAttribute("Name") + " " + p.SelectSingleNode("x:ProcessHeader/x:Priority", Ns(doc)).InnerText + " " + p.SelectSingleNode("x:DataFields/x:DataField/@Name", Ns(doc)).Value));
+			}
+		}
+
 		[Fact]
 		public void FileNetShowsItsOwnMenuItemsInPlaceOfTheGeneralOnes()
 		{

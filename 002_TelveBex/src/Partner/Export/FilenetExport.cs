@@ -1697,7 +1697,7 @@ namespace TelveBex.Partner.Export
                 try
                 {
                     // visioid must be an integer string; anything else throws here.
-                    XmlElement xnUnimportedNodes = ExportContext.GetOriginalNode(TheCurrentDocID.ToString(), TheActivePageID, Convert.ToInt32(sVisioID), sToolID);
+                    XmlElement xnUnimportedNodes = ExportContext.GetOriginalNode(TheCurrentDocID.ToString(), TheCurrentDoc.Pages.get_Item(sPage).ID, Convert.ToInt32(sVisioID), sToolID);
                     if (xnUnimportedNodes != null)
                     {
                         Hashtable htRecNodes = new Hashtable();

@@ -623,7 +623,7 @@ namespace TelveBex.Partner.Export
 		{
 			try 
 			{
-				writeUnimportedProcessInfo();
+				writeUnimportedProcessInfo(processElement);
 			}
 			catch(VelteviaException ex)
 			{
@@ -643,7 +643,7 @@ namespace TelveBex.Partner.Export
 		/**************************************************************************************************/
 		/* Process
 		/**************************************************************************************************/
-		protected void writeUnimportedProcessInfo()
+		protected void writeUnimportedProcessInfo(XmlElement processElement)
 		{
 			// Activities and Transitions are rebuilt from the diagram, and ProcessHeader is
 			// written by WriteProcessHeader. Every other imported process child is copied as it
@@ -652,7 +652,7 @@ namespace TelveBex.Partner.Export
 			try
 			{
 				int id = (int)TheCurrentDocID;
-				XmlNode xn = ExportContext.GetOriginalWfProcess(id.ToString(), TheActivePageID);
+				XmlNode xn = ExportContext.GetOriginalWfProcess(id.ToString(), Convert.ToInt32(structure.getProcessVisioPageId(processElement)));
 				if (xn != null)
 				{
 					foreach (XmlNode child in xn.SelectNodes("*"))
@@ -747,7 +747,7 @@ namespace TelveBex.Partner.Export
 			
 			try
 			{
-				writeUnimportedProcessHeaderInfo();
+				writeUnimportedProcessHeaderInfo(processElement);
 			}
 			catch(VelteviaException ex)
 			{
@@ -763,7 +763,7 @@ namespace TelveBex.Partner.Export
 			xmlWriter.WriteEndElement();
 		}
 
-		protected void writeUnimportedProcessHeaderInfo()
+		protected void writeUnimportedProcessHeaderInfo(XmlElement processElement)
 		{
 			// Only Created and Description are regenerated. Other imported ProcessHeader children
 			// are kept.
@@ -771,7 +771,7 @@ namespace TelveBex.Partner.Export
 			try
 			{
 				int id = (int)TheCurrentDocID;
-				XmlNode xn = ExportContext.GetOriginalProcessHeader(id.ToString(), TheActivePageID);
+				XmlNode xn = ExportContext.GetOriginalProcessHeader(id.ToString(), Convert.ToInt32(structure.getProcessVisioPageId(processElement)));
 				if (xn != null)
 				{
 					foreach (XmlNode child in xn.SelectNodes("*"))
@@ -950,7 +950,7 @@ namespace TelveBex.Partner.Export
 				// Special bPM Normalization and bPM-iable XSLTs will remove this
 				// So DONT DO IT during normalization or rendering 
 				if(!ExtractRegion)
-					writeExtraActivities();
+					writeExtraActivities(processElement);
 			}
 			catch(VelteviaException ex)
 			{
@@ -966,13 +966,13 @@ namespace TelveBex.Partner.Export
 			xmlWriter.WriteEndElement(); //activities
 		}
 
-		protected void writeExtraActivities()
+		protected void writeExtraActivities(XmlElement processElement)
 		{
 			XmlNodeList nodes;
 			try
 			{
 				int id = (int)TheCurrentDocID;
-				nodes = ExportContext.GetUnimportedNodes(id.ToString(), TheActivePageID);
+				nodes = ExportContext.GetUnimportedNodes(id.ToString(), Convert.ToInt32(structure.getProcessVisioPageId(processElement)));
 				if (nodes != null)
 				{
 					foreach (XmlNode child in nodes)
@@ -1375,7 +1375,7 @@ namespace TelveBex.Partner.Export
 				{
 					int id = (int)TheCurrentDocID;
 					XmlElement xn = ExportContext.GetOriginalNode(id.ToString(),
-																	TheActivePageID,
+																	TheCurrentDoc.Pages.get_Item(sPage).ID,
 																	int.Parse(sVisioID),
 																	sToolID);
 					if (xn != null)
@@ -1419,7 +1419,7 @@ namespace TelveBex.Partner.Export
 				// Special bPM Normalization and bPM-iable XSLTs will remove this
 				// So DONT DO IT during normalization or rendering 
 				if(!ExtractRegion)
-					writeExtraTransitions();
+					writeExtraTransitions(processElement);
 			}
 
 			catch(VelteviaException ex)
@@ -1436,13 +1436,13 @@ namespace TelveBex.Partner.Export
 			xmlWriter.WriteEndElement(); //transitions
 		}
 
-		protected void writeExtraTransitions()
+		protected void writeExtraTransitions(XmlElement processElement)
 		{
 			XmlNodeList transitions;
 			try
 			{
 				int id = (int)TheCurrentDocID;
-				transitions = ExportContext.GetUnimportedTransitions(id.ToString(), TheActivePageID);
+				transitions = ExportContext.GetUnimportedTransitions(id.ToString(), Convert.ToInt32(structure.getProcessVisioPageId(processElement)));
 				if (transitions != null)
 				{
 					foreach (XmlNode child in transitions)
@@ -1654,7 +1654,7 @@ namespace TelveBex.Partner.Export
 				if (sVisioID.Length > 0)
 				{
 					int id = (int)TheCurrentDocID;
-					XmlElement xn = ExportContext.GetOriginalTran(id.ToString(), TheActivePageID, int.Parse(sVisioID), sToolID);
+					XmlElement xn = ExportContext.GetOriginalTran(id.ToString(), TheCurrentDoc.Pages.get_Item(sPage).ID, int.Parse(sVisioID), sToolID);
 					if (xn != null)
 					{
 						foreach (XmlNode child in ((XmlNode)xn).SelectNodes("*"))
