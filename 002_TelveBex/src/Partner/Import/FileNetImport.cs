@@ -1160,6 +1160,18 @@ namespace TelveBex.Partner.Import
 		}
 		#endregion
 
+		protected override string GetProcessDataIdentifier(XmlElement processNode, string sCurrentIdentifier)
+		{
+			// Processes without a pool that are not the default process are identified by their
+			// name instead of the given identifier.
+			if (!Structure.getProcessIsDefault(processNode) && !Structure.getProcessContainsPool(processNode))
+			{
+				sCurrentIdentifier = m_structure.getProcessName(processNode);
+			}
+
+			return sCurrentIdentifier;
+		}
+
 		#region GetProcessPath
 		protected override string GetProcessPath(string sPrefix, string sBegin, string sNodeID)
 		{
