@@ -84,7 +84,7 @@ namespace TelveBex.Tests
 
 		/// <summary>
 		/// An exported file imported back draws the same shapes, connected alike, at their sizes
-		/// and at their places relative to each other, upright.
+		/// and at their places relative to each other, upright; its unnamed flows stay unnamed.
 		/// </summary>
 		[Fact]
 		public void ImportDrawsAnExportedFileBack()
@@ -105,6 +105,7 @@ namespace TelveBex.Tests
 					page.Shapes.Cast<Visio.Shape>().Where(s => s.OneD == 0).Select(s => s.Master.NameU + ":" + s.Text));
 				Assert.Equal(new[] { "Begin>Do work", "Do work>Finish" },
 					page.Shapes.Cast<Visio.Shape>().Where(s => s.OneD != 0).Select(s => Glued(page, s, "BeginX") + ">" + Glued(page, s, "EndX")));
+				Assert.Equal(new[] { "", "" }, page.Shapes.Cast<Visio.Shape>().Where(s => s.OneD != 0).Select(s => s.Text));
 				Visio.Shape start = page.Shapes.Cast<Visio.Shape>().Single(s => s.Text == "Begin");
 				Visio.Shape task = page.Shapes.Cast<Visio.Shape>().Single(s => s.Text == "Do work");
 				Visio.Shape end = page.Shapes.Cast<Visio.Shape>().Single(s => s.Text == "Finish");
@@ -116,7 +117,10 @@ namespace TelveBex.Tests
 			}
 		}
 
-		/// <summary>Conditional and default flows are drawn as the stencil's flows, named as in the file.</summary>
+		/// <summary>
+		/// Conditional and default flows are drawn as the stencil's flows, named as in the file,
+		/// and exported again as conditional and default transitions.
+		/// </summary>
 		[Fact]
 		public void ImportDrawsConditionalAndDefaultFlowsWithTheirNames()
 		{
@@ -128,6 +132,10 @@ namespace TelveBex.Tests
 				Visio.Page page = addIn.App.ActivePage;
 				Assert.Equal(new[] { "Normal Flow:yes:Received>Ship", "Normal Flow:no:Received>Reject" },
 					page.Shapes.Cast<Visio.Shape>().Where(s => s.OneD != 0).Select(s => s.Master.NameU + ":" + s.Text + ":" + Glued(page, s, "BeginX") + ">" + Glued(page, s, "EndX")));
+
+				XmlDocument doc = Export(addIn, TempFile("Flows.xpdl"));
+				Assert.Equal("CONDITION", Value(doc, "//x:Transition[@Name='yes']/x:Condition/@Type"));
+				Assert.Equal("OTHERWISE", Value(doc, "//x:Transition[@Name='no']/x:Condition/@Type"));
 			}
 		}
 

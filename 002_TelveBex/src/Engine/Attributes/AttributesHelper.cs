@@ -237,6 +237,8 @@ namespace TelveBex.Engine.Attributes
                     node = structure.createEdge();
                     structure.collectVisioEdgeAttributes(node, oShape, layout);
                 }
+                // A shape that holds its target (an imported one) takes a mapping to that target.
+                structure.setNodeMappedId(node, GetVelteviaPropertyValue(oShape, PropType.Attribute, PropTargetID));
 
                 ShapeBase shapeBase = new ShapeBase(structure);
                 // The first out value is written to mappedID and the second to targetID. The

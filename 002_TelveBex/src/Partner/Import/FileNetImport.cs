@@ -1111,7 +1111,9 @@ namespace TelveBex.Partner.Import
 					m_structure.setEdgeToNodeID(m_currentEdgeElement,		m_structure.getNodeID(xeToNode)) ;
 				}
 
-				m_structure.setNodeName(m_currentEdgeElement,				XmlHelper.getAttributeValue(edgeNode, "Name", string.Empty)) ;
+				// A transition named only by the export's own fallback, "UniqueID" plus its id, is unnamed.
+				string		strName										= XmlHelper.getAttributeValue(edgeNode, "Name", string.Empty) ;
+				m_structure.setNodeName(m_currentEdgeElement,				(strName == "UniqueID" + XmlHelper.getAttributeValue(edgeNode, "Id", string.Empty)) ? string.Empty : strName) ;
 				m_structure.setNodeText(m_currentEdgeElement,				XmlHelper.getAttributeValue(edgeNode, "Text", string.Empty)) ;
 				
 				XmlNode		xeCondition									= edgeNode.SelectSingleNode("./" + PREFIX + @"Condition", m_xmlNamespaceMgr);
