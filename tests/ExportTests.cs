@@ -177,6 +177,22 @@ namespace TelveBex.Tests
 				.Select(p => p.GetAttribute("Name") + ":" + string.Join(",", p.SelectNodes("x:Activities/x:Activity/@Name", ns).Cast<XmlNode>().Select(a => a.Value))).ToArray());
 		}
 
+		/// <summary>
+		/// Exported with a process per page, each page's pool that has no lane gets a default lane of its
+		/// own, which its process's activities name, and no Id is given twice.
+		/// </summary>
+		[Fact]
+		public void AProcessPerPageGivesEachLanelessPoolItsOwnDefaultLane()
+		{
+			XmlDocument doc = ExportXpdl("Export/PoolPages.vdx", f => Check(f, "chkSepProcessesByPages"));
+			XmlNamespaceManager ns = Xpdl(doc);
+			Assert.Equal(new[] { "Orders:Begin,Do work,Finish", "Shipping:Start 2,Second work,End 2" }, doc.SelectNodes("//x:Pool", ns).Cast<XmlElement>()
+				.Select(pool => pool.GetAttribute("Name") + ":" + string.Join(",", doc.SelectNodes("//x:WorkflowProcess[@Id='" + pool.GetAttribute("Process") + "']/x:Activities/x:Activity[.//@LaneId='"
+					+ ((XmlElement)pool.SelectSingleNode("x:Lanes/x:Lane[@Name='Default Lane']", ns)).GetAttribute("Id") + "']/@Name", ns).Cast<XmlNode>().Select(a => a.Value))).ToArray());
+			string[] ids = doc.SelectNodes("//@Id").Cast<XmlNode>().Select(a => a.Value).ToArray();
+			Assert.Equal(ids.Length, ids.Distinct().Count());
+		}
+
 		[Fact]
 		public void ConnectedShapesOnlyLeavesOutAShapeConnectedToNothing()
 		{

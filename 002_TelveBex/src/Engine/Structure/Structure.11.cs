@@ -592,6 +592,8 @@ namespace TelveBex.Engine.Structure
                     // Each state value is tested on its own below: 1 means a pool was added, 2 a
                     // lane, 3 both.
                     iState = IDSheetShapes.addDefaultPool_andLane(process_element, uniqueID_1, uniqueID_2, oneProcessPerPool);
+                    // ids that went to one process's default pool or lane are not given to the next
+                    if (iState != 0) { uniqueID_1 = velteviaContext.GetUniqueID; uniqueID_2 = velteviaContext.GetUniqueID; }
 
                     //Add to Protocoll
                     if (_exportReport != null)

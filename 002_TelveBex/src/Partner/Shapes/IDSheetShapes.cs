@@ -1321,10 +1321,7 @@ namespace TelveBex.Partner.Shapes
             else
             {	// create default pool element
                 currPoolID = Guid.NewGuid().ToString();
-                // xnNodes.ParentNode.ParentNode is handed over as the search root. addDefaultPool
-                // uses the absolute path //processes/process/nodes, so the new pool goes into the
-                // first matching nodes element in the document, not necessarily this process's.
-                xePool = IDSheetShapes.addDefaultPool((XmlElement)xnNodes.ParentNode.ParentNode, currPoolID, "Default Pool", oBContext.GetUniqueID);
+                xePool = IDSheetShapes.addDefaultPool((XmlElement)xnNodes.ParentNode, currPoolID, "Default Pool", oBContext.GetUniqueID);
             }
 
             // A default lane is reused only when it already references the current pool.
@@ -2074,13 +2071,13 @@ namespace TelveBex.Partner.Shapes
             // so 3 means both.
             int result = 0;
 
-            string XPath_Pool = "//nodes/node[@BPMNType='Pool']";
-            string XPath_Lane = "//nodes/node[@BPMNType='Lane']";
+            string XPath_Pool = ".//nodes/node[@BPMNType='Pool']";
+            string XPath_Lane = ".//nodes/node[@BPMNType='Lane']";
 
 
             XmlNodeList nList = null;
-            string containerXPath_others = "//nodes/node[not(@BPMNType) or (@BPMNType!='Pool' and @BPMNType!='Lane')]";
-            string containerXPath = "//nodes/node[not(@BPMNType) or @BPMNType!='Pool' ]";
+            string containerXPath_others = ".//nodes/node[not(@BPMNType) or (@BPMNType!='Pool' and @BPMNType!='Lane')]";
+            string containerXPath = ".//nodes/node[not(@BPMNType) or @BPMNType!='Pool' ]";
             XmlNodeList containerList_others_listIter = null;
             IEnumerator laneList_others_IE = null;
             XmlElement laneList_others_curNode = null;
@@ -2334,7 +2331,7 @@ namespace TelveBex.Partner.Shapes
 
         private static XmlElement addDefaultPool(XmlElement globalDoc, string poolID, string poolName, int poolNewID)
         {
-            string selectProcessNodesXPath = "//processes/process/nodes";
+            string selectProcessNodesXPath = "./nodes";
 
 
             XmlElement nodesElement = null;
@@ -2342,8 +2339,6 @@ namespace TelveBex.Partner.Shapes
 
             XmlNode newNode = null;
 
-            // The path starts with //, so the pool is added to the first process nodes element in
-            // the whole document, whichever element is passed in.
             nodesElement = (XmlElement)globalDoc.SelectSingleNode(selectProcessNodesXPath);
             if (nodesElement != null)
             {
@@ -2395,7 +2390,7 @@ namespace TelveBex.Partner.Shapes
 
         private static void addDefaultLane(XmlElement globalDoc, string poolID, string laneID, string laneName, int laneNewID)
         {
-            string selectProcessNodesXPath = "//processes/process/nodes";
+            string selectProcessNodesXPath = "./nodes";
             XmlElement nodesElement = null;
 
             nodesElement = (XmlElement)globalDoc.SelectSingleNode(selectProcessNodesXPath);
