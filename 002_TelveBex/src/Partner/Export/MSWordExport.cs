@@ -330,7 +330,7 @@ namespace TelveBex.Partner.Export
 					{
 						// The form belongs to the progress thread, so it is closed through Invoke
 						// on that thread. Any failure is ignored, because the form may already be
-						// closed or not yet created.
+						// closed.
 						FormCloseHandler formCloseDlgt = new FormCloseHandler(_frmProg.Close);
 						_frmProg.Invoke(formCloseDlgt,null);
 					}
@@ -339,8 +339,8 @@ namespace TelveBex.Partner.Export
 				try
 				{
 					// Aborting the thread is a fallback for when the form's message loop did not
-					// end after Close.
-					if(threadProg != null && threadProg.IsAlive)
+					// end within a few seconds after Close.
+					if(threadProg != null && !threadProg.Join(5000))
 						threadProg.Abort();
 				}
 				catch(System.Threading.ThreadAbortException){}
@@ -379,11 +379,11 @@ namespace TelveBex.Partner.Export
 
 				// The progress form runs its own message loop on a separate thread so it stays
 				// responsive while DoWriting blocks this one. Writing begins once that thread has
-				// created the form, which TestCancel asks.
+				// created the form and its window, which TestCancel asks and the end closes.
 				threadProg=new System.Threading.Thread(new System.Threading.ThreadStart(LauchProgressWindow));//launch progress window thread
 				threadProg.Start();
 
-				while(_frmProg == null) System.Threading.Thread.Sleep(1);
+				while(_frmProg == null || !_frmProg.IsHandleCreated) System.Threading.Thread.Sleep(1);
 
 				this.DoWriting();
 
