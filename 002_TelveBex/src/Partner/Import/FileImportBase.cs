@@ -2993,6 +2993,18 @@ namespace TelveBex.Partner.Import
         {
             return sCurrentIdentifier;
         }
+
+        protected string GetProcessNameIdentifier(XmlElement processNode, string sCurrentIdentifier)
+        {
+            // Processes without a pool that are not the default process are identified by their
+            // name instead of the given identifier.
+            if (!Structure.getProcessIsDefault(processNode) && !Structure.getProcessContainsPool(processNode))
+            {
+                sCurrentIdentifier = m_structure.getProcessName(processNode);
+            }
+
+            return sCurrentIdentifier;
+        }
         #endregion
 
         #region FileImportorBase Variables

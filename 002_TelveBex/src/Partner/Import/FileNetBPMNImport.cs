@@ -112,15 +112,7 @@ namespace TelveBex.Partner.Import
 
 		protected override string GetProcessDataIdentifier(XmlElement processNode, string sCurrentIdentifier)
 		{
-			// Processes without a pool that are not the default process are identified by their
-			// name instead of the given identifier.
-			if (!Structure.getProcessIsDefault(processNode) && !Structure.getProcessContainsPool(processNode))
-			{
-				sCurrentIdentifier = m_structure.getProcessName(processNode);
-			}
-
-			return sCurrentIdentifier;
-
+			return GetProcessNameIdentifier(processNode, sCurrentIdentifier);
 		}
 
 		/// <summary>
