@@ -124,6 +124,7 @@ namespace TelveBex.AttributesUI
 							try
 							{
 								fieldValue = Utility.DateTimeWrapper.ParseDateFromUser( fieldUserValue );
+								this._frmEditCalendar.AttrValue = fieldValue;
 							}
 							catch
 							{ // Se le dieron un valor incorrecto...
