@@ -888,8 +888,8 @@ namespace TelveBex.AttributesUI
 								// A "+" is offered only while another value still fits. With
 								// QuantityMaximum 3, a last ValueIndex of 1 gives 3 <= 2, which is
 								// false, so "+" is shown. A last ValueIndex of 2 gives 3 <= 3, so
-								// no "+". A maximum of zero or below never gets one here.
-								if (byzioattr.QuantityMaximum <= 0 || byzioattr.QuantityMaximum <= nValIndex + 1)
+								// no "+". A maximum of zero never gets one here; a negative one is unlimited.
+								if (byzioattr.QuantityMaximum >= 0 && byzioattr.QuantityMaximum <= nValIndex + 1)
 									gotNewAttribute = false;
 								else {
 									// generate the controls for the attribute...
@@ -1104,6 +1104,9 @@ namespace TelveBex.AttributesUI
 							attrHelper.UpdateProcessAttributes(procAttrData);
 						}
 					}
+				}
+				if (allLegalValues && attrHelper.EditType == AttributeEditType.Process) {
+					attrHelper.UpdateProcessAttributes(procAttrData);
 				}
 
 			}
@@ -1417,6 +1420,7 @@ namespace TelveBex.AttributesUI
 								rowDF["Description"].ToString(),
 							"INOUT", idfp, 2);
 							AddDataFieldItem(rowDF);
+							lwBiz.Items[lwBiz.Items.Count - 1].Tag = strFPName;
 						}
 					}
 					// PACKAGE OR PROCESS DATA FIELDS (PROC)
@@ -1428,6 +1432,7 @@ namespace TelveBex.AttributesUI
 							strDFName = DataFields.GenerateNewID();
 
 							AddDataFieldItem(dtInputOutput.DefaultView[0].Row);
+							lwBiz.Items[lwBiz.Items.Count - 1].Tag = strDFName;
 							// When the vendor has package data fields, the row's own Scope is
 							// passed; otherwise 0.
 							if (attrHelper.VendorHasPackageDataFields()) {
