@@ -929,7 +929,7 @@ namespace TelveBex
         {
             // Always closes the first window and re-reads the count, because each close shrinks
             // the collection and shifts indexes down.
-            while (TheApplication.Documents.Count > 0)
+            while (TheApplication.Windows.Count > 0)
             {
                 TheApplication.Windows.get_ItemEx(1).Close();
             }
