@@ -22,12 +22,10 @@ namespace TelveBex.CustomControls
         /// <param name="e"></param>
         protected override void OnTextBoxTextChanged(object source, EventArgs e)
         {
-            // ValidateEditText runs first so Text is parsed and clamped to Minimum and Maximum
-            // before its length is checked below.
+            // Text is left as typed here; it is parsed and clamped to Minimum and Maximum
+            // when the edit is validated, after focus leaves or Value is read.
             try
             {
-                this.ValidateEditText();
-
                 NumberFormatInfo numberFormatInfo = CultureInfo.CurrentCulture.NumberFormat;
                 string decimalSeparator = numberFormatInfo.NumberDecimalSeparator;
                 int offset = Text.IndexOf(decimalSeparator);
@@ -80,9 +78,9 @@ namespace TelveBex.CustomControls
             }
             finally
             {
-                // Runs even when an exception is traced, so UserEdit never stays set after this
-                // handler.
-                this.UserEdit = false;
+                // Runs even when an exception is traced, so UserEdit is always set after this
+                // handler and the typed text is validated later.
+                this.UserEdit = true;
             }
         }
     }
