@@ -621,7 +621,7 @@ namespace TelveBex.CustomControls
                 // what we need to look for is if the SetColumnValueAtRow created a new row in the bound DataView
                 // when this happens, the row position will stay the same but the count will increase by 1 so that is what we test for
                 // I know this is weird...but for now assume that the ordering of the columns in the Grid are the same as the underlying table schema.
-                if (source.Count < cnt)
+                if (source.Count > cnt)
                 {
                     // this was an Addnew....we need to bind this properly and let the user know about it
                     // get a reference to the last row and begin edit so that the changed event will fire
