@@ -507,6 +507,9 @@ namespace TelveBex.CustomControls
                 {
                     newParent = parent[_ParentIdColumn].ToString();
                 }
+                // Move the subtree after its later siblings so it ends where the parent's subtree ends.
+                while (this.CanDescend(id))
+                    this.Descend(id);
                 r.BeginEdit();
                 // Clamped at 0 so repeated outdents never produce negative indents.
                 r[IndentColumnName] = System.Math.Max((int)r[IndentColumnName] - 1, 0);
