@@ -63,8 +63,8 @@ namespace TelveBex.CustomControls
 					object myValue = this.GetColumnValueAtRow(source, rowNum);
 					if (myValue != null && myValue != System.DBNull.Value)
 					{
-						// Throws for non-string values, and the catch below wraps the error.
-						string strVal = (string) myValue;
+						// Any value type is converted to its text form for drawing.
+						string strVal = myValue.ToString();
 						g.DrawString(myValue.ToString(), cellFont, foreBrush, bounds.Location);
 					}
 				}
