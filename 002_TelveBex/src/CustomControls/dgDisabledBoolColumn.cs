@@ -27,7 +27,10 @@ namespace TelveBex.CustomControls
 							"TelveBex.Resources.checkedBC.gif");
 						if (s != null)
 						{
-							_CheckImage = Image.FromStream(s);
+							using (Image img = Image.FromStream(s))
+							{
+								_CheckImage = new Bitmap(img);
+							}
 							s.Close();
 						}
 					}
