@@ -2007,7 +2007,7 @@ namespace TelveBex.Engine.Attributes
                     if (attrName.StartsWith(ZPropPrefix))
                     {
                         attrName = attrName.Substring(ZPropPrefix.Length);
-                        if (attrName.Equals(PropTargetID))
+                        if (attrName.Equals(PropTargetID) || attrName.Equals(PropBPMNName) || attrName.Equals(PropBPMNDescription))
                             continue;
                         viewTargetAttrs.RowFilter = "Id='" + GetAttributeIdFromPropName(attrName) + "'";
                         if (viewTargetAttrs.Count == 0)
@@ -2428,9 +2428,9 @@ namespace TelveBex.Engine.Attributes
                         break;
                 }
 
-                // The id is escaped here, and ComputePropName escapes it again. The row name
-                // therefore carries the escape applied twice.
-                attrId = AttributesHelper.ComputePropName(Structure.DataShapes.EscapeId(attrId), iValueIndex);
+                // ComputePropName escapes the id, so the row name carries the escape applied
+                // once.
+                attrId = AttributesHelper.ComputePropName(attrId, iValueIndex);
                 AttributesHelper.SetCustomProperty(shape, attrId, attrDisplayName, PropType.Attribute, XmlHelper.getAttributeValue(attrNode, "typeId", string.Empty), attrValue, "1033");
             }
             catch (VelteviaException velteviaException)
@@ -2919,7 +2919,7 @@ namespace TelveBex.Engine.Attributes
             try
             {
                 Visio.Shape docShape = _EditedShape.Document.DocumentSheet;
-                InternalAppendFormalParameterDefinition(docShape, id, name, type, false, desc, null);
+                InternalAppendFormalParameterDefinition(docShape, id, name, type, isArray, desc, null);
             }
             catch (VelteviaException velteviaException)
             {
@@ -2981,6 +2981,10 @@ namespace TelveBex.Engine.Attributes
 
         public void SetParameter(string id, string name, string type, bool isArray, string value, string description, string direction, string refId, int scope)
         {
+            SetParameter(id, name, type, isArray, value, description, direction, refId, scope, 0);
+        }
+        private void SetParameter(string id, string name, string type, bool isArray, string value, string description, string direction, string refId, int scope, int index)
+        {
             try
             {
                 // Group parameters are always arrays, the same as in AppendDataFieldDefinition.
@@ -2996,6 +3000,7 @@ namespace TelveBex.Engine.Attributes
                 paramData.Direction = direction;
                 paramData.RefId = refId;
                 paramData.Scope = scope;
+                paramData.Index = index;
 
                 AttributesHelper.SetCustomProperty(_EditedShape, Structure.DataShapes.EscapeId(id), name, PropType.Parameter, "string", SerializePropData(paramData), "1033");
             }
@@ -3116,10 +3121,9 @@ namespace TelveBex.Engine.Attributes
 
                     if (dr.RowState == DataRowState.Modified || dr.RowState == DataRowState.Added)
                     {
-                        // Scope is always written as 0 here, whatever the row holds, and Index is
-                        // not passed on.
+                        // Scope and Index are written as the row holds them.
                         SetParameter(dr["ID"].ToString(), dr[UCP_NAME].ToString(), dr["TypeID"].ToString(), (bool)dr["IsArray"], dr[UCP_VALUE].ToString(), dr["Description"].ToString(),
-                            dr["Direction"].ToString(), dr["RefId"].ToString(), 0);
+                            dr["Direction"].ToString(), dr["RefId"].ToString(), (int)dr["Scope"], (int)dr["Index"]);
                     }
                     else if (dr.RowState == DataRowState.Deleted)
                     {
@@ -3232,10 +3236,11 @@ namespace TelveBex.Engine.Attributes
 
             // An empty id is stored as the placeholder "(blank_pool)", so the process still has a
             // label to be found by.
-            ProcessID = sNewProcessId.Length != 0 ? sNewProcessId : "(blank_pool)";
+            NewProcessID = sNewProcessId.Length != 0 ? sNewProcessId : "(blank_pool)";
             BPMNName = sNewProcessId;
 
             this.UpdateProcessAttributes(CurrentAttributes, BPMNName, BPMNDescription);
+            ProcessID = NewProcessID;
             // The force update rewrites every data field with the new _ProcessID.
             this.UpdateDSDataFields(ws_attrsDefinition,true);
 
