@@ -1129,8 +1129,8 @@ namespace TelveBex.Engine.Attributes
 				tb.CustomFormat = DateTimeWrapper.DateFormatShortUser;
 				// The picker limits are set before the value, so an assigned value must lie inside
 				// them.
-				tb.MinDate = Min;
-				tb.MaxDate = Max;
+				tb.MinDate = Min < DateTimePicker.MinimumDateTime ? DateTimePicker.MinimumDateTime : Min;
+				tb.MaxDate = Max > DateTimePicker.MaximumDateTime ? DateTimePicker.MaximumDateTime : Max;
 				tb.DropDown += new EventHandler(Utilities.vcDTP1_DropDown);
 				// Reads the current value in the user's culture when the vendor setting asks for
 				// localized dates, otherwise in the store format.
