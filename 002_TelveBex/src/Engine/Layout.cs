@@ -255,7 +255,7 @@ namespace TelveBex.Engine{
                     
                     // Remembers the choice so the next lookup for this master gets a single
                     // stencil and does not prompt again.
-                    MarkSelectedStencil(MasterUniqueID, vss_index);
+                    MarkSelectedStencil(MasterUniqueID, (vss_index >= 0 && vss_index < availableStencils.Count) ? _stencildocumentnames.IndexOf(availableStencils[vss_index]) : vss_index);
                 }
                     
                 return stencilName;
