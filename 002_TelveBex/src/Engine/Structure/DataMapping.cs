@@ -158,7 +158,7 @@ namespace TelveBex.Engine.Structure {
 									case DialogResult.No:
 										//use the whole document as shape mapping, without text mapping
 										NShapeMap = baseShapeDocument.DocumentElement;
-										NTextMap = null;
+										NTextMap = baseShapeDocument.CreateElement("TextMapping");
 										break;
 
 									case DialogResult.OK:
