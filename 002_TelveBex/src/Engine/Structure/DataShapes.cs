@@ -890,7 +890,7 @@ namespace TelveBex.Engine.Structure
 			{
 				XmlElement retval = null;
 
-				if (!langID.Equals(ShapeDefaultLangID))
+				if (!langID.Equals(ShapeDefaultLangID) || GetNodeForLangID(langID) == null)
 				{
 					retval = xmlShapesDocument.CreateElement("Language");
 					XmlAttribute attr = xmlShapesDocument.CreateAttribute("id");
