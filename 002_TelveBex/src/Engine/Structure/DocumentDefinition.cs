@@ -328,9 +328,10 @@ namespace TelveBex.Engine.Structure
 			aField = aTable.Columns.Add("ApplyProcess", typeof(bool));
 			aField.DefaultValue = false;
 
-			// ApplyActivity has no default, so a new row left unset holds DBNull and the bool cast
-			// when saving it throws.
+			// ApplyActivity defaults to false like the other flags, so a new row left unset
+			// still casts to bool when saved.
 			aField = aTable.Columns.Add("ApplyActivity", typeof(bool));
+			aField.DefaultValue = false;
 
 			aField = aTable.Columns.Add("ApplyTransition", typeof(bool));
 			aField.DefaultValue = false;
@@ -584,6 +585,7 @@ namespace TelveBex.Engine.Structure
 				
 				// An empty definition has no path, so the first SaveDocumentDefinition asks for a
 				// file name.
+				_DocumentPath = null;
 				_Initialized = true;
 			}
 			catch(VelteviaException bxe)
