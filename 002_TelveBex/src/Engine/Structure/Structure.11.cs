@@ -305,7 +305,7 @@ namespace TelveBex.Engine.Structure
 				}
 			
 				//copy it from testelement to processelement
-				if(curConnectedMass.Count > 1)
+				if(curConnectedMass.Count > 0)
 				{
 					removeAllNodes(testElement);
 					foreach(XmlElement curConnectedNode in curConnectedMass)
