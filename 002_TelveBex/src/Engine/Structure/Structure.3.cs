@@ -732,13 +732,13 @@ namespace TelveBex.Engine.Structure
         {
             // A Visio shape ID is unique only within a page, so the page name is part of the
             // match.
-            return (XmlElement)processElement.SelectSingleNode("nodes/node[@visioid='" + visioID.ToString() + "' and @page='" + pageName + "']");
+            return (XmlElement)processElement.SelectSingleNode("nodes/node[@visioid='" + visioID.ToString() + "' and @page=" + toXPathLiteral(pageName) + "]");
         }
         #endregion FlowChart Sub
         #region Edge Related Functions
         public XmlElement getEdgeByVisioId(XmlElement processElement, int visioID, string pageName)
         {
-            return (XmlElement)processElement.SelectSingleNode("edges/edge[@visioid='" + visioID.ToString() + "' and @page='" + pageName + "']");
+            return (XmlElement)processElement.SelectSingleNode("edges/edge[@visioid='" + visioID.ToString() + "' and @page=" + toXPathLiteral(pageName) + "]");
         }
         /// <summary>
         /// Adds the edge which is reflected in the new edge XML element to a node's internal edges count.
