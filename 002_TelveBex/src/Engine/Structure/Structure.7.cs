@@ -99,7 +99,7 @@ namespace TelveBex.Engine.Structure
                 this.setNodePage(nodeElement, layout.TheActivePage.Name);
                 this.setNodeVisioPageId(nodeElement, layout.TheActivePage.ID.ToString());
                 this.setNodeFillForeground(nodeElement, this.fromVisioToSystemColor(Convert.ToInt32(curShape.get_Cells("FillForegnd").ResultIU), layout.TheActivePage));
-                this.setNodeFillBackground(nodeElement, this.fromVisioToSystemColor(Convert.ToInt32(curShape.get_Cells("FillForegnd").ResultIU), layout.TheActivePage));
+                this.setNodeFillBackground(nodeElement, this.fromVisioToSystemColor(Convert.ToInt32(curShape.get_Cells("FillBkgnd").ResultIU), layout.TheActivePage));
                 // The Char.Font cell holds a font id within the current document. A null result
                 // leaves every font attribute unset.
                 Microsoft.Office.Interop.Visio.Font fontFromID = ((Document) layout.TheCurrentDoc).Fonts.get_ItemFromID(Convert.ToInt32(curShape.get_Cells("Char.Font").ResultIU));
@@ -263,8 +263,8 @@ namespace TelveBex.Engine.Structure
                             if (this.velteviaContext.CurrentVendor == "MSWord")
                             {
                                 this.setExtendedDataTypeId(extendedDataElementByNameAndAttributes, row3["TypeId"].ToString());
-                                this.setExtendedDataMax(extendedDataElementByNameAndAttributes, row3["Minimum"].ToString());
-                                this.setExtendedDataMin(extendedDataElementByNameAndAttributes, row3["Maximum"].ToString());
+                                this.setExtendedDataMax(extendedDataElementByNameAndAttributes, row3["Maximum"].ToString());
+                                this.setExtendedDataMin(extendedDataElementByNameAndAttributes, row3["Minimum"].ToString());
                             }
                         }
                     }
