@@ -657,6 +657,7 @@ namespace TelveBex.Engine.Structure
                         // ".vss" entries.
                         if (count != 1)
                         {
+                            ArrayList allStencils = new ArrayList(availableStencilsForShape);
                             // keep just vss stencils in the list of available vss stencils, since it will pop up all vss
                             // and a specific stencil.
                             if (count > 1)
@@ -682,6 +683,10 @@ namespace TelveBex.Engine.Structure
                             frmshapestencil.ShowDialog();
                             stencil = frmshapestencil.SelectedStencil;
                             index = frmshapestencil.SelectedStencilIndex;
+                            if (index >= 0)
+                            {
+                                index = allStencils.IndexOf(availableStencilsForShape[index]);
+                            }
                         }
 
                         // save selected stencil to be used later
