@@ -430,7 +430,11 @@ namespace TelveBex.MappingUI
         {
             try
             {
-                invertSelectedCurrentStencil();
+                DataGrid.HitTestInfo hitInfo = dgStencil.HitTest(dgStencil.PointToClient(Control.MousePosition));
+                if (hitInfo.Type == DataGrid.HitTestType.Cell)
+                {
+                    invertSelectedCurrentStencil();
+                }
             }//try
             catch (VelteviaException BZException)
             {
