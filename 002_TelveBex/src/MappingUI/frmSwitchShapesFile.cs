@@ -322,7 +322,7 @@ namespace TelveBex.MappingUI
 		/// </summary>
 		private string GetNewName()
 		{
-			int maxNumber = int.MinValue;
+			int maxNumber = 0;
 
 			foreach(ListViewItem pListViewItem in this.listView1.Items)
 			{
