@@ -70,7 +70,9 @@ namespace TelveBex.MappingUI
                             }
                         }
                     }
+                    if (cm.Position < 0) return;
                     editedRow = cm.Current as DataRowView;
+                    if (editedRow == null) return;
                     nodeid = editedRow["id"].ToString();
                     // The id goes straight into the XPath string, so an id containing a quote
                     // would break the query. Ids made by GenerateMappingID are used here.
@@ -126,13 +128,13 @@ namespace TelveBex.MappingUI
                     int numberofmappsofthesameshape = 0;
                     ArrayList sameshapemappings = new ArrayList();
 
-                    // Unlike the loop above, this one does not skip deleted rows or the edited
-                    // row. The edited row is counted as a member of its own group.
+                    // Unlike the loop above, this one does not skip the edited row. The edited
+                    // row is counted as a member of its own group.
                     for (i = 0; i < dataSet.Tables["shapes"].Rows.Count; i++)
                     {
                         DataRow existingrow = dataSet.Tables["shapes"].Rows[i];
 
-                        if (areShapesEqual(editedRow.Row, existingrow))
+                        if ((existingrow.RowState != DataRowState.Deleted) && areShapesEqual(editedRow.Row, existingrow))
                         {
                             numberofmappsofthesameshape++;
                             sameshapemappings.Add(NShapeMap.SelectSingleNode("./Shape[@id='" + existingrow["id"].ToString() + "']"));
@@ -795,7 +797,7 @@ namespace TelveBex.MappingUI
 
                         // Only an UnknownStencil is replaced, so a stencil name already stored is
                         // kept.
-                        if (mdshape.StencilName.Equals(UnknownStencil))
+                        if ((mdshape != null) && mdshape.StencilName.Equals(UnknownStencil))
                         {
                             mdshape.StencilName = structure.obtainShapeStencil(structure.getNodeOriginalName(element), structure.getNodeMasterUniqueID(element), thelayout);
 
@@ -865,7 +867,7 @@ namespace TelveBex.MappingUI
                     {
                         msot = existingStencils[currentshapedata.GetHashCode()] as MappingShape;
                         
-                        if (msot.StencilName == UnknownStencil)
+                        if ((msot != null) && (msot.StencilName == UnknownStencil))
                         {
                             if (msot.State != 1) msot.State = 2; //Look that existing have always prevalence over modified or created.
 
