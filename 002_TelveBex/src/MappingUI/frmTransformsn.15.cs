@@ -689,21 +689,21 @@ namespace TelveBex.MappingUI
 
 		private void RemoveAttributeMapping()
 		{
-			if (this._AttributeEditedIndex >= 0)
+			if (this._AttributeMappingEditedIndex >= 0)
 			{
 				try
 				{
 					CurrencyManager manager = this.BindingContext[dataSet, "attributesMapping"]
 						as CurrencyManager;
-					DataRowView drv = manager.List[this._AttributeEditedIndex] as DataRowView;
+					DataRowView drv = manager.List[this._AttributeMappingEditedIndex] as DataRowView;
 
 					// Removing through the bound list marks a loaded row Deleted, so the store
 					// step can still read its original ids. A row added since the last accept
 					// disappears outright.
-					manager.List.RemoveAt(this._AttributeEditedIndex);
+					manager.List.RemoveAt(this._AttributeMappingEditedIndex);
 					// The index and state are reset so that a second remove does nothing until
 					// another row is selected.
-					this._AttributeEditedIndex = -1;
+					this._AttributeMappingEditedIndex = -1;
 					this._AttributeMappingState = (int)FormState.NO_ACTION;
 				}
 				catch (VelteviaException be)
@@ -752,9 +752,10 @@ namespace TelveBex.MappingUI
 						{
 							// Parent shape was changed
 							oldShapeMapNode = this.GetShapeMapThroughNode(oldSrcId, oldTrgId);
-							// When the old Shape node holds only this attribute, the node is
-							// retargeted in place instead of moved.
-							if (oldShapeMapNode.ChildNodes.Count == 1)
+							// When the old Shape node holds only this attribute and no Shape node
+							// exists for the new pair, the node is retargeted in place instead of moved.
+							if (oldShapeMapNode.ChildNodes.Count == 1 &&
+								this.GetShapeMapThroughNode(row["SourceShapeId"].ToString(), row["TargetShapeId"].ToString()) == null)
 							{
 								// This is the only atribute on the old parent shape
 								// So simply change parent shape and rename atribute
@@ -769,6 +770,8 @@ namespace TelveBex.MappingUI
 								// in the proper new parent shape node
 								this.RemoveAttributeNode(oldShapeMapNode, row["SourceAttributeId",DataRowVersion.Original].ToString(),
 									row["TargetAttributeId",DataRowVersion.Original].ToString());
+								if (oldShapeMapNode.ChildNodes.Count == 0)
+									this.NMapThrough.RemoveChild(oldShapeMapNode);
 								// The old attribute node was removed and oldAttrMapNode stays
 								// null. The else branch below therefore creates the attribute
 								// under the new Shape node.
