@@ -543,8 +543,8 @@ namespace TelveBex.MappingUI
                             firstRecent = false;
                         }
                         // fileNo counts only files that were found, so menu numbers stay
-                        // consecutive even when stored slots are empty or cleared; this numbering
-                        // is what menuItemRecent_Click parses back.
+                        // consecutive even when stored slots are empty or cleared; the slot index
+                        // is kept in the item's Tag for menuItemRecent_Click.
                         fileNo++;
                         string itemNo = "&" + fileNo.ToString() + " ";
                         // The caption is kept to about 32 characters including the "&N " prefix;
@@ -552,6 +552,7 @@ namespace TelveBex.MappingUI
                         string szItem = itemNo + Utilities.shortenFileName(szFile, (32 - itemNo.Length));
 
                         MenuItem mnuItmRecFile = new MenuItem(szItem);
+                        mnuItmRecFile.Tag = no;
                         mnuItmRecFile.Click += new System.EventHandler(this.menuItemRecent_Click);
                         mnuItemMap.MenuItems.Add(mnuItmRecFile);
                     }
@@ -821,11 +822,9 @@ namespace TelveBex.MappingUI
                     string szCaption = selMenu.Text;
                     if (szCaption.Length > 1)
                     {
-                        // The caption is built as "&N ..." by setFormMenu, so the digit after the
-                        // ampersand is the 1-based menu number; subtracting one gives a 0-based
-                        // slot. Only a single digit is read, so menu numbers above 9 would map to
-                        // the wrong slot.
-                        int tag = Convert.ToInt32(szCaption.Substring(1, 1)) - 1;
+                        // setFormMenu stores the 0-based slot index of the recent file in the
+                        // item's Tag, since menu numbers skip empty or cleared slots.
+                        int tag = (selMenu.Tag is int) ? (int)selMenu.Tag : -1;
                         if ((tag >= 0) && (tag < VendorContext.NoMaxRecentFileList))
                         {
                             string fileName = VendorContext.getRecentMapping(tag);
