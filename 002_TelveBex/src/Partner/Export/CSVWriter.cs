@@ -179,6 +179,7 @@ namespace TelveBex.Partner.Export
         protected void CheckNeedsHeader(Type type) {
             // No header is written when headers are disabled or when the underlying file already
             // holds bytes, as when appending to a non-empty file.
+            _writer.Flush();
             if (!_WriteHeader || _writer.BaseStream.Length > 0) {
                 return;
             }
@@ -230,8 +231,8 @@ namespace TelveBex.Partner.Export
                 dataVal = nullValue;
             }
 
-            // A null property value is written as an empty, unquoted field.
-            if (value == null) {
+            // A null property value with no configured null value is written as an empty, unquoted field.
+            if (dataVal == null) {
                 return string.Empty;
             }
 
