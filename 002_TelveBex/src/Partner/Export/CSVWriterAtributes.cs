@@ -363,7 +363,7 @@ namespace TelveBex.Partner.Export
             /// <returns>The string representation that will be write to the file.</returns>
             public override string FieldToString(object from)
             {
-                return Convert.ChangeType(from, typeof(Byte), null).ToString();
+                return Convert.ChangeType(from, typeof(SByte), null).ToString();
             }
         }
 
