@@ -969,7 +969,7 @@ namespace TelveBex.Partner.Export
             XmlElement processes = structure.getProcessesElement();
             // Returns true only when at least one process in the structure carries the given
             // activity-set ID.
-            XmlNodeList activitySets = processes.SelectNodes(".process[@activitySetID='" + refID + "']");
+            XmlNodeList activitySets = processes.SelectNodes("./process[@activitySetID='" + refID + "']");
             return activitySets != null && activitySets.Count > 0;
         }
         /// <summary>
