@@ -250,8 +250,8 @@ namespace TelveBex.Partner.Export
                 // is not read as part of it.
                 textWriter.Write(" ");
                 // Text is written as it is, without escaping. Callers depend on this to pass
-                // control words such as "\\tab" through, so a backslash or brace inside data
-                // values is read as RTF markup too.
+                // control words such as "\\tab" through, so data values are escaped with
+                // escapeRtf before they are passed here.
                 textWriter.Write(text);
             }
             catch (VelteviaException Exc)
@@ -343,6 +343,16 @@ namespace TelveBex.Partner.Export
         {
             writeString(text, 0, DefaultFontSize, false, false, false, 1);
         }
+
+        /// <summary>
+        /// Escapes backslashes and braces so a data value is shown as plain text.
+        /// </summary>
+        private static string escapeRtf(string text)
+        {
+            if (text == null)
+                return null;
+            return text.Replace("\\", "\\\\").Replace("{", "\\{").Replace("}", "\\}");
+        }
         #endregion
 
 
@@ -430,7 +440,7 @@ namespace TelveBex.Partner.Export
             {
                 if (!headerW) { writeRTFHeader(); }
                 writeString(IndentString + "Package: ", 14);
-                writeString(structure.getProcessesName(), 14, true, false, false);
+                writeString(escapeRtf(structure.getProcessesName()), 14, true, false, false);
                 writeNewLine();
                 IndentIncrease();
                 writeNormalText(IndentString + "Id: " + packageID);
@@ -487,7 +497,7 @@ namespace TelveBex.Partner.Export
             // export, not of the model.
             writeNormalText(IndentString + "Created: " + DateTime.Now.ToString("f"));
             writeNewLine();
-            writeNormalText(IndentString + "Description: " + structure.getProcessesDescription());
+            writeNormalText(IndentString + "Description: " + escapeRtf(structure.getProcessesDescription()));
             writeNewLine();
             writeNormalText(IndentString + "Date Format: " + VendorContext.DateFormat);
             writeNewLine();
@@ -503,7 +513,7 @@ namespace TelveBex.Partner.Export
             {
                 writeSectionSep();
                 writeString(IndentString + "Process: ", 12);
-                writeString(structure.getProcessName(processElement), 0, 12, true, true, false, 1);
+                writeString(escapeRtf(structure.getProcessName(processElement)), 0, 12, true, true, false, 1);
                 writeNewLine();
                 IndentIncrease();
                 writeNormalText(IndentString + "Id: " + XmlHelper.getAttributeValue(processElement, "newid", ""));
@@ -562,7 +572,7 @@ namespace TelveBex.Partner.Export
                         // The indent string is used twice, so the level written is double the
                         // current indent level.
                         writeNormalText(IndentString + IndentString + "Participant: ");
-                        writeString(sPerformerName, false, true, false);
+                        writeString(escapeRtf(sPerformerName), false, true, false);
                         writeNewLine();
                         IndentIncrease();
                         writeNormalText(IndentString + IndentString + "Type: Role");
@@ -623,7 +633,7 @@ namespace TelveBex.Partner.Export
                             }
 
                             writeNormalText(IndentString + IndentString + "Pool: ");
-                            writeString(sPoolName, true, false, false);
+                            writeString(escapeRtf(sPoolName), true, false, false);
                             writeNewLine();
                             IndentIncrease();
                             writeNormalText(IndentString + IndentString + "Id: " + sPoolId);
@@ -708,7 +718,7 @@ namespace TelveBex.Partner.Export
                             }
 
                             writeNormalText(IndentString + "Lane: ");
-                            writeString(sName, true, false, false);
+                            writeString(escapeRtf(sName), true, false, false);
                             writeNewLine();
                             IndentIncrease();
                             writeNormalText(IndentString + "Id: " + sXMLId);
@@ -750,7 +760,7 @@ namespace TelveBex.Partner.Export
         {
             writeNormalText(IndentString + "Created: " + DateTime.Now.ToString());
             writeNewLine();
-            writeNormalText(IndentString + "Description: " + structure.getProcessDescription(processElement));
+            writeNormalText(IndentString + "Description: " + escapeRtf(structure.getProcessDescription(processElement)));
             writeNewLine();
         }
 
@@ -938,13 +948,13 @@ namespace TelveBex.Partner.Export
                     }
 
                     writeNormalText(IndentString + "Activity Name: ");
-                    writeString(sActivityCategory, true, false, false);
+                    writeString(escapeRtf(sActivityCategory), true, false, false);
                     writeNewLine();
                     IndentIncrease();
                     sActivityCategory = structure.getNodeNewId(nodeElement).ToString();
                     writeNormalText(IndentString + "Id: " + sActivityCategory);
                     writeNewLine();
-                    writeNormalText(IndentString + "Text: " + structure.getNodeText(nodeElement));
+                    writeNormalText(IndentString + "Text: " + escapeRtf(structure.getNodeText(nodeElement)));
                     writeNewLine();
                     // The Description is cut to 128 characters and falls back to the node text
                     // when empty.
@@ -953,11 +963,11 @@ namespace TelveBex.Partner.Export
                     {
                         sActivityCategory = structure.getNodeText(nodeElement);
                     }
-                    writeNormalText(IndentString + "Description: " + sActivityCategory);
+                    writeNormalText(IndentString + "Description: " + escapeRtf(sActivityCategory));
                     writeNewLine();
                     writeImplementation(structure, nodeElement, structure.getNodeNewId(nodeElement).ToString());
                     sActivityCategory = Utilities.shortenString(structure.getExtendedDataValueByName(nodeElement, "Performer"), MAXNAMELENGTH);
-                    writeNormalText(IndentString + "Performer: " + sActivityCategory);
+                    writeNormalText(IndentString + "Performer: " + escapeRtf(sActivityCategory));
                     writeNewLine();
                     // A node can match both the start and the stop id and then gets both event
                     // blocks. Nodes matching neither get none.
@@ -1070,7 +1080,7 @@ namespace TelveBex.Partner.Export
                             sEdgeName = structure.getNodeMappedName(edgeElement) + "." + structure.getNodeNewId(edgeElement).ToString();
                         }
                         writeNormalText(IndentString + "Transition Name: ");
-                        writeString(sEdgeName, true, false, false);
+                        writeString(escapeRtf(sEdgeName), true, false, false);
                         writeNewLine();
                         IndentIncrease();
                         sEdgeName = structure.getNodeNewId((XmlElement)edgeElement).ToString();
@@ -1086,14 +1096,14 @@ namespace TelveBex.Partner.Export
                         sEdgeName = "1";
                         writeNormalText(IndentString + "Quantity: " + sEdgeName);
                         writeNewLine();
-                        writeNormalText(IndentString + "Text: " + structure.getNodeText(edgeElement));
+                        writeNormalText(IndentString + "Text: " + escapeRtf(structure.getNodeText(edgeElement)));
                         writeNewLine();
                         sEdgeName = Utilities.shortenString(structure.getExtendedDataValueByName(edgeElement, "Description"), MAXDESCRIPTIONLENGTH);
                         if (sEdgeName.Length <= 0)
                         {
                             sEdgeName = structure.getNodeText(edgeElement);
                         }
-                        writeNormalText(IndentString + "Description: " + sEdgeName);
+                        writeNormalText(IndentString + "Description: " + escapeRtf(sEdgeName));
                         writeNewLine();
                         writeExtendedDatas_To_ExtendedAttributes(edgeElement, null);
                         writeConnectorGraphicsInfo(edgeElement);
@@ -1429,7 +1439,7 @@ namespace TelveBex.Partner.Export
 
             // Each entry is written as "xmltargetnode: value". If an attribute is missing, its
             // part is left empty.
-            ret = IndentString + XmlHelper.getAttributeValue(node, "xmltargetnode", "") + FIELDSEPARATOR + XmlHelper.getAttributeValue(node, "value", "");
+            ret = IndentString + XmlHelper.getAttributeValue(node, "xmltargetnode", "") + FIELDSEPARATOR + escapeRtf(XmlHelper.getAttributeValue(node, "value", ""));
             writeString(ret, false, true, false);
         }
 
@@ -1495,12 +1505,12 @@ namespace TelveBex.Partner.Export
         {
             try
             {
-                writeNormalText(IndentString + "DataField: " + structure.getExtendedDataFieldName(xnDataField));
+                writeNormalText(IndentString + "DataField: " + escapeRtf(structure.getExtendedDataFieldName(xnDataField)));
                 writeNewLine();
                 IndentIncrease();
                 writeNormalText(IndentString + "Id: " + iIDCounter.ToString());
                 writeNewLine();
-                writeNormalText(IndentString + "Description: " + structure.getExtendedDataFieldDescription(xnDataField));
+                writeNormalText(IndentString + "Description: " + escapeRtf(structure.getExtendedDataFieldDescription(xnDataField)));
                 writeNewLine();
                 // Array fields get " ARRAY" after the type name, for example "String ARRAY".
                 writeNormalText(IndentString + "Type: " + structure.getExtendedDataFieldType(xnDataField) + (structure.getExtendedDataFieldIsArray(xnDataField) ? " ARRAY" : ""));
