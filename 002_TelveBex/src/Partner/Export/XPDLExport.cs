@@ -117,8 +117,8 @@ namespace TelveBex.Partner.Export
 			WriteVendorExtendedAttributes();
 			WriteExportDateFormat();
 			xmlWriter.WriteEndElement();//package
-			// Imported package children are written after Package has been closed, so they end up
-			// as siblings of Package under the root element.
+			// WriteVelteviaInfo leaves ExtendedAttributes open, so the line above closes it and the
+			// imported package children follow it inside Package.
 			writeUnimportedPackageInfo();
 			xmlWriter.WriteEndElement();//root
 		}
@@ -131,7 +131,7 @@ namespace TelveBex.Partner.Export
 			// These top-level elements are written fresh by this exporter, so the imported copies
 			// are skipped. Every other element of the originally imported Package is copied
 			// verbatim.
-			String[] sa = {"PackageHeader", "ConformanceClass", "WorkflowProcesses", "ExtendedAttributes"};	
+			String[] sa = {"PackageHeader", "RedefinableHeader", "ConformanceClass", "TypeDeclarations", "Participants", "DataFields", "Pools", "WorkflowProcesses", "ExtendedAttributes"};	
 			try
 			{
 				int id = (int)TheCurrentDocID;
@@ -334,7 +334,7 @@ namespace TelveBex.Partner.Export
 			xmlWriter.WriteEndElement();
 			
 			xmlWriter.WriteStartElement("Coordinates");
-			xmlWriter.WriteAttributeString("XCoordinate", structure.getEdgeXPixelStart(edgeElement).ToString());
+			xmlWriter.WriteAttributeString("XCoordinate", structure.getEdgeXPixelEnd(edgeElement).ToString());
 			xmlWriter.WriteAttributeString("YCoordinate", structure.getEdgeYPixelEnd(edgeElement).ToString());
 			xmlWriter.WriteEndElement();
 			
@@ -1066,7 +1066,8 @@ namespace TelveBex.Partner.Export
 						writeImplementationSubFlow(structure, nodeElement, null);
 
 					// Task
-					else if (sMappedId == Constants.TASK_ID)
+					else if (sMappedId == Constants.TASK_ID
+						&& (structure.getExtendedParamList(nodeElement) == null || structure.getExtendedParamList(nodeElement).Count == 0))
 						writeImplementationTask(structure, nodeElement, null,false);
 
 					else if (sMappedId == FileNetBPMNConstants.GATEWAY_AND_JOIN_ID
@@ -1077,7 +1078,8 @@ namespace TelveBex.Partner.Export
 						|| sMappedId == FileNetBPMNConstants.GATEWAY_OR_SPLIT_ID
 						|| sMappedId == FileNetBPMNConstants.GATEWAY_XOR_JOIN_ID
 						|| sMappedId == FileNetBPMNConstants.GATEWAY_XOR_SPLIT_ID
-						|| sMappedId == FileNetBPMNConstants.GATEWAY_XOR_DATA_BASED_ID)
+						|| sMappedId == FileNetBPMNConstants.GATEWAY_XOR_DATA_BASED_ID
+						|| sMappedId == FileNetBPMNConstants.GATEWAY_XOR_EVENT_BASED_ID)
 					{
 						writeRoute(structure, nodeElement, null);
 						writeTransitionRestrictions(structure, nodeElement);
@@ -1522,7 +1524,7 @@ namespace TelveBex.Partner.Export
 						writeExtendedDatas_To_ExtendedAttributes(edgeElement, saExemption);
 
 						// Write Unimported info
-						writeNodeUnimportedData(XmlHelper.getAttributeValue(edgeElement, "visioid"), XmlHelper.getAttributeValue(edgeElement, "toolid"),
+						writeTranUnimportedData(XmlHelper.getAttributeValue(edgeElement, "visioid"), XmlHelper.getAttributeValue(edgeElement, "toolid"),
 							XmlHelper.getAttributeValue(edgeElement, "page"));
 							
 						writeTransitionCondition(structure, edgeElement);
