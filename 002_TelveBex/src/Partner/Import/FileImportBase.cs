@@ -1773,7 +1773,7 @@ namespace TelveBex.Partner.Import
                 }
                 else
                 {
-                    if (importReport != null)
+                    if ((importReport != null) && !_bSecondConnectorsProcessing)
                     {
                         importReport.AddProcessNodeNotImported(
                             m_structure.getProcessName(m_structure.getEdgeOwnerProcess(edgeElement)),
