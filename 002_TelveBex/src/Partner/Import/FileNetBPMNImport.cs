@@ -1139,7 +1139,7 @@ namespace TelveBex.Partner.Import
 						XmlElement pool = IDSheetShapes.addPoolToAProcess((XmlElement)processNode, m_structure, tPageID, (int) 0, sProcessName, string.Empty, false, currentLocAndSize.dXCenter, currentLocAndSize.dYCenter, currentLocAndSize.dWidth, currentLocAndSize.dHeight);
 						m_structure.setNodeShouldExport(pool, true);
 						Structure.setNodeSentBack(pool);
-						base.readPool(lane, null, XPDLConstants.XPDL_ELM_POOL);
+						base.readPool(pool, null, XPDLConstants.XPDL_ELM_POOL);
 						
 						bInserted = true;
 					}
@@ -2241,8 +2241,12 @@ namespace TelveBex.Partner.Import
 				for(int z = 0; z < xnlArtifactsList.Count; z++)
 				{
 					XmlElement eArtifact = (XmlElement) xnlArtifactsList[z];
-					// Every referenced artifact is created as a node of the current process, even
-					// when the association belongs to another process.
+					// Every referenced artifact not yet imported is created as a node of the current
+					// process, even when the association belongs to another process.
+					if(m_structure.getProcessesNodeByNewId(XmlHelper.getAttributeValue(eArtifact, XPDLConstants.ATT_ID, string.Empty)) != null)
+					{
+						continue;
+					}
 					XmlElement xeCurrentArtifact = m_structure.createAndAddNodeElement(m_currentProcess);
 					if(xeCurrentArtifact != null)
 					{
