@@ -591,10 +591,10 @@ namespace TelveBex.Partner.Import
 				}
 
 				// SelectNodes returns an empty list rather than null when nothing matches, so the
-				// RBInstruction and WFEInstruction fallbacks below run only when instErrorHandle
-				// is null, and then their own guard skips them too.
+				// RBInstruction and WFEInstruction fallbacks below run when the list read before
+				// them is empty.
 				XmlNodeList	instErrorHandleNode					= instErrorHandle == null ? null : instErrorHandle.SelectNodes("./" + PREFIX + @"Instruction/" + PREFIX + @"Expression", m_xmlNamespaceMgr);
-				if (instErrorHandleNode == null && instErrorHandle != null) 
+				if ((instErrorHandleNode == null || instErrorHandleNode.Count == 0) && instErrorHandle != null) 
 				{
 					instErrorHandleNode						= instErrorHandle.SelectNodes("./" + PREFIX + @"RBInstruction/" + PREFIX + @"Expression", m_xmlNamespaceMgr);
 
@@ -610,7 +610,7 @@ namespace TelveBex.Partner.Import
 					}
 				}
 
-				if (instErrorHandleNode == null && instErrorHandle != null) 
+				if ((instErrorHandleNode == null || instErrorHandleNode.Count == 0) && instErrorHandle != null) 
 				{
 					instErrorHandleNode						= instErrorHandle.SelectNodes("./" + PREFIX + @"WFEInstruction/" + PREFIX + @"Expression", m_xmlNamespaceMgr);
 
