@@ -121,9 +121,9 @@ namespace TelveBex.Partner.Import
 
                 if (desc != null)
                 {
-                    // The package description is read from an attribute named Description, whereas
-                    // process and node descriptions are read from element text.
-                    m_structure.setProcessesDescription(XmlHelper.getAttributeValue(desc, "Description", string.Empty));
+                    // The package description is read from element text, as process and node
+                    // descriptions are.
+                    m_structure.setProcessesDescription(XmlHelper.getTextValue(desc));
                 }
 
                 base.readPackage();
