@@ -253,10 +253,12 @@ namespace TelveBex.Partner.SpecificUI
 		{
 			try
 			{
-				SaveFile();
-				// SaveFile reports its own errors and returns false instead of throwing, so this
-				// line also runs after a failed save.
-				Dispose();
+				// SaveFile reports its own errors and returns false instead of throwing, so the
+				// dialog stays open after a failed save.
+				if (SaveFile())
+					Dispose();
+				else
+					this.DialogResult = DialogResult.None;
 			}
 			catch(VelteviaException ex)
 			{
