@@ -394,23 +394,35 @@ namespace TelveBex.Partner.SpecificUI
               
                 DataTable dt = GUILanguage.Instance.GetListSource("listTimeUnits");
                 // Binding a list and setting SelectedValue raise SelectedIndexChanged. _Loading
-                // keeps the defaults Days and Medium from overwriting DurationUnit and Priority,
-                // so those keep the values the caller set.
+                // keeps those events from writing DurationUnit and Priority; the shown selection
+                // is stored explicitly below.
                 cmboDurationUnit.DataSource = dt;
                 cmboDurationUnit.ValueMember = "name";
                 cmboDurationUnit.DisplayMember = "value";
-                // Select a default item by its value
+                // Select the caller's item, or a default item by its value, and store what is shown
                 if (cmboDurationUnit.DataSource != null)
-                    cmboDurationUnit.SelectedValue = "Days";
+                {
+                    cmboDurationUnit.SelectedValue = this.DurationUnit ?? "Days";
+                    if (cmboDurationUnit.SelectedIndex < 0)
+                        cmboDurationUnit.SelectedValue = "Days";
+                    if (cmboDurationUnit.SelectedValue != null)
+                        this.DurationUnit = cmboDurationUnit.SelectedValue.ToString();
+                }
 
 
                 dt = GUILanguage.Instance.GetListSource("listPriorities");
                 cmboPriority.DataSource = dt;
                 cmboPriority.ValueMember = "name";
                 cmboPriority.DisplayMember = "value";
-                // Select a default item by its value
+                // Select the caller's item, or a default item by its value, and store what is shown
                 if (cmboPriority.DataSource != null)
-                    cmboPriority.SelectedValue = "Medium";
+                {
+                    cmboPriority.SelectedValue = this.Priority ?? "Medium";
+                    if (cmboPriority.SelectedIndex < 0)
+                        cmboPriority.SelectedValue = "Medium";
+                    if (cmboPriority.SelectedValue != null)
+                        this.Priority = cmboPriority.SelectedValue.ToString();
+                }
 
                 txtDescription.Text = this.Description; 
 
