@@ -727,7 +727,7 @@ namespace TelveBex.Reporting.HTML
 			if (value == null || value == DBNull.Value)
 				return value;
 
-			return WebUtility.HtmlEncode(value.ToString());
+			return WebUtility.HtmlEncode(value.ToString()).Replace("{", "{{").Replace("}", "}}");
 		}
 
 		/// <summary>
