@@ -266,7 +266,7 @@ namespace TelveBex.Reporting.HTML
                     // before reading, because the previous filter is left in place.
                     // DataTable.Select ignores the view filter, so the Select calls elsewhere are
                     // not affected by it.
-                    processRow.Table.DefaultView.RowFilter = "PID=" + processRow["ParentID"].ToString();
+                    processRow.Table.DefaultView.RowFilter = "PID=" + (processRow["ParentID"] == DBNull.Value ? "0" : processRow["ParentID"].ToString());
                     if (processRow.Table.DefaultView.Count > 0)
                         parentName = processRow.Table.DefaultView[0]["PName"].ToString();
                     else
@@ -524,7 +524,7 @@ namespace TelveBex.Reporting.HTML
                 string parentName = null;
                 if ((int)processRow["PType"] == 1)
                 {
-                    processRow.Table.DefaultView.RowFilter = "PID=" + processRow["ParentID"].ToString();
+                    processRow.Table.DefaultView.RowFilter = "PID=" + (processRow["ParentID"] == DBNull.Value ? "0" : processRow["ParentID"].ToString());
                     if (processRow.Table.DefaultView.Count > 0)
                         parentName = processRow.Table.DefaultView[0]["PName"].ToString();
                     else
@@ -608,6 +608,7 @@ namespace TelveBex.Reporting.HTML
 								WebUtility.HtmlEncode(severity + recs[i]["SError"].ToString()) + "</td>");
                             _xmlWriter.WriteEndElement();
                         }
+                        _xmlWriter.WriteEndElement();
                     }
                     else
                     {
@@ -674,7 +675,7 @@ namespace TelveBex.Reporting.HTML
             // still receives them as they are.
             if (value == null || value == DBNull.Value)
                 return value;
-            return WebUtility.HtmlEncode(value.ToString());
+            return WebUtility.HtmlEncode(value.ToString()).Replace("{", "{{").Replace("}", "}}");
         }
 
         /// <summary>
