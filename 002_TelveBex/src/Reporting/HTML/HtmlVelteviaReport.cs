@@ -739,10 +739,10 @@ namespace TelveBex.Reporting.HTML
         {
             enumMessageSeverity severity;
 
-            // The default is 1, so a non-numeric or null severityId that fails conversion is
-            // treated as severity 1 rather than None. Conversion errors are swallowed by the empty
+            // The default is 0, so a non-numeric severityId that fails conversion is
+            // treated as None. Conversion errors are swallowed by the empty
             // catch.
-            int iseverity = 1;
+            int iseverity = 0;
             try
             {
                 iseverity = Convert.ToInt32(severityId);
