@@ -8,7 +8,7 @@ namespace TelveBex.Reporting
 	{
 		private Application TheApplication;
 
-		[DllImport("kernel32.Dll")]
+		[DllImport("kernel32.Dll", CharSet=System.Runtime.InteropServices.CharSet.Auto)]
 		public static extern short GetVersionEx(ref OSVERSIONINFO o);
 
 		[StructLayout(LayoutKind.Sequential, CharSet=System.Runtime.InteropServices.CharSet.Auto)]
