@@ -129,10 +129,10 @@ namespace TelveBex.Utility
 		{
 			string strResult=string.Empty;
 
-			// This uses the current culture, so separators such as "/" in the format can come out
-			// differently under other cultures. Internal strings may therefore not round-trip
+			// This uses the invariant culture, so separators such as "/" in the format come out
+			// the same under every culture. Internal strings therefore round-trip
 			// through the invariant parser.
-			strResult=dateTimeVal.ToString(dateFormatShort);
+			strResult=dateTimeVal.ToString(dateFormatShort, CultureInfo.InvariantCulture);
 			
 			return strResult;
 		}
