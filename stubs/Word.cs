@@ -530,7 +530,7 @@ namespace Microsoft.Office.Interop.Word
 			return count;
 		}
 
-		/// <summary>The text of the cell in column column (1-based), without its end mark.</summary>
+		/// <summary>The text of the cell in column column (1-based) with its end mark, as in Word.</summary>
 		internal Range CellRange(int rowStart, int column)
 		{
 			int s = rowStart + 1;
@@ -539,7 +539,7 @@ namespace Microsoft.Office.Interop.Word
 				if (Nodes[i].C != CellEnd)
 					continue;
 				if (--column == 0)
-					return new Range(this, s, i);
+					return new Range(this, s, i + 1);
 				s = i + 1;
 			}
 			throw new ArgumentOutOfRangeException("column");
@@ -1872,7 +1872,7 @@ namespace Microsoft.Office.Interop.Word
 			get { return column; }
 		}
 
-		/// <summary>The cell's text, without its end mark.</summary>
+		/// <summary>The cell's text with its end mark, as in Word.</summary>
 		public Range Range
 		{
 			get { return row.CellRange(column); }

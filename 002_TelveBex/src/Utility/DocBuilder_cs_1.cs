@@ -706,7 +706,8 @@ namespace TelveBex.Utility
 						string fieldName = field.Code.Text;
 						fieldName = GetFieldName(fieldName);
 
-						tableCell.Range.Paste();
+						object pastePos = tableCell.Range.End - 1;
+						doc.Range(ref pastePos, ref pastePos).Paste();
 
 						if(field.Type == WdFieldType.wdFieldMergeField)
 						{
