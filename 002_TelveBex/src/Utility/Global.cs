@@ -221,9 +221,9 @@ namespace TelveBex.Utility
 
                 if (!dataShapes.Initialize(ExportContext.GetDataDirectory + VendorContext.ShapeFile, true))
                 {
-                    // The next statements still dereference dataShapes, so a failed Initialize
-                    // leads to an exception here, not a null return.
+                    // A failed Initialize returns null here, and the language is not set.
                     dataShapes = null;
+                    return dataShapes;
                 }
                 if (GuiContext.Languages)
                 {
