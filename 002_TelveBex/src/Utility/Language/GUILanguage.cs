@@ -900,8 +900,8 @@ namespace TelveBex.Utility.Language
 
 
         /// <summary>
-        /// Objects are matched by name the same way as controls. In the vendor-specific branch,
-        /// values pass through OEMReplace before they are set.
+        /// Objects are matched by name the same way as controls. As for controls, values pass
+        /// through OEMReplace before they are set.
         /// </summary>
         private void GetObjectLanguage(Object objItem, string objName, XPathNavigator sourceNode)
         {
@@ -928,11 +928,11 @@ namespace TelveBex.Utility.Language
                     {
                         if (currentIterator.MoveToFirstAttribute() == true)
                         {
-                            this.MatchObjectProperty(objItem, currentIterator.Name, currentIterator.Value);
+                            this.MatchObjectProperty(objItem, currentIterator.Name, this.OEMReplace(currentIterator.Value));
 
                             while (currentIterator.MoveToNextAttribute() == true)
                             {
-                                this.MatchObjectProperty(objItem, currentIterator.Name, currentIterator.Value);
+                                this.MatchObjectProperty(objItem, currentIterator.Name, this.OEMReplace(currentIterator.Value));
                             }
                         }
                     }
