@@ -142,7 +142,7 @@ namespace TelveBex.Utility
                 if ((protectionPresent & (dwNoCustomize + dwNoResize)) > 0)
                 {
                   menuBar.Protection = (Office.MsoBarProtection)
-                    (protectionPresent - dwNoCustomize - dwNoResize);
+                    (protectionPresent & ~(dwNoCustomize + dwNoResize));
                 } //End if protection exists.
             } //End if menu not nothing.
 
@@ -1378,7 +1378,7 @@ namespace TelveBex.Utility
             {
                 //Get individual fractions
                 string [] timeComponents = timeValue.Split(':');
-                double base60 = 1.0;
+                double base60 = 24.0;
                 double returnValue = 0.0;
 
                 //Convert into a time serial
