@@ -92,14 +92,14 @@ namespace TelveBex.Utility
                             (xPictureImage.Width > preferredWidth || xPictureImage.Height > preferredHeight))
                         {
                             // Both deltas are positive only when each side overflows. The side
-                            // that overflows by more pixels becomes the fixed side, and the other
+                            // that needs the smaller scale factor becomes the fixed side, and the other
                             // side is derived from the aspect ratio. Example: 800x400 into 200x200
-                            // gives deltas 600 and 200, so the height becomes 200*400/800 = 100.
+                            // gives factors 0.25 and 0.5, so the height becomes 200*400/800 = 100.
                             int iDeltaWidth = xPictureImage.Width - preferredWidth;
                             int iDeltaHeight = xPictureImage.Height - preferredHeight;
 
-                            // Find the delta with the biggest difference
-                            if (iDeltaWidth >= iDeltaHeight)
+                            // Find the side with the smallest scale factor
+                            if ((double)preferredWidth * xPictureImage.Height <= (double)preferredHeight * xPictureImage.Width)
                             {
                                 // Base the height on the delta width ratio
                                 preferredHeight = Convert.ToInt32(((double)preferredWidth *
