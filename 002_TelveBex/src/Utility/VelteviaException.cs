@@ -146,9 +146,9 @@ namespace TelveBex.Utility
 		/// </summary>
 		public static void OutputFatalErrorMessage(int iErrorNumber, string sUserMessage, string sWindowTitle, string sMessage, string sStackTrace, string sSource)
 		{
-			// Passes SevereError despite the method name, so nothing reaches the event log; only
-			// the message box and the debug file get the text.
-			LogError(enumErrorLevel.SevereError, iErrorNumber, sUserMessage, sWindowTitle, sMessage, sStackTrace, sSource, true, true, false);
+			// Passes FatalError, so the details reach the event log as well as the message box and
+			// the debug file.
+			LogError(enumErrorLevel.FatalError, iErrorNumber, sUserMessage, sWindowTitle, sMessage, sStackTrace, sSource, true, true, false);
 		} 
 	
 		/// <summary>
