@@ -883,14 +883,15 @@ public class XmlHelper
             XmlDocument doc = new XmlDocument();       
             doc.LoadXml("<root></root>");
                    
-            // Only with no filename is the node imported and written as debug.xml; with a filename
-            // the saved file holds just an empty root element.
+            // The node is imported under the root element; with no filename it is written as
+            // debug.xml, otherwise under the given filename.
             if (filename == "" || filename == null) {
                 // ImportNode with deep copy lets a node from another document be appended here;
                 // node itself is left unmodified.
                 doc.DocumentElement.AppendChild( doc.ImportNode( node, true ) );                 
                 doc.Save( path + "\\debug.xml" );                 
             } else {                
+                doc.DocumentElement.AppendChild( doc.ImportNode( node, true ) );
                 doc.Save( path + "\\" + filename );                
             }           
         } catch ( Exception e )
