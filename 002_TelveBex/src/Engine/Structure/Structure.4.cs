@@ -937,7 +937,7 @@ namespace TelveBex.Engine.Structure
 
 		// builds an xpath string literal that is safe for any text
 
-		private static string toXPathLiteral(string value)
+		internal static string toXPathLiteral(string value)
 		{
 			// A null value is treated as empty, so the result is always a valid literal such as
 			// ''.

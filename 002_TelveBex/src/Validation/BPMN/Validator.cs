@@ -569,9 +569,9 @@ namespace TelveBex.Validation.BPMN
                     default:
                         throw new System.ApplicationException(GUILanguage.Instance.BuildErrorString(26, null));
                 }
-                // A structure left side that yields an empty string falls through to reading
-                // xeValue, which is null in that case.
-                if (sLeftValue.Length == 0) sLeftValue = (this.XML_GetFirstChildElement(xeValue) == null) ? string.Empty : this.XML_GetFirstChildElement(xeValue).InnerText;
+                // A structure left side that yields an empty string stays empty, since xeValue is
+                // null in that case.
+                if (sLeftValue.Length == 0 && xeValue != null) sLeftValue = (this.XML_GetFirstChildElement(xeValue) == null) ? string.Empty : this.XML_GetFirstChildElement(xeValue).InnerText;
                 sRightValue = this.ProcessOperatorGetRightElem(xeOperNode, xeParams, out bHasRightValue);
                 sReturnValue = this.ProcessOperatorsExpr(sLeftValue, xeOperNode, sRightValue, xeParams, false);
 
@@ -976,7 +976,7 @@ namespace TelveBex.Validation.BPMN
                 switch (sListType)
                 {
                     case (XML_PARAM_LIST):
-                        xeList = this.GetParamElement(xeParams, this.XML_GetFirstChildElement(xeInList));
+                        xeList = this.XML_GetFirstChildElement(this.GetParamElement(xeParams, this.XML_GetFirstChildElement(xeInList)));
                         break;
                     case (VAL_VALUES):
                         xeList = this.XML_GetFirstChildElement(xeInList);
@@ -1034,7 +1034,7 @@ namespace TelveBex.Validation.BPMN
                         xeList = this.GetParamElement(xeParams, this.XML_GetFirstChildElement(xeInList));
                         break;
                     case (VAL_VALUES):
-                        xeList = this.XML_GetFirstChildElement(xeInList);
+                        xeList = xeInList;
                         break;
                     default:
                         throw new System.ApplicationException(GUILanguage.Instance.BuildErrorString(32, null));
@@ -1355,7 +1355,7 @@ namespace TelveBex.Validation.BPMN
                                 sVal = XmlHelper.getAttributeValue(xnShapeParent, sSrcAttr, string.Empty);
 								// With the unique attribute set, a value already present under
 								// values is not appended again; without it duplicates are kept.
-								if (!bUnique || xeParam.SelectSingleNode("./" + VAL_VALUES + "[" + VAL_VAL + " = '" + sVal + "']") == null)
+								if (!bUnique || xeParam.SelectSingleNode("./" + VAL_VALUES + "[" + VAL_VAL + " = " + Engine.Structure.Structure.toXPathLiteral(sVal) + "]") == null)
                                 {
 									xeVal = XML_CreateElement(xeParamParentNode.OwnerDocument, XML_VAL);
 									XmlHelper.setTextValue(xeVal, sVal);
@@ -1648,9 +1648,10 @@ namespace TelveBex.Validation.BPMN
             // the where structure tests.
             string sParamValue = XmlHelper.getAttributeValue(xeObject, sParamAttType, string.Empty);
             xeParamList = this.XML_InitRootElement(XML_PARAMS);
-            // The value is inserted into markup as is, so characters such as < or & in the
-            // attribute make the XML invalid and raise an error.
-            xeParamList.InnerXml = "<param paramId=\"" + sParamID + "\"><values>" + "<val>" + sParamValue + "</val></values></param>";
+            // The value is set as text after the markup is built, so characters such as < or &
+            // in the attribute are kept as data.
+            xeParamList.InnerXml = "<param paramId=\"" + sParamID + "\"><values>" + "<val></val></values></param>";
+            xeParamList.SelectSingleNode(XML_PARAM + "/" + VAL_VALUES + "/" + XML_VAL).InnerText = sParamValue;
             try
             {
                 bResult = Boolean.Parse(this.ProcessStructure(this.XML_GetFirstChildElement(xeWhereStructure), xeParamList));
