@@ -135,8 +135,7 @@ namespace TelveBex.Validation
 				} while (processPage <= MultiPageTo);
 
 				// A failed pre-process aborts before references are linked and before
-				// validation.xml is written, so validateExport then loads whatever file an earlier
-				// run left.
+				// validation.xml is written, so validateExport stops without validating.
 				if (ExportShapes.preProcess(xeProcessElementTemp) == false)
 				{
 					return false;
@@ -221,7 +220,11 @@ namespace TelveBex.Validation
 			#endregion 
 
 			{
-				GenerateInternalXmlRepresentation();
+				if (!GenerateInternalXmlRepresentation())
+				{
+					Cursor.Current = Cursors.Default;
+					return false;
+				}
 			}
 
 			// The wait cursor is reset before validation, and not at all if generating the XML
