@@ -1020,8 +1020,8 @@ namespace TelveBex.VisioUI
                     numFrom.Maximum = System.Math.Max(1, PageCount);
                     // Clamps the stored page into 1..PageCount. For example, PageFrom 7 with
                     // PageCount 5 gives 5, and any PageFrom with PageCount 0 gives 1.
-                    numFrom.Value = System.Math.Max(System.Math.Min(VendorContext.PageFrom, PageCount), 1);
                     numTo.Value = System.Math.Max(System.Math.Min(VendorContext.PageTo, PageCount), 1);
+                    numFrom.Value = System.Math.Max(System.Math.Min(VendorContext.PageFrom, PageCount), 1);
                     if (VendorContext.ExportPageRange == Engine.Context.VendorContext.  ExportPageRangeOption.RegionSelected)
                     {
                         rdbtnSelection.Checked = true;
@@ -1504,7 +1504,6 @@ namespace TelveBex.VisioUI
 
         private void chkTransformOutput_CheckedChanged(object sender, EventArgs e)
         {
-            btnChangeXslt.Enabled = !chkTransformOutput.Checked;
             VendorContext.CK_ExportEnableOutputTransformation.Value = chkTransformOutput.Checked;
         }
         #region Properties
