@@ -436,7 +436,7 @@ namespace TelveBex.VisioUI
 
 			ListViewItem stencilObj						= (ListViewItem)this.cboStencil.SelectedItem;
 			Visio.Document newStencilObj				= this.GetStencil(ThevsoApplication, stencilObj.Text, stencilObj.Tag.ToString());
-			Visio.Master newShapeObj					= newStencilObj.Masters.get_ItemU(lviNewShape.Text);
+			Visio.Master newShapeObj					= dropShape ? null : newStencilObj.Masters.get_ItemU(lviNewShape.Text);
 
 			// Screen updates are suspended for the bulk edit and restored at the end.
 			this.ThevsoApplication.ShowChanges			= false;
@@ -657,14 +657,15 @@ namespace TelveBex.VisioUI
 			{
 				//  Select the first item in the list
 				lviStencil	= (ListViewItem)this.cboOriginalShape.Items[0];
-				// Only a 1D first entry sets isOneD here. Setting SelectedIndex fires the
-				// selection handler, which sets isOneD in both directions.
+				// Setting SelectedIndex fires the selection handler, which sets isOneD in both
+				// directions and rebuilds the new-shape list when it changes. Only a 1D first
+				// entry sets isOneD here afterwards.
+				this.cboOriginalShape.SelectedIndex	= 0;
+
 				if (lviStencil.Tag.ToString() == "-1")
 				{
 					this.isOneD = true;
 				}
-
-				this.cboOriginalShape.SelectedIndex	= 0;
 			}
 		}
 
@@ -1025,16 +1026,17 @@ namespace TelveBex.VisioUI
 				{
 					conn					= originalShapeObj.Connects[i];
 					Visio.Shape connToShape	= conn.ToSheet;
+					string toCellName		= conn.ToPart < 100 ? "PinX" : "Connections.X" + (conn.ToPart - 99);
 					if (conn.FromPart == (short)VisFromParts.visEnd)
 					{
 						// ToPart for a connection point is 100 plus its zero-based row, while the
 						// cell name is one-based. ToPart 100 maps to Connections.X1 and ToPart 102
 						// to Connections.X3.
-						newShapeObj.get_CellsU("EndX").GlueTo(connToShape.get_CellsU("Connections.X" + (conn.ToPart - 99)));
+						newShapeObj.get_CellsU("EndX").GlueTo(connToShape.get_CellsU(toCellName));
 					}
 					else if (conn.FromPart == (short)VisFromParts.visBegin)
 					{
-						newShapeObj.get_CellsU("BeginX").GlueTo(connToShape.get_CellsU("Connections.X" + (conn.ToPart - 99)));
+						newShapeObj.get_CellsU("BeginX").GlueTo(connToShape.get_CellsU(toCellName));
 					}
 				}
 			}
@@ -1069,7 +1071,7 @@ namespace TelveBex.VisioUI
 					}
 					else
 					{
-						if (nNewShapeRowCount == 0)
+						if (nNewShapeRowCount == 0 || conn.ToPart < 100)
 						{
 							fromCellPinX			= "PinX";
 						}
@@ -1162,7 +1164,7 @@ namespace TelveBex.VisioUI
 							}
 							else
 							{
-								if (nNewShapeRowCount == 0)
+								if (nNewShapeRowCount == 0 || conn.ToPart < 100)
 								{
 									fromCellPinX		= "PinX";
 								}
@@ -1320,9 +1322,9 @@ namespace TelveBex.VisioUI
 			if (shpObj.FromConnects.Count > 0)
 			{
 				conns						= shpObj.FromConnects;
-				for (int i=1; i <= conns.Count; i++)
+				while (conns.Count > 0)
 				{
-					Visio.Connect connObj			= conns[i];
+					Visio.Connect connObj			= conns[1];
 					Visio.Shape connectedShpObj		= connObj.FromSheet;
 						
 					for (int j=1; j <= connectedShpObj.Connects.Count; j++)
@@ -1354,6 +1356,7 @@ namespace TelveBex.VisioUI
 						}
 					}			
 					connectedShpObj.Delete();	// Delete Shapes connected as from
+					conns						= shpObj.FromConnects;
 				}
 			}
 
@@ -1364,9 +1367,9 @@ namespace TelveBex.VisioUI
 					if (shpObj.Shapes[i].FromConnects.Count > 0)
 					{
 						conns				= shpObj.Shapes[i].FromConnects;
-						for (int j=1; j <= conns.Count; j++)
+						while (conns.Count > 0)
 						{
-							Visio.Connect connObj		= conns[j];
+							Visio.Connect connObj		= conns[1];
 							Visio.Shape connectedShpObj	= connObj.FromSheet;
 						
 							for (int k=1; k <= connectedShpObj.Connects.Count; k++)
@@ -1396,6 +1399,7 @@ namespace TelveBex.VisioUI
 								}
 							}			
 							connectedShpObj.Delete();	// Delete Shapes connected as from
+							conns					= shpObj.Shapes[i].FromConnects;
 						}
 					}
 				}
