@@ -466,7 +466,8 @@ namespace TelveBex.MappingUI
                         System.IO.Stream fileStream = this.GetType().Assembly.GetManifestResourceStream("TelveBex.Resources.Unknown.gif");
                         if (fileStream != null)
                         {
-                            pictureVisio.Image = Image.FromStream(fileStream);
+                            using (Image img = Image.FromStream(fileStream))
+                                pictureVisio.Image = new Bitmap(img);
                             fileStream.Close();
                         }
                         else

@@ -663,7 +663,8 @@ namespace TelveBex.MappingUI
 						myStream = this.GetType().Assembly.GetManifestResourceStream("TelveBex.Resources.Unknown.gif");
 						if (myStream != null)
 						{
-							this.pictureAMTarget.Image = Image.FromStream(myStream);
+							using (Image img = Image.FromStream(myStream))
+								this.pictureAMTarget.Image = new Bitmap(img);
 							myStream.Close();
 						}
 						else

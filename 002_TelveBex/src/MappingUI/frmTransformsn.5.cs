@@ -674,7 +674,8 @@ namespace TelveBex.MappingUI
             Stream istream = this.GetType().Assembly.GetManifestResourceStream("TelveBex.Resources.Unknown.gif");
             if (istream != null)
             {
-              pictureTarget.Image = Image.FromStream(istream);
+              using (Image img = Image.FromStream(istream))
+                pictureTarget.Image = new Bitmap(img);
               istream.Close();
             }
             else

@@ -1638,7 +1638,8 @@ namespace TelveBex.VisioUI
 						"TelveBex.Resources.Unknown.gif");
 					if (stream != null)
 					{
-						pbxTarget.Image = Image.FromStream(stream);
+						using (Image img = Image.FromStream(stream))
+							pbxTarget.Image = new Bitmap(img);
 						stream.Close();	
 					}
 					else
