@@ -1917,7 +1917,7 @@ namespace TelveBex.Partner.Export
                 xmlWriter.WriteEndElement();
 
                 xmlWriter.WriteStartElement("Coordinates");
-                xmlWriter.WriteAttributeString("XCoordinate", structure.getEdgeXPixelStart(edgeElement).ToString());
+                xmlWriter.WriteAttributeString("XCoordinate", structure.getEdgeXPixelEnd(edgeElement).ToString());
                 xmlWriter.WriteAttributeString("YCoordinate", structure.getEdgeYPixelEnd(edgeElement).ToString());
                 xmlWriter.WriteEndElement();
                 xmlWriter.WriteEndElement();
