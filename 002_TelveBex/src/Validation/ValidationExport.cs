@@ -209,7 +209,12 @@ namespace TelveBex.Validation
 				Layout TheLayout = new Layout( VelteviaContext.vsoApplication );
 				VelteviaContext.CurrentVisioFile = TheLayout.TheCurrentDoc.Name;
 
-				oFileNetBPMNExport.GenerateInternalXmlRepresentation( TheLayout, VelteviaContext.vsoApplication, null );
+				// True means the export stopped early, without writing validation.xml.
+				if (oFileNetBPMNExport.GenerateInternalXmlRepresentation( TheLayout, VelteviaContext.vsoApplication, null ))
+				{
+					Cursor.Current = Cursors.Default;
+					return false;
+				}
 
 				// The partner exporter writes debug.xml, so only on this path are its shape rules
 				// checked as well.
