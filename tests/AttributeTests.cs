@@ -134,6 +134,38 @@ namespace TelveBex.Tests
 			}
 		}
 
+		/// <summary>An engine that declares no process attribute still keeps the process name typed in.</summary>
+		[Fact]
+		public void TheProcessNameIsKeptWhereTheEngineDeclaresNoProcessAttribute()
+		{
+			GUIContext gui = new GUIContext();
+			gui.DisplaySavvion = true;
+			try
+			{
+				using (AddIn addIn = Load())
+				{
+					addIn.Click("Lornerio.SetSavvion");
+					addIn.App.ActiveWindow.DeselectAll();
+					addIn.Dialogs.Answer<frmFillShapeAttributes>(f =>
+					{
+						f.Controls.Find("txtName", true)[0].Text = "Orders";
+						((Button)f.Controls.Find("bOK", true)[0]).PerformClick();
+					});
+					addIn.Click("ProcessContext");
+					Idle();
+					string shown = null;
+					addIn.Dialogs.Answer<frmFillShapeAttributes>(f => shown = f.Controls.Find("txtName", true)[0].Text);
+					addIn.Click("ProcessContext");
+
+					Assert.Equal("Orders", shown);
+				}
+			}
+			finally
+			{
+				gui.DisplaySavvion = false;
+			}
+		}
+
 		/// <summary>
 		/// The data fields defined from a task's parameters: "+" adds a field to the empty list and
 		/// selects each new one.

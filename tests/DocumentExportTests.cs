@@ -54,6 +54,26 @@ namespace TelveBex.Tests
 			Find(text, "Transition Name: Sequence Flow\\." + task[2] + "\nId: " + task[2] + "\nConnects From: " + task[1] + "\nConnects To: " + end[1] + "\n");
 		}
 
+		/// <summary>
+		/// Braces and backslashes of a shape's text are written as text, not as RTF markup that
+		/// would break the document.
+		/// </summary>
+		[Fact]
+		public void RtfExportWritesBracesAndBackslashesOfAShapesTextAsText()
+		{
+			string file = Path.Combine(output, "Braces.rtf");
+			using (AddIn addIn = new AddIn("Process.vdx"))
+			{
+				addIn.App.ActivePage.Shapes.get_ItemFromID(2).Text = @"Do {work}\now";
+				addIn.Click("Lornerio.SetRTF");
+				Export(addIn, file, null);
+			}
+
+			string rtf = File.ReadAllText(file);
+			Assert.Contains(@"Text: Do \{work\}\\now", rtf);
+			Assert.Contains(@"Description: Do \{work\}\\now", rtf);
+		}
+
 		[Fact]
 		public void CsvExportWritesOneFilePerKindOfRecord()
 		{
@@ -140,6 +160,25 @@ namespace TelveBex.Tests
 			}
 
 			Assert.Equal("[picture]\nPage-1\nBegin: [picture]\nDo work: [picture]\nFinish: [picture]", PlainText(File.ReadAllText(file)));
+		}
+
+		/// <summary>
+		/// A table cell of a template holding two fields gets both, not only the last, in each row.
+		/// </summary>
+		[Fact]
+		public void MSWordExportFillsEveryFieldOfATableCell()
+		{
+			string file = Path.Combine(output, "Cell.doc");
+			using (AddIn addIn = new AddIn("Process.vdx"))
+			{
+				addIn.Click("Lornerio.SetMSWord");
+				VendorContext vendorContext = new VendorContext();
+				vendorContext.DocumentDefinitionFile = @"..\..\Data\Documents\TransitionCell.xml";
+				Export(addIn, file, null);
+				vendorContext.DocumentDefinitionFile = "WordDocument.xml";
+			}
+
+			Find(PlainText(File.ReadAllText(file)), "Begin:\n\\d+Normal Flow \\|\n");
 		}
 
 		/// <summary>

@@ -134,6 +134,24 @@ namespace TelveBex.Tests
 			}
 		}
 
+		/// <summary>A page whose name holds an apostrophe keeps its flows joined to their shapes.</summary>
+		[Fact]
+		public void XmlExportOfAPageNamedWithAnApostropheJoinsTheEdges()
+		{
+			using (AddIn addIn = new AddIn("Process.vdx"))
+			{
+				addIn.App.ActivePage.Name = "Customer's order";
+				addIn.Click("Lornerio.SetXML");
+				XmlDocument doc = Load(Export(addIn, null));
+
+				XmlElement process = (XmlElement)doc.SelectSingleNode("/processes/process");
+				XmlElement[] nodes = process.SelectNodes("nodes/node").Cast<XmlElement>().ToArray();
+				string[] edges = process.SelectNodes("edges/edge").Cast<XmlElement>()
+					.Select(e => e.GetAttribute("fromnode") + ">" + e.GetAttribute("tonode")).ToArray();
+				Assert.Equal(new[] { nodes[0].GetAttribute("id") + ">" + nodes[1].GetAttribute("id"), nodes[1].GetAttribute("id") + ">" + nodes[2].GetAttribute("id") }, edges);
+			}
+		}
+
 		[Theory]
 		[InlineData("BPMNv1", "Lornerio.SetBPMN1", "Export to this engine is not included in this release.")]
 		[InlineData("BPEL", "Lornerio.SetBPEL", "This has not been implemented yet.")]
@@ -276,7 +294,26 @@ namespace TelveBex.Tests
 		}
 
 		[Fact]
-		public void ATransitionStartsAtTheSideOfTheActivityItLeaves()
+		public void TheExportReportNamesAnUnknownShapeWhoseTextHasBraces()
+		{
+			string reports = AddIn.Install("Reports");
+			Directory.CreateDirectory(reports);
+			string[] before = Directory.GetFiles(reports, "ExportReport*.html");
+
+			using (AddIn addIn = new AddIn("Export/Loose.vdx"))
+			{
+				addIn.App.ActivePage.Shapes.Cast<Microsoft.Office.Interop.Visio.Shape>().Single(s => s.Text == "Gadget").Text = "Gadget {amount}";
+				addIn.Click("Lornerio.SetXPDL2");
+				addIn.Dialogs.AnswerMessage(DialogResult.Yes);
+				AddIn.Opened(() => Export(addIn, null));
+
+				string report = Directory.GetFiles(reports, "ExportReport*.html").Except(before).Single();
+				Assert.Matches("rowspan=\"1\" >Widget</td><td [^>]*>Gadget \\{amount}</td>", File.ReadAllText(report));
+			}
+		}
+
+		[Fact]
+		public void ATransitionStartsAtTheSideOfTheActivityItLeavesAndEndsAtTheOneItEnters()
 		{
 			XmlDocument doc = ExportXpdl("Process.vdx", null);
 			XmlNamespaceManager ns = Xpdl(doc);
@@ -289,6 +326,11 @@ namespace TelveBex.Tests
 				double side = int.Parse(centre.GetAttribute("XCoordinate")) + int.Parse(from.GetAttribute("Width")) / 2.0;
 				Assert.InRange(int.Parse(start.GetAttribute("XCoordinate")), side - 1, side + 1);
 				Assert.InRange(int.Parse(start.GetAttribute("YCoordinate")), int.Parse(centre.GetAttribute("YCoordinate")) - 1, int.Parse(centre.GetAttribute("YCoordinate")) + 1);
+				// and enter the left side of the next one.
+				XmlElement to = (XmlElement)doc.SelectSingleNode("//x:Activity[@Id='" + transition.GetAttribute("To") + "']//x:NodeGraphicsInfo", ns);
+				XmlElement end = (XmlElement)transition.SelectNodes(".//x:Coordinates", ns)[1];
+				side = int.Parse(((XmlElement)to.SelectSingleNode("x:Coordinates", ns)).GetAttribute("XCoordinate")) - int.Parse(to.GetAttribute("Width")) / 2.0;
+				Assert.InRange(int.Parse(end.GetAttribute("XCoordinate")), side - 1, side + 1);
 			}
 		}
 

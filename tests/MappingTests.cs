@@ -267,6 +267,30 @@ namespace TelveBex.Tests
 			Assert.Contains("<td>Task</td><td>Task</td>", report);
 		}
 
+		/// <summary>A recent mapping file listed after a missing one opens from its menu entry.</summary>
+		[Fact]
+		public void ARecentMappingFileListedAfterAMissingOneIsOpened()
+		{
+			string orders = Path.Combine(Path.GetTempPath(), "Orders-" + Guid.NewGuid().ToString("N") + ".xml");
+			File.Copy(MappingFile, orders);
+			using (AddIn addIn = new AddIn("Process.vdx"))
+			{
+				addIn.Click("Lornerio.SetXML");
+				TelveBex.Engine.Context.VendorContext vendor = new TelveBex.Engine.Context.VendorContext();
+				vendor.setRecentMapping(1, Path.Combine(Path.GetTempPath(), "Missing-" + Guid.NewGuid().ToString("N") + ".xml"));
+				vendor.setRecentMapping(2, orders);
+				string open = null;
+				Mapping(addIn, (f, inner) =>
+				{
+					Menu.MenuItemCollection items = f.Menu.MenuItems[0].MenuItems;
+					items[items.Count - 1].PerformClick();
+					open = Field<string>(f, "transformsXMLFile");
+					Click(f, "btnCancel");
+				});
+				Assert.Equal(orders, open);
+			}
+		}
+
 		/// <summary>
 		/// A master added to the Visio names with the picker leaves no name chosen; New and Save
 		/// go on from there, and the master is mapped once chosen.

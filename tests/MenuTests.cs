@@ -472,6 +472,20 @@ namespace TelveBex.Tests
 		}
 
 		[Fact]
+		public void UtilitiesCloseTheDrawingsWhileAStencilIsOpenHidden()
+		{
+			using (AddIn addIn = new AddIn("Process.vdx"))
+			{
+				addIn.App.Documents.OpenEx(AddIn.Install("Internal", "Shadow", "Stencils", "9", "BPMN_U.vss"), 64);	// hidden, as the mapping opens its stencils
+
+				addIn.Click("Lornerio.CloseAllDiagrams");
+
+				Assert.Equal(0, addIn.App.Windows.Count);
+				Assert.Equal(0, addIn.App.AlertResponse);	// Visio asks again before it closes unsaved work
+			}
+		}
+
+		[Fact]
 		public void ShapeSubstituteReplacesTheShapesOfAMasterAndKeepsTheirText()
 		{
 			using (AddIn addIn = new AddIn("Process.vdx"))
@@ -493,6 +507,30 @@ namespace TelveBex.Tests
 				Microsoft.Office.Interop.Visio.Shape task = shapes.Single(s => s.Master != null && s.Master.NameU == "Collapsed Sub-Process");
 				Assert.Equal("Do work", task.Text);
 				Assert.Equal(2, addIn.App.ActivePage.Connects.Cast<Microsoft.Office.Interop.Visio.Connect>().Count(c => c.ToSheet.ID == task.ID));
+				Assert.Empty(Messages(addIn).Skip(4));
+			}
+		}
+
+		[Fact]
+		public void ShapeSubstituteWithNoneDeletesTheShapesAndLinksTheirNeighbours()
+		{
+			using (AddIn addIn = new AddIn("Process.vdx"))
+			{
+				new ExportContext().Units = "US";	// the US stencils
+				addIn.Dialogs.Answer<frmShapeSubstitute>(f =>
+				{
+					ComboBox original = Control<ComboBox>(f, "cboOriginalShape");
+					original.SelectedItem = original.Items.Cast<ListViewItem>().First(i => i.Text == "Task");
+					ComboBox replacement = Control<ComboBox>(f, "cboNewShape");
+					replacement.SelectedItem = replacement.Items.Cast<ListViewItem>().First(i => i.Text == "None");
+					Control<Button>(f, "btnSubstitute").PerformClick();
+				});
+				addIn.Click("Lornerio.ShapeSubstitute");
+
+				Microsoft.Office.Interop.Visio.Page page = addIn.App.ActivePage;
+				Assert.DoesNotContain("Do work", page.Shapes.Cast<Microsoft.Office.Interop.Visio.Shape>().Select(s => s.Text));
+				Assert.Equal(new[] { "Begin>Finish" }, page.Shapes.Cast<Microsoft.Office.Interop.Visio.Shape>().Where(s => s.OneD != 0)
+					.Select(s => string.Join(">", s.Connects.Cast<Microsoft.Office.Interop.Visio.Connect>().OrderBy(c => c.FromPart).Select(c => c.ToSheet.Text))).ToArray());
 				Assert.Empty(Messages(addIn).Skip(4));
 			}
 		}
