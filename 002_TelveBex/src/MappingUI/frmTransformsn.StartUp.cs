@@ -796,14 +796,14 @@ namespace TelveBex.MappingUI
 			try
 			{
                 SwitchMode((int)Constants.MapMode.Export);
-				chkbxShouldExport.Text = GUILanguage.Instance.GetMessageString("Export") +" "+ GUILanguage.Instance.GetMessageString("msgThisShape"); //Issue 6F
+				chkbxShouldExport.Text = GUILanguage.Instance.GetMessageString("Export") +" "+ GUILanguage.Instance.GetMessageString("msgThisShape");
 				// Table styles may not exist yet, so the header is updated only when one is
 				// present.
 				if(dgShapes.TableStyles.Count > 0)
 				{
 					// The column keeps the name "ShouldExport" in both modes. Only its header text
 					// changes.
-					dgShapes.TableStyles[0].GridColumnStyles["ShouldExport"].HeaderText = GUILanguage.Instance.GetMessageString("Export");//Issue 6F
+					dgShapes.TableStyles[0].GridColumnStyles["ShouldExport"].HeaderText = GUILanguage.Instance.GetMessageString("Export");
 				}
 			}
 			catch (VelteviaException sov)
@@ -822,10 +822,10 @@ namespace TelveBex.MappingUI
 			try
 			{
                 SwitchMode((int)Constants.MapMode.Import);
-				chkbxShouldExport.Text = GUILanguage.Instance.GetMessageString("Import") + " " + GUILanguage.Instance.GetMessageString("msgThisShape"); //Issue 6F
+				chkbxShouldExport.Text = GUILanguage.Instance.GetMessageString("Import") + " " + GUILanguage.Instance.GetMessageString("msgThisShape");
 				if(dgShapes.TableStyles.Count>0)
 				{
-					dgShapes.TableStyles[0].GridColumnStyles["ShouldExport"].HeaderText = GUILanguage.Instance.GetMessageString("Import");//Issue 6F
+					dgShapes.TableStyles[0].GridColumnStyles["ShouldExport"].HeaderText = GUILanguage.Instance.GetMessageString("Import");
 				}
 			}
 			catch (VelteviaException sov)
