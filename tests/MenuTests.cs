@@ -476,7 +476,7 @@ namespace TelveBex.Tests
 		{
 			using (AddIn addIn = new AddIn("Process.vdx"))
 			{
-				addIn.App.Documents.OpenEx(AddIn.Install("Internal", "Shadow", "Stencils", "9", "BPMN_U.vss"), 64);	// hidden, as the mapping opens its stencils
+				addIn.App.Documents.OpenEx(AddIn.Install("Internal", "Shadow", "Stencils", "9", "BPMN_U.vss"), (short)Microsoft.Office.Interop.Visio.VisOpenSaveArgs.visOpenHidden);	// as the mapping opens its stencils
 
 				addIn.Click("Lornerio.CloseAllDiagrams");
 

@@ -83,7 +83,7 @@ namespace TelveBex.Utility
                 if (xPicture != null)
                 {
                     // First get the image converted from the picture
-                    Image xPictureImage = VisioImageExtractor.VsioImageConverter.IPictureToImage(xPicture);
+                    Image xPictureImage = VisioImageExtractor.VisioImageConverter.IPictureToImage(xPicture);
                     if (xPictureImage != null)
                     {
                         // See if the calling code specified a desired width and height
@@ -158,14 +158,14 @@ namespace TelveBex.Utility
         /// <summary>
         /// A class for converting images from/to IPictureDisp/Image
         /// </summary>
-        private sealed class VsioImageConverter : AxHost
+        private sealed class VisioImageConverter : AxHost
         {
             /// <summary>
             /// AxHost is subclassed only to reach its protected static picture conversion helpers.
             /// The null CLSID means no control is ever hosted, and the private constructor keeps
             /// the class from being created.
             /// </summary>
-            private VsioImageConverter() : base(null) { }
+            private VisioImageConverter() : base(null) { }
 
             public static stdole.IPictureDisp ImageToIPicture(System.Drawing.Image image)
             {
@@ -176,7 +176,7 @@ namespace TelveBex.Utility
             {
                 return System.Runtime.InteropServices.Marshal.IsComObject(picture) ? AxHost.GetPictureFromIPicture(picture) : picture.Image;
             }
-        }//private sealed class VsioImageConverter : AxHost
+        }//private sealed class VisioImageConverter : AxHost
 
 
     }//public class VisioImageExtractor
