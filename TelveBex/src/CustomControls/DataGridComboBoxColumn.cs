@@ -646,8 +646,8 @@ namespace TelveBex.CustomControls
                 }
                 else
                 {
-                    // test for the Divide By Zero exception VELTEVIA-4149. this assignment, prevents a Divide by Zero Exception
-                    // Added the check for rows added for the deleted situation of VELTEVIA-4371
+                    // test for the Divide By Zero exception: this assignment prevents a Divide by Zero Exception
+                    // Added the check for rows added for the deleted situation
                     try
                     {
                         // The existing cell value is read first and reassigned only when its
@@ -658,7 +658,7 @@ namespace TelveBex.CustomControls
                             grioView[rowNum][this.MappingName] = value;
                         }
 
-                        // Added the check for rows added for the deleted situation of VELTEVIA-4371
+                        // Added the check for rows added for the deleted situation
                         // check if as a result of this view is shorted, and a column was deleted, if so,lets handle it gracefully
                         if (source.Count > cnt)
                         {
