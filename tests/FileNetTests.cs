@@ -217,6 +217,21 @@ namespace TelveBex.Tests
 					doc.SelectNodes("//x:ActivitySets/x:ActivitySet[@Id='" + set + "']/x:Activities/x:Activity/@Name", Ns(doc)).Cast<XmlNode>().Select(n => n.Value));
 				Assert.Equal("AND", Value(doc, "//x:Activity[@Name='Deliver']/x:TransitionRestrictions/x:TransitionRestriction/x:Join/@Type"));
 				Assert.Equal("Amount", Value(doc, "//x:WorkflowProcess/x:DataFields/x:DataField/@Name"));
+				XmlElement definition = (XmlElement)doc.SelectSingleNode("//x:WorkflowProcess/x:ProcessHeader/fn:WorkflowDefinition", Ns(doc));
+				Assert.Equal("JavaAPI", definition.GetAttribute("Origin"));
+				Assert.False(definition.HasAttribute("xmlns"));
+			}
+
+			// Two submaps of one activity set: the set is written once and the export goes on.
+			using (AddIn addIn = new AddIn())
+			{
+				addIn.Click("Lornerio.SetFileNetXPDL");
+				Import(addIn, AddIn.Data("FileNet/SubmapTwice.xpdl"));
+				XmlDocument doc = Export(addIn, TempFile("SubmapTwice.xpdl"), f => ((CheckBox)f.Controls.Find("chkSepProcessesByPages", true)[0]).Checked = true);
+				string set = Value(doc, "//x:Activity[@Name='Deliver']/x:BlockActivity/@ActivitySetId");
+				Assert.NotNull(set);
+				Assert.Equal(set, Value(doc, "//x:Activity[@Name='Redeliver']/x:BlockActivity/@ActivitySetId"));
+				Assert.Equal(1, doc.SelectNodes("//x:ActivitySets/x:ActivitySet", Ns(doc)).Count);
 			}
 		}
 

@@ -588,7 +588,7 @@ namespace TelveBex.Partner.Export
                 xmlWriter.WriteRaw(structure.getProcessDescription(processElement));
                 xmlWriter.WriteEndElement();
 
-                xmlWriter.WriteStartElement("fn:WorkflowDefinition", System.DateTime.Now.ToString());
+                xmlWriter.WriteStartElement("fn:WorkflowDefinition");
                 xmlWriter.WriteAttributeString("ApiVersion", "4.0");
                 xmlWriter.WriteAttributeString("Origin", "JavaAPI");
                 xmlWriter.WriteAttributeString("Subject", String.Empty);
@@ -889,7 +889,7 @@ namespace TelveBex.Partner.Export
                                     // activity set.
                                     XmlHelper.setAttributeValue(xnChildProc, "processed", "true");
                                     //hold this activity set in the event that we need to process a new one
-                                    htWrittenActSets.Add(sID, sID);
+                                    htWrittenActSets[sID] = sID;
                                 }
                                 else
                                 {
