@@ -21,7 +21,10 @@ namespace TelveBex.Tests
 		[Fact]
 		public void SavvionExportWritesTheStepsAndLinksOfTheDrawing()
 		{
-			XmlDocument spt = ExportSavvion("Process.vdx");
+			// On a machine in Mountain time, whose zone's letters are also format codes.
+			XmlDocument spt;
+			using (new Zone("America/Denver"))
+				spt = ExportSavvion("Process.vdx");
 
 			Assert.Equal("Process", spt.DocumentType.Name);
 			Assert.Equal(new[] { "Start:Start", "Task:Activity", "End:End" },
@@ -29,6 +32,8 @@ namespace TelveBex.Tests
 			Assert.Equal(new[] { "Start>Task", "Task>End" },
 				Nodes(spt, "/Process/Link").Select(e => e["Source"].InnerText + ">" + e["Target"].InnerText));
 			Assert.Equal("Do work", spt.SelectSingleNode("/Process/AtomicWS[@name='Task']/Description").InnerText);
+			foreach (string time in new[] { "/Process/TimeCreated", "/Process/History/Created" })
+				Assert.Matches(@"^\w{3} \w{3} \d{2} \d{2}:\d{2}:\d{2} [A-Z]+ \d{4}$", spt.SelectSingleNode(time).InnerText);
 		}
 
 		[Fact]
@@ -45,6 +50,11 @@ namespace TelveBex.Tests
 			XmlElement note = (XmlElement)spt.SelectSingleNode("/Process/Notes/Note");
 			Assert.Equal("annotation", note.GetAttribute("shape"));
 			Assert.EndsWith("Checked daily", note.InnerText);
+
+			// A note linked with two steps is attached to the first; both links are written.
+			spt = ExportSavvion("Vendors/Note.vdx");
+			Assert.Equal("Task", ((XmlElement)spt.SelectSingleNode("/Process/Notes/Note")).GetAttribute("connectTo"));
+			Assert.Equal(2, spt.SelectNodes("/Process/Link[Source='Text Annotation']").Count);
 		}
 
 		[Fact]
@@ -163,6 +173,32 @@ namespace TelveBex.Tests
 		private static void AnswerExtract(AddIn addIn)
 		{
 			addIn.Dialogs.Answer<frmExtract>(f => f.DialogResult = DialogResult.OK);
+		}
+
+		/// <summary>
+		/// The machine's time zone, while the object lives: the zone named by TZ, with the
+		/// runtime's cached zones cleared.
+		/// </summary>
+		private sealed class Zone : IDisposable
+		{
+			private readonly string before = Environment.GetEnvironmentVariable("TZ");
+
+			public Zone(string name)
+			{
+				Set(name);
+			}
+
+			public void Dispose()
+			{
+				Set(before);
+			}
+
+			private static void Set(string name)
+			{
+				Environment.SetEnvironmentVariable("TZ", name);
+				TimeZoneInfo.ClearCachedData();
+				typeof(TimeZone).GetField("currentTimeZone", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+			}
 		}
 
 		/// <summary>

@@ -75,10 +75,11 @@ namespace TelveBex.Partner.Export
 				xmlWriter.WriteElementString("Manager", "");
 				xmlWriter.WriteElementString("EstimatedDuration", "");
 				// The timestamp has the form "ddd MMM dd HH:mm:ss <zone> yyyy". The zone
-				// abbreviation is placed inside the format string, and the colons are quoted so
-				// the culture's time separator is not used.
-				xmlWriter.WriteElementString("TimeCreated", DateTime.Now.ToString("ddd MMM dd HH':'mm':'ss " + Utilities.getCurrentTimeZoneAbbreviation() + " yyyy"));
-				xmlWriter.WriteElementString("TimeLastChanged", DateTime.Now.ToString("ddd MMM dd HH':'mm':'ss " + Utilities.getCurrentTimeZoneAbbreviation() + " yyyy"));
+				// abbreviation is quoted inside the format string, so its letters are not read as
+				// format codes, and the colons are quoted so the culture's time separator is not
+				// used.
+				xmlWriter.WriteElementString("TimeCreated", DateTime.Now.ToString("ddd MMM dd HH':'mm':'ss '" + Utilities.getCurrentTimeZoneAbbreviation() + "' yyyy"));
+				xmlWriter.WriteElementString("TimeLastChanged", DateTime.Now.ToString("ddd MMM dd HH':'mm':'ss '" + Utilities.getCurrentTimeZoneAbbreviation() + "' yyyy"));
 				xmlWriter.WriteElementString("Author", "");
 				xmlWriter.WriteElementString("Version", "2.0");
 				xmlWriter.WriteElementString("Milestones", "");
@@ -186,15 +187,20 @@ namespace TelveBex.Partner.Export
 			XmlNodeList edgesIn = structure.getEdgesIn(nodeElement);
 			XmlNodeList edgesOut = structure.getEdgesOut(nodeElement);
 
+			// A note names one element it is attached to, the first it is linked with; each of
+			// its links is written as a Link as well.
+			string connectTo = null;
 			foreach (XmlElement e in edgesIn)
 			{
-				xmlWriter.WriteAttributeString("connectTo", structure.getEdgeFromName(e));
+				if (connectTo == null) connectTo = structure.getEdgeFromName(e);
 			}
 
 			foreach (XmlElement e in edgesOut)
 			{
-				xmlWriter.WriteAttributeString("connectTo", structure.getEdgeToName(e));
+				if (connectTo == null) connectTo = structure.getEdgeToName(e);
 			}
+			if (connectTo != null)
+				xmlWriter.WriteAttributeString("connectTo", connectTo);
 			
 			xmlWriter.WriteRaw("&lt;?xml version=\"1.0\" encoding=\"UTF-8\"?&gt;&lt;!DOCTYPE Form SYSTEM \"form.dtd\" &gt;&lt;Form version=\"6.5\"&gt;&lt;DataSources/&gt;&lt;head/&gt;&lt;body/&gt;&lt;/Form&gt;");
 			xmlWriter.WriteString(structure.getNodeText(nodeElement));
@@ -724,7 +730,7 @@ namespace TelveBex.Partner.Export
 			xmlWriter.WriteAttributeString("as", mAs.ToString());
 			xmlWriter.WriteAttributeString("from", mFrom.ToString());
 			xmlWriter.WriteAttributeString("to", mTo.ToString());
-			xmlWriter.WriteString(DateTime.Now.ToString("ddd MMM dd HH':'mm':'ss " + Utilities.getCurrentTimeZoneAbbreviation() + " yyyy"));
+			xmlWriter.WriteString(DateTime.Now.ToString("ddd MMM dd HH':'mm':'ss '" + Utilities.getCurrentTimeZoneAbbreviation() + "' yyyy"));
 			xmlWriter.WriteEndElement();
 
 			xmlWriter.WriteStartElement("Saved");
@@ -733,7 +739,7 @@ namespace TelveBex.Partner.Export
 			xmlWriter.WriteAttributeString("as", mAs.ToString());
 			xmlWriter.WriteAttributeString("from", mFrom.ToString());
 			xmlWriter.WriteAttributeString("to", mTo.ToString());
-			xmlWriter.WriteString(DateTime.Now.ToString("ddd MMM dd HH':'mm':'ss " + Utilities.getCurrentTimeZoneAbbreviation() + " yyyy"));
+			xmlWriter.WriteString(DateTime.Now.ToString("ddd MMM dd HH':'mm':'ss '" + Utilities.getCurrentTimeZoneAbbreviation() + "' yyyy"));
 			xmlWriter.WriteEndElement();
 
 			xmlWriter.WriteEndElement();
