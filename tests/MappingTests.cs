@@ -111,6 +111,30 @@ namespace TelveBex.Tests
 				Assert.Equal("True", widget.GetAttribute("ShouldExport"));
 				Assert.Contains("Gadget:Task", Nodes(ExportXml(addIn)));
 			}
+
+			// A pool merged from the drawing is mapped to the pool, and a change to it is refused.
+			using (AddIn addIn = new AddIn("Export/PoolPages.vdx"))
+			{
+				addIn.Click("Lornerio.SetXML");
+				string pool = "/Transformation/ShapeMapping/Shape[@VisioName='Pool (Horizontal)']";
+				string target = ((XmlElement)Load(MappingFile).SelectSingleNode(pool)).GetAttribute("TargetShapeID");
+				List<string> shown = null;
+				Mapping(addIn, (f, inner) =>
+				{
+					ClickRow(f, "dgShapes", "VisioName", "Pool (Horizontal)");
+					inner.AnswerMessage(DialogResult.Yes);
+					Click(f, "btnRemove");
+					Field<MenuItem>(f, "mnuMergeCurrentSheet").PerformClick();
+					ClickRow(f, "dgShapes", "VisioName", "Pool (Horizontal)");
+					Field<ComboBox>(f, "comboTargetShape").SelectedValue = TaskID;
+					inner.AnswerMessage(DialogResult.OK);
+					Click(f, "btnSave");
+					Click(f, "btnOK");
+					shown = inner.Shown;
+				});
+				Assert.Contains(shown, s => s.Contains("This mapping cannot be changed."));
+				Assert.Equal(target, ((XmlElement)Load(MappingFile).SelectSingleNode(pool)).GetAttribute("TargetShapeID"));
+			}
 		}
 
 		[Fact]
@@ -206,6 +230,7 @@ namespace TelveBex.Tests
 			using (AddIn addIn = new AddIn("Process.vdx"))
 			{
 				addIn.Click("Lornerio.SetXPDL2");
+				string refused = null;
 				Mapping(addIn, (f, inner) =>
 				{
 					SelectTab(f, "AD");
@@ -216,9 +241,15 @@ namespace TelveBex.Tests
 					Field<ComboBox>(f, "cmboType").SelectedValue = "number";
 					Field<TextBox>(f, "tbTXmlNodeName").Text = "priority";
 					Field<TextBox>(f, "tbAttrDefault").Text = "3";
+					// A default above the maximum is refused, as for an attribute edited.
+					Field<TextBox>(f, "tbAttrMax").Text = "2";
+					Click(f, "btnSave");
+					refused = Field<ErrorProvider>(f, "errProvTransforms").GetError(Field<TextBox>(f, "tbAttrDefault"));
+					Field<TextBox>(f, "tbAttrMax").Text = "";
 					Click(f, "btnSave");
 					Click(f, "btnOK");
 				});
+				Assert.NotEqual("", refused);
 
 				XmlElement attribute = (XmlElement)Load(shapes).SelectSingleNode(priority);
 				Assert.Equal("number", attribute.GetAttribute("typeId"));

@@ -292,12 +292,11 @@ namespace TelveBex.MappingUI {
                 }
 
                 // A new attribute (_AttributeEditedIndex == -1) whose basic fields passed gets the
-                // name uniqueness check. Every other case goes through the type-specific min, max
-                // and default checks.
+                // name uniqueness check. Every attribute, new or edited, goes through the
+                // type-specific min, max and default checks.
                 if (valid && _AttributeEditedIndex == -1)
                     valid &= CheckAttributeConstraints();
-                else
-                    valid &= ValidateAttributeTypeData();
+                valid &= ValidateAttributeTypeData();
 
                 // Quantity checks run whatever the outcome above.
                 valid &= ValidateAttributeQuantities();

@@ -673,6 +673,7 @@ namespace TelveBex.MappingUI
 					if(table.Position >= 0 && table.Current != null && ((bool)((DataRowView)table.Current)["predefined"]) == true)
 					{
 						MessageBox.Show(Utility.Language.GUILanguage.Instance.GetMessageString("msgMapNotAllowChange"), Utility.Language.GUILanguage.Instance.GetMessageString("titleVelteviaMapping"), MessageBoxButtons.OK, MessageBoxIcon.Warning);																	
+						return;
 					}
 				}
 				if (ValidateShapeMapping())
