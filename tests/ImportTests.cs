@@ -7,6 +7,7 @@ using TelveBex.Engine.Attributes;
 using TelveBex.Engine.Context;
 using TelveBex.MappingUI;
 using TelveBex.VisioUI;
+using TelveBex.Reporting.HTML;
 using Xunit;
 using Visio = Microsoft.Office.Interop.Visio;
 
@@ -33,6 +34,12 @@ namespace TelveBex.Tests
 				Assert.Contains("Process.xpdl", report);
 				Assert.Contains("<b>Shapes imported:</b> 3<br />", report);
 				Assert.Contains("<b>Connections imported:</b> 2<br />", report);
+
+				// A shape whose mapping is not marked for import is listed as not imported.
+				HtmlImportReport skipped = new HtmlImportReport();
+				skipped.AddProcessNodeNotImported("Orders", "Widget", "Wrap the gift", "The mapping of the shape is not marked for import.");
+				skipped.CreateReport();
+				Assert.Contains("Wrap the gift", File.ReadAllText(AddIn.Install("Reports", skipped.ReportFileName)));
 			}
 		}
 

@@ -330,10 +330,11 @@ namespace TelveBex.Reporting.HTML
                 _xmlWriter.WriteAttributeString("class", "MainDataTbl");
                 _xmlWriter.WriteStartElement("td");
                 _xmlWriter.WriteRaw("<p><h3>" + GUILanguage.Instance.GetMessageString("msgNodesNotProcessed") + "</h3></p>");
-                // SType 0 is a node and 1 is a connection. SStatus 1 means not mapped and 2 means
-                // not connected, matching the public Add methods. Each filter gives one sub-table
-                // for this process part.
-                WriteFailureTable(_ReportData.Tables["Shapes"].Select("SType=0 AND SStatus=1 AND ProcessID=" + prId.ToString(), "SName ASC"));
+                // SType 0 is a node and 1 is a connection. SStatus 1 means not mapped, 2 not
+                // connected and 3 not imported, matching the public Add methods; the not imported
+                // are listed with the not mapped. Each filter gives one sub-table for this process
+                // part.
+                WriteFailureTable(_ReportData.Tables["Shapes"].Select("SType=0 AND SStatus IN (1,3) AND ProcessID=" + prId.ToString(), "SName ASC"));
                 _xmlWriter.WriteEndElement();
                 _xmlWriter.WriteEndElement();
 
@@ -349,7 +350,7 @@ namespace TelveBex.Reporting.HTML
                 _xmlWriter.WriteAttributeString("class", "MainDataTbl");
                 _xmlWriter.WriteStartElement("td");
                 _xmlWriter.WriteRaw("<p><h3>" + GUILanguage.Instance.GetMessageString("msgConNotProcessed") + "</h3></p>");
-                WriteFailureTable(_ReportData.Tables["Shapes"].Select("SType=1 AND SStatus=1 AND ProcessID=" + prId.ToString(), "SName ASC"));
+                WriteFailureTable(_ReportData.Tables["Shapes"].Select("SType=1 AND SStatus IN (1,3) AND ProcessID=" + prId.ToString(), "SName ASC"));
                 _xmlWriter.WriteEndElement();
                 _xmlWriter.WriteEndElement();
 
