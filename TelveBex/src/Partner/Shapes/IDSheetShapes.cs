@@ -2132,9 +2132,9 @@ namespace TelveBex.Partner.Shapes
 
 							newNode = laneList_others_curNode.OwnerDocument.CreateElement("container");
 							XmlHelper.setAttributeValue(newNode, "id", defPoolGUID);
-							// The new entry goes into the node's last child. That last child is
-							// the <containers> element when it was just created.
-							laneList_others_curNode.LastChild.AppendChild(newNode);
+							// The new entry goes into the node's <containers> element, found or
+							// just created.
+							laneList_others_curNode.SelectSingleNode("containers").AppendChild(newNode);
 						}
 					}
 				}
@@ -2174,7 +2174,7 @@ namespace TelveBex.Partner.Shapes
 
 							newNode = laneList_others_curNode.OwnerDocument.CreateElement("container");
 							XmlHelper.setAttributeValue(newNode, "id", defLaneGUID);
-							laneList_others_curNode.LastChild.AppendChild(newNode);
+							laneList_others_curNode.SelectSingleNode("containers").AppendChild(newNode);
 						}
 					}
 	            }
@@ -2773,7 +2773,7 @@ namespace TelveBex.Partner.Shapes
 
 							newNode = laneList_others_curNode.OwnerDocument.CreateElement("container");
 							XmlHelper.setAttributeValue(newNode, "id", defLaneGUID);
-							laneList_others_curNode.LastChild.AppendChild(newNode);
+							laneList_others_curNode.SelectSingleNode("containers").AppendChild(newNode);
 						}
 					}
 				}
@@ -2804,7 +2804,7 @@ namespace TelveBex.Partner.Shapes
 
 							newNode = laneList_others_curNode.OwnerDocument.CreateElement("container");
 							XmlHelper.setAttributeValue(newNode, "id", defPoolGUID);
-							laneList_others_curNode.LastChild.AppendChild(newNode);
+							laneList_others_curNode.SelectSingleNode("containers").AppendChild(newNode);
 						}
 					}
 				}
