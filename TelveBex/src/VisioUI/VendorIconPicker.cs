@@ -170,8 +170,8 @@ namespace TelveBex.VisioUI
 						int width = pickedImage.Width;
 						int height = pickedImage.Height;
 
-						// Only images wider or taller than 50 pixels are shrunk. The 50d forces
-						// floating-point division, so 50 * 100 / 200 gives 25.
+						// Only images wider or taller than 50 pixels are shrunk, the longer side to
+						// 50. The 50d forces floating-point division, so 200 by 100 gives 50 by 25.
 						if ((width > 50) || (height > 50))
 						{
 							bShrinkImage = true;
@@ -181,10 +181,12 @@ namespace TelveBex.VisioUI
 							if (iWidth >= iHeight)
 							{
 								height = Convert.ToInt32(50d * height / width);
+								width = 50;
 							}
 							else
 							{
 								width = Convert.ToInt32(50d * width / height);
+								height = 50;
 							}
 						}
 						if (bShrinkImage)
