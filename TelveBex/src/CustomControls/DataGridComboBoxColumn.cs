@@ -612,8 +612,10 @@ namespace TelveBex.CustomControls
                 }
                 catch (Exception ex)
                 {
+                    // A value the row rejects is passed on, so that Commit returns false.
                     VelteviaException error = new VelteviaException(ex);
                     error.TraceError();
+                    throw error;
                 }
 
                 // need to check to see whether this was an Addnew (as opposed to an Edit)
