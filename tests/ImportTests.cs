@@ -6,8 +6,8 @@ using System.Windows.Forms;
 using TelveBex.Engine.Attributes;
 using TelveBex.Engine.Context;
 using TelveBex.MappingUI;
-using TelveBex.VisioUI;
 using TelveBex.Reporting.HTML;
+using TelveBex.VisioUI;
 using Xunit;
 using Visio = Microsoft.Office.Interop.Visio;
 
